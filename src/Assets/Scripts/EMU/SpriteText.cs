@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace mset
+{
+    public enum Corner { TopLeft, TopRight, BottomLeft, BottomRight }
+}

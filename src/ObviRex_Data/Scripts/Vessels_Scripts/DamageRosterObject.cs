@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DamageRosterObject : MonoBehaviour
+{
+	public UIListItemContainer container;
+	public UIButton damageToggle;
+	public SpriteText systemName;
+	public SpriteText systemDamage;
+}
