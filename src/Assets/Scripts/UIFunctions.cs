@@ -412,7 +412,7 @@ public partial class UIFunctions : MonoBehaviour
 		string rotationtospeak = string.Format("{0:0.0}", rotationaligned);
 	}
 
-	public float CheckWeaponOnTarget(Vessel activevessel, float rotation, float elevation, bool fireguns, int weaponToCheck, bool aimAt)
+	public float CheckWeaponOnTarget(Vessel activevessel, float rotation, float elevation, bool fireguns, int weaponToCheck, bool aimAt = true)
 	{
 		if (activevessel.damagesystem.damageArrayValues.Length == 0)
 		{

@@ -72,7 +72,7 @@ public partial class UIFunctions : MonoBehaviour {
 		}
 	}
 	
-	public void AircraftCamera(Transform position, bool follow, float distance, float y){
+	public void AircraftCamera(Transform position, bool follow, float distance, float y = 20f){
 		if (GameDataManager.followIJN || follow){
 			
 			GameDataManager.lastcamerazoom = ManualCameraZoom.distance;

@@ -158,7 +158,7 @@ public partial class UIFunctions: MonoBehaviour
 		this.bringinHUD = false;
 		this.followIJNButton.Hide(false);
 		this.USNactionTextlocal.Text = string.Empty;
-		this.USNactionText = string.Empty;
+		USNactionText = string.Empty;
 		this.sonarReadout.Text = string.Empty;
 		GameDataManager.HUDActive = false;
 		this.dynamiccampaign.fleetManager.transform.localPosition = new Vector3(5.10216f, this.dynamiccampaign.fleetManager.transform.localPosition.y, 50f);
@@ -662,7 +662,7 @@ public partial class UIFunctions: MonoBehaviour
 
 	private void CancelProjectile()
 	{
-		this.autoNextTimer = 1f;
+		autoNextTimer = 1f;
 		this.submerged_marker.SetActive(false);
 		if (GameDataManager.currentProjectileType == 0)
 		{
@@ -741,7 +741,7 @@ public partial class UIFunctions: MonoBehaviour
 		{
 			this.ZoomView();
 		}
-		if (this.autoHold)
+		if (autoHold)
 		{
 			this.completeActionText.Text = "Next";
 			if (GameDataManager.turnNumber < 0)
@@ -756,7 +756,7 @@ public partial class UIFunctions: MonoBehaviour
 		}
 		if (this.completeActionText.Text != "DONE")
 		{
-			this.StartCoroutine(this.AutoNext(this.autoNextTimer));
+			this.StartCoroutine(this.AutoNext(autoNextTimer));
 			return;
 		}
 		GameDataManager.freeLookMode = 2;

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+// The host: plays Unity's part. It builds the scene, runs the player loop, takes one button press a line from standard
+// input and prints every text on screen that changed, as "name: text".
+//   Object.Method [number]   the message a button sends (a method taking an IUIObject: the control bound to it whose Data is number)
+//   Object.field = value     works a control: a slider's Value, a toggle's state, a text (or sets a plain value)
+//   wait S                   runs S seconds of game time
+//   look                     what the 3D view shows: each vessel
+//   # ...                    a comment
+public class Host
+{
+	readonly Dictionary<Component, string> shown = new Dictionary<Component, string>();
+	public readonly Scene scene;
+	public readonly TextWriter output;
+
+	public Host(string dataDir, TextWriter output) {
+		this.output = output;
+		scene = Scene.Build(dataDir);
+		Engine.Frame();
+		PrintChanges();
+	}
+
+	public static void Main(string[] args) {
+		string data = args.Length > 0 ? args[0] : FindData();
+		Host host = new Host(data, Console.Out);
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			host.Do(line);
+		}
+	}
+
+	// data/ beside the program or in a folder above the current one
+	static string FindData() {
+		for (DirectoryInfo d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
+			if (Directory.Exists(Path.Combine(d.FullName, "data"))) return Path.Combine(d.FullName, "data");
+		return Path.Combine(AppContext.BaseDirectory, "data");
+	}
+
+	public void Do(string line) {
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return;
+		try {
+			if (line == "look") Look();
+			else if (line.StartsWith("wait ")) Engine.Run(float.Parse(line.Substring(5), CultureInfo.InvariantCulture));
+			else if (line.Contains("=")) Set(line.Substring(0, line.IndexOf('=')).Trim(), line.Substring(line.IndexOf('=') + 1).Trim());
+			else Press(line);
+		}
+		catch (Exception e) {
+			if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+			output.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+		}
+		Engine.Frame();
+		PrintChanges();
+	}
+
+	static GameObject Object(string name) {
+		GameObject go = Scene.Find(name);
+		if (go == null) throw new ArgumentException("no object named " + name);
+		return go;
+	}
+
+	// Object.Method [number]
+	void Press(string line) {
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		int dot = words[0].LastIndexOf('.');
+		if (dot < 0) throw new ArgumentException("unknown command: " + line);
+		GameObject go = Object(words[0].Substring(0, dot));
+		string method = words[0].Substring(dot + 1);
+		string number = words.Length > 1 ? words[1] : null;
+		MethodInfo m = go.GetComponents<MonoBehaviour>().Select(b => b.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)).FirstOrDefault(x => x != null);
+		if (m == null) throw new ArgumentException(go.name + " has no method " + method);
+		ParameterInfo[] ps = m.GetParameters();
+		if (ps.Length == 1 && ps[0].ParameterType == typeof(IUIObject)) Click(go, method, number);
+		else if (ps.Length == 1) go.SendMessage(method, Convert.ChangeType(number, ps[0].ParameterType, CultureInfo.InvariantCulture));
+		else go.SendMessage(method);
+	}
+
+	// Clicks the control whose value-changed delegate is that method of that object, and whose Data is the number
+	void Click(GameObject go, string method, string number) {
+		foreach (GameObject o in Engine.Objects) {
+			if (!o.activeInHierarchy) continue;
+			foreach (AutoSpriteControlBase control in o.GetComponents<AutoSpriteControlBase>()) {
+				EZValueChangedDelegate d = control.ChangeDelegate;
+				if (d == null || d.Method.Name != method || !(d.Target is Component t) || t.gameObject != go) continue;
+				if (number != null && Convert.ToString(control.Data, CultureInfo.InvariantCulture) != number) continue;
+				if (control is UIStateToggleBtn toggle) toggle.Press();
+				else if (control is UISlider slider) slider.Slide(slider.Value);
+				else ((UIButton)control).Press();
+				return;
+			}
+		}
+		throw new ArgumentException("no control bound to " + go.name + "." + method + (number != null ? " with Data " + number : ""));
+	}
+
+	// Object.field = value
+	void Set(string target, string value) {
+		int dot = target.LastIndexOf('.');
+		GameObject go = Object(target.Substring(0, dot));
+		string field = target.Substring(dot + 1);
+		foreach (Component c in go.GetComponents<Component>()) {
+			FieldInfo f = c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
+			if (f == null) continue;
+			object o = f.GetValue(c);
+			if (o is UISlider slider) slider.Slide(float.Parse(value, CultureInfo.InvariantCulture));
+			else if (o is UIStateToggleBtn toggle) {
+				toggle.SetToggleState((int.Parse(value) + toggle.stateCount - 1) % toggle.stateCount);
+				toggle.Press();
+			}
+			else if (o is SpriteText text) text.Text = value;
+			else if (o is AutoSpriteControlBase control) control.Text = value;
+			else f.SetValue(c, Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
+			return;
+		}
+		throw new ArgumentException(go.name + " has no field " + field);
+	}
+
+	// What the 3D view shows: each vessel, its side, designation, name, position, heading, speed, damage and state
+	void Look() {
+		foreach (GameObject go in Engine.Objects) {
+			Vessel v = go.GetComponent<Vessel>();
+			if (v == null || v.shipData == null) continue;
+			Vector3 p = go.transform.position;
+			string state = v.isSinking || v.isCapsizing ? (p.y < -20f ? "sunk" : "sinking") : "afloat";
+			output.WriteLine(string.Format(CultureInfo.InvariantCulture,
+				"{0} {1} {2} at ({3:0}, {4:0}) heading {5:0} speed {6:0.0} damage {7:0} flooding {8:0} {9}",
+				v.whichNavy == 0 ? "RN" : "KM", v.shipData.shipDesignation, v.shipData.shipname, p.x, p.z,
+				go.transform.eulerAngles.y, v.shipSpeed.y, v.vesselTotalDamage, v.vesselTotalFlooding, state));
+		}
+	}
+
+	// Every text on screen (an active SpriteText, or a control's text) that changed since the last line
+	void PrintChanges() {
+		foreach (GameObject go in Engine.Objects) {
+			foreach (Component c in go.GetComponents<Component>()) {
+				string text = c is SpriteText s ? s.Text : c is AutoSpriteControlBase b ? b.Text : null;
+				if (text == null) continue;
+				if (!go.activeInHierarchy) text = "";
+				string before;
+				if (!shown.TryGetValue(c, out before)) before = "";
+				if (text != before) {
+					shown[c] = text;
+					if (text.Length > 0) output.WriteLine(go.name + ": " + text.Replace("\n", " / "));
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The ship information panel of the dynamic campaign.
+public class DynamicCampaignShipInfo : MonoBehaviour
+{
+	public Material infoBackgroundMaterial;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Sorting helper held by the Database.
+public class SortArray : MonoBehaviour
+{
+}

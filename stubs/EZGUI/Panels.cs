@@ -1,0 +1,62 @@
+// Stand-in for the EZ GUI library: panels and the panel manager; a transition completes at once.
+using UnityEngine;
+
+public class UIPanel : MonoBehaviour
+{
+	public Vector3 inPosition;	// stand-in only: local position when brought in (set by the host's scene)
+	public Vector3 outPosition;	// stand-in only: local position when dismissed
+
+	// "Bring In Forward", "Dismiss Back", ...
+	public void StartTransition(string transName)
+	{
+		if (transName.StartsWith("Bring In"))
+			BringIn();
+		else if (transName.StartsWith("Dismiss"))
+			Dismiss();
+	}
+
+	public void BringIn()
+	{
+		gameObject.SetActive(true);
+		transform.localPosition = inPosition;
+	}
+
+	public void Dismiss()
+	{
+		transform.localPosition = outPosition;
+	}
+}
+
+// The panels are the manager's children, found by name.
+public class UIPanelManager : MonoBehaviour
+{
+	public UIPanel CurrentPanel { get; private set; }
+
+	public void BringIn(string panelName)
+	{
+		UIPanel panel = null;
+		for (int i = 0; i < transform.childCount; i++) {
+			GameObject child = transform.GetChild(i).gameObject;
+			if (child.name == panelName)
+				panel = child.GetComponent<UIPanel>();
+		}
+		if (panel == null)
+			return;
+		if (CurrentPanel != null && CurrentPanel != panel)
+			CurrentPanel.Dismiss();
+		panel.BringIn();
+		CurrentPanel = panel;
+	}
+
+	public void BringInImmediate(string panelName)
+	{
+		BringIn(panelName);
+	}
+
+	public void DismissImmediate()
+	{
+		if (CurrentPanel != null)
+			CurrentPanel.Dismiss();
+		CurrentPanel = null;
+	}
+}
