@@ -25,6 +25,7 @@ public class Scene
 
 	public readonly Dictionary<Type, Component> manager = new Dictionary<Type, Component>();
 	readonly Queue<Component> toWire = new Queue<Component>();
+	readonly List<Action> references = new List<Action>();
 
 	public T Get<T>() where T : Component { return (T)manager[typeof(T)]; }
 
@@ -50,6 +51,7 @@ public class Scene
 			using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
 				scene.Fill(go, doc.RootElement, go);
 		}
+		foreach (Action join in scene.references) join();
 		foreach (Component c in scene.manager.Values) scene.toWire.Enqueue(c);
 		while (scene.toWire.Count > 0) scene.Wire(scene.toWire.Dequeue());
 		return scene;
@@ -80,7 +82,8 @@ public class Scene
 			foreach (object owner in owners) {
 				FieldInfo f = owner.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (f == null) continue;
-				f.SetValue(owner, Value(f.FieldType, p.Value, p.Name, f.GetValue(owner), root));
+				object o = owner;
+				f.SetValue(owner, Value(f.FieldType, p.Value, p.Name, f.GetValue(owner), root, v => f.SetValue(o, v)));
 				done = true;
 				break;
 			}
@@ -95,8 +98,8 @@ public class Scene
 		case "active": go.SetActive(p.Value.GetBoolean()); return true;
 		case "tag": go.tag = p.Value.GetString(); return true;
 		case "layer": go.layer = p.Value.GetInt32(); return true;
-		case "localPosition": go.transform.localPosition = (Vector3)Value(typeof(Vector3), p.Value, null, null, root); return true;
-		case "localEulerAngles": go.transform.localEulerAngles = (Vector3)Value(typeof(Vector3), p.Value, null, null, root); return true;
+		case "localPosition": go.transform.localPosition = (Vector3)Value(typeof(Vector3), p.Value, null, null, root, null); return true;
+		case "localEulerAngles": go.transform.localEulerAngles = (Vector3)Value(typeof(Vector3), p.Value, null, null, root, null); return true;
 		case "components":
 			foreach (JsonProperty c in p.Value.EnumerateObject()) {
 				Type t = TypeNamed(c.Name);
@@ -122,7 +125,8 @@ public class Scene
 		return typeof(UIFunctions).Assembly.GetTypes().First(t => t.Name == name && (t.Namespace == null || t.Namespace == "UnityEngine"));
 	}
 
-	object Value(Type type, JsonElement json, string name, object current, GameObject root) {
+	// The value of a field from JSON; a reference by name is joined once all the data is loaded, through set
+	object Value(Type type, JsonElement json, string name, object current, GameObject root, Action<object> set) {
 		if (type == typeof(int)) return json.GetInt32();
 		if (type == typeof(float)) return json.GetSingle();
 		if (type == typeof(bool)) return json.GetBoolean();
@@ -142,11 +146,18 @@ public class Scene
 			JsonElement[] items = json.EnumerateArray().ToArray();
 			Array a = Array.CreateInstance(e, items.Length);
 			for (int i = 0; i < items.Length; i++)
-				a.SetValue(Value(e, items[i], name + "[" + i + "]", cur != null && i < cur.Length ? cur.GetValue(i) : null, root), i);
+			{
+				int n = i;
+				a.SetValue(Value(e, items[i], name + "[" + i + "]", cur != null && i < cur.Length ? cur.GetValue(i) : null, root, v => a.SetValue(v, n)), i);
+			}
 			return a;
 		}
 		if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
-			if (json.ValueKind == JsonValueKind.String) return Reference(type, json.GetString(), root);
+			if (json.ValueKind == JsonValueKind.String) {
+				string target = json.GetString();
+				references.Add(() => set(Reference(type, target, root)));
+				return null;
+			}
 			if (json.ValueKind == JsonValueKind.Null) return null;
 			GameObject go = current is Component cc ? cc.gameObject : current as GameObject;
 			if (go == null) go = new GameObject(name);

@@ -4,8 +4,6 @@ using UnityEngine;
 // A wing's airWingStatus: 0 in the hangar, 1 on the flight deck, 2 in the air (airstrikes to fly, then recover), 3 just launched.
 public class AircraftManager : MonoBehaviour {
 
-	public UIFunctions uifunctions;
-
 	public string[] airWingNames;		// Name of each carrier wing
 	public string[] ordnanceNames;		// Name of each loadout
 	public SpriteText airstrikeWingName;
@@ -124,9 +122,6 @@ public class AircraftManager : MonoBehaviour {
 
 	// Shows the wing's name, its loadout and the airstrikes it has left.
 	public void SetAirWingText(AirwingSource airwingsource, int wing) {
-		if (wing < 0) {
-			return;
-		}
 		int loadout = airwingsource.airWingStatus[wing] == 0 ? airwingsource.currentLoadout : airwingsource.airWingLoadout[wing];
 		airstrikeWingName.Text = airWingNames[wing];
 		airStrikeLoadoutName.Text = ordnanceNames[loadout];

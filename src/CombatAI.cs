@@ -85,7 +85,7 @@ public class CombatAI : MonoBehaviour {
 
 		Vessel target = GameDataManager.playervesselsonlevel[ClosestPlayerVessel(activeVessel, "A")];
 		float distance = Vector3.Distance(activeVessel.transform.position, target.transform.position);
-		if (!engaged && target.detected && distance < target.shipData.visualRange) {
+		if (!engaged && IsVesselInCombat(target) && target.detected && distance < target.shipData.visualRange) {
 			engaged = true; //enemy sighted
 		}
 		bool flee = (activeVessel.shipData.disengage || disengage) && !aggressive;
@@ -99,8 +99,9 @@ public class CombatAI : MonoBehaviour {
 				GameDataManager.ActionDone = true;
 				yield break;
 			}
+			uifunctions.RepairSubsystems(activeVessel);
 			if (activeVessel.isSubmarine) {
-				SubmarineDepth(activeVessel, distance);
+				SubmarineDepth(activeVessel);
 			}
 			Steer(activeVessel, target, flee);
 			shipsMoving = 0;
@@ -127,7 +128,7 @@ public class CombatAI : MonoBehaviour {
 		GameDataManager.enemysunk++;
 	}
 
-	void SubmarineDepth(Vessel activeVessel, float distance) {
+	void SubmarineDepth(Vessel activeVessel) {
 		int depth = activeVessel.submarineFunctions.currentDepth;
 		bool hunted = false;
 		foreach (Vessel v in GameDataManager.playervesselsonlevel) {
@@ -194,7 +195,7 @@ public class CombatAI : MonoBehaviour {
 		}
 		Vessel target = GameDataManager.playervesselsonlevel[ClosestPlayerVessel(activeVessel, "S")];
 		float distance = Vector3.Distance(activeVessel.transform.position, target.transform.position);
-		if (target.submerged || !target.detected || target.damagesystem.isSmoking || distance > target.shipData.visualRange) {
+		if (!IsVesselInCombat(target) || target.submerged || !target.detected || target.damagesystem.isSmoking || distance > target.shipData.visualRange) {
 			return string.Empty;
 		}
 		bool surfaced = !activeVessel.submerged;

@@ -24,9 +24,8 @@ public class LevelLoadManager : MonoBehaviour {
 	public static bool isStorm;
 	public static float visualRange;		// Units, for this weather and time
 
-	public float[] weatherVisualRange = {133.1f, 116.5f, 99.8f, 83.2f, 49.9f, 41.6f, 33.3f, 24.9f};	// By weather, daytime
-	public float[] daylight = {0.45f, 0.65f, 0.75f, 0.7f, 0.45f, 0.15f};	// By time of day
-
+	static readonly float[] weatherVisualRange = {133.1f, 116.5f, 99.8f, 83.2f, 49.9f, 41.6f, 33.3f, 24.9f};	// By weather, daytime
+	static readonly float[] daylight = {0.45f, 0.65f, 0.75f, 0.7f, 0.45f, 0.15f};	// By time of day
 	static readonly string[] timesOfDay = {"Dawn", "Morning", "Noon", "Afternoon", "Evening", "Night"};
 	const float metresPerUnit = 274.8f;
 	const float fleetSpacing = 4f;
@@ -96,6 +95,9 @@ public class LevelLoadManager : MonoBehaviour {
 		}
 
 		int navy = GameDataManager.playerNavy;
+		if (FindObjectOfType(typeof(ObjectPoolManager)) == null) {
+			new GameObject("ObjectPoolManager").AddComponent<ObjectPoolManager>();	// the level's pools, destroyed by CleanupLevel
+		}
 		ResetBattle();
 		SetEnvironment(weather, time);
 

@@ -30,7 +30,14 @@ public class UIPanel : MonoBehaviour
 // The panels are the manager's children, found by name.
 public class UIPanelManager : MonoBehaviour
 {
+	public UIPanel initialPanel;	// brought in when the scene starts
 	public UIPanel CurrentPanel { get; private set; }
+
+	void Start()
+	{
+		if (initialPanel != null)
+			BringIn(initialPanel.name);
+	}
 
 	public void BringIn(string panelName)
 	{

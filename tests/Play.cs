@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine and the game's statics are process-wide: every test class is in the one collection "scene", run in turn.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+[CollectionDefinition("scene")]
+public class SceneCollection { }
+
+public static class Play
+{
+	static readonly string data = FindData();
+
+	// The program as it starts, its saves in a fresh temporary folder: the scene from data/ and its first frame
+	public static Host Start() {
+		string dir = Path.Combine(Path.GetTempPath(), "naval-tests-" + Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("NAVAL_DATA_PATH", dir);
+		return Restart();
+	}
+
+	// The program started again on the same saves
+	public static Host Restart() {
+		return new Host(data, new StringWriter());
+	}
+
+	// The root object that a call brought into play, new or taken from its pool
+	public static GameObject Spawned(Action call) {
+		HashSet<GameObject> before = new HashSet<GameObject>(Engine.Objects.Where(g => g.activeInHierarchy));
+		call();
+		return Engine.Objects.Single(g => g.activeInHierarchy && g.transform.parent == null && !before.Contains(g));
+	}
+
+	static string FindData() {
+		for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+			if (File.Exists(Path.Combine(d.FullName, "Game.csproj"))) return Path.Combine(d.FullName, "data");
+		throw new DirectoryNotFoundException("data/ beside Game.csproj");
+	}
+}
