@@ -110,6 +110,7 @@ public class Scene
 			return true;
 		case "children":
 			foreach (JsonElement c in p.Value.EnumerateArray()) {
+				if (c.ValueKind == JsonValueKind.String) { Find(c.GetString()).transform.parent = go.transform; continue; }	// an object of the scene, by name, moved here
 				GameObject child = new GameObject("child");
 				child.transform.parent = go.transform;
 				child.transform.localPosition = Vector3.zero;
@@ -161,6 +162,7 @@ public class Scene
 			if (json.ValueKind == JsonValueKind.Null) return null;
 			GameObject go = current is Component cc ? cc.gameObject : current as GameObject;
 			if (go == null) go = new GameObject(name);
+			Placeholder(go, type);	// the component first, so that the data can fill its fields
 			Fill(go, json, root);
 			return Placeholder(go, type);
 		}

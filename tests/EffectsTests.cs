@@ -33,7 +33,7 @@ public class EffectsTests
 		Database db = host.scene.Get<Database>();
 		GameDataManager.HUDActive = true;
 		GameObject splash = Play.Spawned(() => db.CreateImpactEffect(4f, new Vector3(0f, 1000f, 0f)));
-		GameObject slick = Play.Spawned(() => ObjectPoolManager.CreatePooled(With<DestroyonHUDoff>(db), Vector3.zero, Quaternion.identity));
+		GameObject slick = Play.Spawned(() => ObjectPoolManager.CreatePooled(db.oilSlicks[2], Vector3.zero, Quaternion.identity));
 		Engine.Frame();
 		Assert.True(splash.activeSelf && slick.activeSelf);
 		GameDataManager.HUDActive = false;
@@ -44,17 +44,14 @@ public class EffectsTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// An explosion sends up its plume after its delay, at sea level
+	// A magazine explosion sends up its plume after its delay, just under sea level
 	[Fact]
 	public void CreateOnDelaySpawnsItsPlumeAfterItsDelay() {
 		Host host = Play.Start();
 		Database db = host.scene.Get<Database>();
 		GameDataManager.HUDActive = true;
-		GameObject prefab = With<CreateOnDelay>(db);
-		CreateOnDelay delay = prefab.GetComponentsInChildren<CreateOnDelay>(true)[0];
-		Assert.False(delay.randomtimer);
+		CreateOnDelay delay = Play.Spawned(() => db.CreateImpactEffect(20f, new Vector3(10f, 1003f, 20f))).GetComponent<CreateOnDelay>();
 		string plume = delay.PlumeVerticle.name + "(Clone)";
-		ObjectPoolManager.CreatePooled(prefab, new Vector3(10f, 1000f, 20f), Quaternion.identity);
 		Engine.Run(delay.pausetime - 0.05f);
 		Assert.DoesNotContain(Engine.Objects, g => g.name == plume && g.activeSelf);
 		Engine.Run(0.1f);
@@ -104,11 +101,5 @@ public class EffectsTests
 		meter.Start();
 		Assert.False(meter.gameObject.activeSelf);
 		Assert.Empty(Engine.Errors);
-	}
-
-	// The effect prefab of the database that carries that behaviour
-	static GameObject With<T>(Database db) where T : Component {
-		return db.impactEffects.Concat(db.secondaryExplosions).Concat(db.magazineExplosions).Concat(db.oilSlicks)
-			.Concat(db.muzzleFlashes).Concat(db.depthcharge).First(p => p.GetComponentsInChildren<T>(true).Length > 0);
 	}
 }

@@ -1084,10 +1084,10 @@ public class Compartment : MonoBehaviour
 		if (vesselToSink.isSubmarine || vesselToSink.shipData.scuttled)
 			{oillet = vesselToSink.uifunctions.database.oilSlicks[0];
 			}
-		else if (vesselToSink.shipData.shipclass=="DD" || vesselToSink.shipData.shipclass=="DC")
+		else if (vesselToSink.shipData.shipDesignation=="DD" || vesselToSink.shipData.shipDesignation=="DC")
 			{oillet = vesselToSink.uifunctions.database.oilSlicks[1];
 			}
-		else if (vesselToSink.shipData.shipclass=="BB" || vesselToSink.shipData.shipclass=="BC" || vesselToSink.shipData.shipclass=="CV" || vesselToSink.shipData.shipclass=="CA" || vesselToSink.shipData.shipclass=="CL")
+		else if (vesselToSink.shipData.shipDesignation=="BB" || vesselToSink.shipData.shipDesignation=="BC" || vesselToSink.shipData.shipDesignation=="CV" || vesselToSink.shipData.shipDesignation=="CA" || vesselToSink.shipData.shipDesignation=="CL")
 			{oillet = vesselToSink.uifunctions.database.oilSlicks[3];
 			}
 		ObjectPoolManager.CreatePooled(oillet, new Vector3(vesselToSink.transform.position.x,1000f,vesselToSink.transform.position.z), Quaternion.Euler(0,(GameDataManager.smokeAngle+180f),0));
