@@ -163,7 +163,7 @@ public class Scene
 			GameObject go = current is Component cc ? cc.gameObject : current as GameObject;
 			if (go == null) go = new GameObject(name);
 			Placeholder(go, type);	// the component first, so that the data can fill its fields
-			Fill(go, json, root);
+			Fill(go, json, go.transform.parent == null ? go : root);	// names inside a new object (a prefab) are looked up in it first
 			return Placeholder(go, type);
 		}
 		// a plain serialisable class: fill its fields

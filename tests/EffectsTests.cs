@@ -11,7 +11,7 @@ public class EffectsTests
 	public void SplashGoesBackToThePoolWhenItsTimerEnds() {
 		Host host = Play.Start();
 		Database db = host.scene.Get<Database>();
-		GameDataManager.HUDActive = true;
+		HUDOn(host);
 		GameObject splash = Play.Spawned(() => db.CreateImpactEffect(4f, new Vector3(0f, 1000f, 0f)));
 		float timer = splash.GetComponent<DestroyTimer>().timer;
 		Engine.Run(timer - 0.1f);
@@ -31,7 +31,7 @@ public class EffectsTests
 	public void EffectsLeaveWhenTheHUDGoesOff() {
 		Host host = Play.Start();
 		Database db = host.scene.Get<Database>();
-		GameDataManager.HUDActive = true;
+		HUDOn(host);
 		GameObject splash = Play.Spawned(() => db.CreateImpactEffect(4f, new Vector3(0f, 1000f, 0f)));
 		GameObject slick = Play.Spawned(() => ObjectPoolManager.CreatePooled(db.oilSlicks[2], Vector3.zero, Quaternion.identity));
 		Engine.Frame();
@@ -49,7 +49,7 @@ public class EffectsTests
 	public void CreateOnDelaySpawnsItsPlumeAfterItsDelay() {
 		Host host = Play.Start();
 		Database db = host.scene.Get<Database>();
-		GameDataManager.HUDActive = true;
+		HUDOn(host);
 		CreateOnDelay delay = Play.Spawned(() => db.CreateImpactEffect(20f, new Vector3(10f, 1003f, 20f))).GetComponent<CreateOnDelay>();
 		string plume = delay.PlumeVerticle.name + "(Clone)";
 		Engine.Run(delay.pausetime - 0.05f);
@@ -60,7 +60,7 @@ public class EffectsTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// The credits move up at their speed and go back to the start after resetTime
+	// The credits move up at their speed, go back to the start after resetTime, and scroll again
 	[Fact]
 	public void CreditsScrollUpAndStartAgain() {
 		Play.Start();
@@ -70,7 +70,10 @@ public class EffectsTests
 		Engine.Run(1f);
 		Assert.Equal(y + scroll.scrollSpeed, text.localPosition.y, 2);
 		Engine.Run(scroll.resetTime - 0.5f);
-		Assert.True(text.localPosition.y < scroll.scrollSpeed, "at " + text.localPosition.y);
+		y = text.localPosition.y;
+		Assert.True(y < scroll.scrollSpeed, "at " + y);
+		Engine.Run(1f);
+		Assert.Equal(y + scroll.scrollSpeed, text.localPosition.y, 2);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -82,7 +85,7 @@ public class EffectsTests
 		Windmeter meter = host.scene.Get<LevelLoadManager>().windmeterobject;
 		Windmeter[] parts = meter.GetComponentsInChildren<Windmeter>(true);
 		Windmeter tilt = parts.Single(w => w.yrotation), turn = parts.Single(w => w.xrotation);
-		GameDataManager.HUDActive = true;
+		HUDOn(host);
 		Windmeter.windmeterenabled = true;
 		Windmeter.winddirection = 50f;
 		Windmeter.windcolor = Color.red;
@@ -101,5 +104,11 @@ public class EffectsTests
 		meter.Start();
 		Assert.False(meter.gameObject.activeSelf);
 		Assert.Empty(Engine.Errors);
+	}
+
+	// The HUD on, without a battle: UIFunctions' own HUD update, which reads the battle's vessels, is left out
+	static void HUDOn(Host host) {
+		GameDataManager.HUDActive = true;
+		host.scene.Get<UIFunctions>().enabled = false;
 	}
 }

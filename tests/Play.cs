@@ -14,11 +14,13 @@ public class SceneCollection { }
 public static class Play
 {
 	static readonly string data = FindData();
+	static string saves;
 
 	// The program as it starts, its saves in a fresh temporary folder: the scene from data/ and its first frame
 	public static Host Start() {
-		string dir = Path.Combine(Path.GetTempPath(), "naval-tests-" + Guid.NewGuid().ToString("N"));
-		System.Environment.SetEnvironmentVariable("NAVAL_DATA_PATH", dir);
+		if (saves != null && Directory.Exists(saves)) Directory.Delete(saves, true);
+		saves = Path.Combine(Path.GetTempPath(), "naval-tests-" + Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("NAVAL_DATA_PATH", saves);
 		return Restart();
 	}
 
