@@ -436,9 +436,10 @@ public class DynamicCampaign : MonoBehaviour {
 
 	// MAP
 
-	// Refreshes the map: ship counts, weather and the zone buttons.
+	// Refreshes the map: date and renown, ship counts, weather and the zone buttons.
 	public void SetFilter() {
 		CountShipsInZones();
+		uifunctions.renownDisplay.Text = DateCalculator(campaignTurn) + "\nRenown " + string.Format("{0:#,0}", currentRenown);
 		weatherGroup.SetActive(true);
 		shipsGroup.SetActive(true);
 		nameGroup.SetActive(true);
@@ -702,6 +703,16 @@ public class DynamicCampaign : MonoBehaviour {
 		PopulateShipClassInstances();
 		availableDate.Text = string.Empty;
 		uifunctions.CheckShipDate();
+	}
+
+	// Back from the shipyard to the campaign map.
+	public void LeaveShipyard() {
+		uifunctions.LeaveShipyard();
+		fleetManager.SetActive(false);
+		uifunctions.pacificmap.SetActive(true);
+		map.gameObject.SetActive(true);
+		campaignZones.SetActive(true);
+		SetFilter();
 	}
 
 	int RenderClass() {
