@@ -126,11 +126,11 @@ public class Host
 			Vessel v = go.GetComponent<Vessel>();
 			if (v == null || v.shipData == null) continue;
 			Vector3 p = go.transform.position;
-			string state = v.isSinking || v.isCapsizing ? (p.y < -20f ? "sunk" : "sinking") : "afloat";
+			string state = v.isSinking || v.isCapsizing ? (go.activeSelf ? "sinking" : "sunk") : "afloat";
 			output.WriteLine(string.Format(CultureInfo.InvariantCulture,
-				"{0} {1} {2} at ({3:0}, {4:0}) heading {5:0} speed {6:0.0} damage {7:0.00} flooding {8:0.00} {9}",
+				"{0} {1} {2} at ({3:0}, {4:0}) heading {5:0} speed {6:0.0} kn damage {7:0.00} flooding {8:0.00} {9}",
 				v.whichNavy == 0 ? "RN" : "KM", v.shipData.shipDesignation, v.shipData.shipname, p.x, p.z,
-				go.transform.eulerAngles.y, v.shipSpeed.y, v.vesselTotalDamage, v.vesselTotalFlooding, state));
+				go.transform.eulerAngles.y, scene.Get<UIFunctions>().GetVesselSpeed(v), v.vesselTotalDamage, v.vesselTotalFlooding, state));
 		}
 	}
 

@@ -66,9 +66,11 @@ public class CampaignTests
 		Assert.Equal(fighting, GameDataManager.playervesselsonlevel.Single().shipData.shipname);
 		Vessel enemy = GameDataManager.enemyvesselsonlevel.Single();
 		enemy.GetComponentsInChildren<Compartment>(true)[0].SinkShip(enemy, false);
-		Do(host, "wait 20", "UIFunctions.CompleteAction", "UIFunctions.CleanupLevel");
+		// Next until the action report
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		for (int i = 0; i < 10 && ui.earnedPoints.Text == ""; i++) Do(host, "wait 10", "UIFunctions.CompleteAction");
+		Do(host, "UIFunctions.CleanupLevel");
 		int tons = (int)db.kmDatabaseShipData[16].displacement;
-		System.Console.Error.WriteLine(host.output.ToString().Substring(host.output.ToString().IndexOf("chainMissionName")));
 		Assert.Equal(tons, dc.playerChainScores[0]);
 		Assert.Equal(renown + tons, dc.currentRenown);
 		Assert.Equal("# # #", mm.activeChainInstancesObjects[0].stars.Text);
@@ -78,7 +80,7 @@ public class CampaignTests
 		dc = host.scene.Get<DynamicCampaign>();
 		mm = host.scene.Get<MissionManager>();
 		Do(host, "UIFunctions.ChainSelect", "MissionManager.Chain0");
-		Assert.Equal(renown + tons, dc.currentRenown);
+		Assert.Equal((int)(float)(renown + tons), dc.currentRenown);	// the save holds renown as a float
 		Assert.Equal(zones, mm.chainZones);
 		Assert.Equal(9, mm.activeRosterChainRNObjects.Length);
 		Assert.Equal("# # #", mm.activeChainInstancesObjects[0].stars.Text);
@@ -104,7 +106,7 @@ public class CampaignTests
 		mm = host.scene.Get<MissionManager>();
 		Do(host, "UIFunctions.ChainSelect", "MissionManager.Chain1");
 		Assert.Equal("Bismarck", mm.activeRosterChainKMObjects.Single().shipName.Text);
-		Assert.Equal(999999999 - 20800, host.scene.Get<DynamicCampaign>().currentRenown);
+		Assert.Equal((int)(float)(999999999 - 20800), host.scene.Get<DynamicCampaign>().currentRenown);
 		Assert.Empty(Engine.Errors);
 	}
 
