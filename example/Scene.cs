@@ -83,7 +83,8 @@ public class Scene
 				FieldInfo f = owner.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (f == null) continue;
 				object o = owner;
-				f.SetValue(owner, Value(f.FieldType, p.Value, p.Name, f.GetValue(owner), root, v => f.SetValue(o, v)));
+				GameObject parent = owner is Component oc ? oc.gameObject : go;
+				f.SetValue(owner, Value(f.FieldType, p.Value, p.Name, f.GetValue(owner), root, parent, v => f.SetValue(o, v)));
 				done = true;
 				break;
 			}
@@ -98,8 +99,8 @@ public class Scene
 		case "active": go.SetActive(p.Value.GetBoolean()); return true;
 		case "tag": go.tag = p.Value.GetString(); return true;
 		case "layer": go.layer = p.Value.GetInt32(); return true;
-		case "localPosition": go.transform.localPosition = (Vector3)Value(typeof(Vector3), p.Value, null, null, root, null); return true;
-		case "localEulerAngles": go.transform.localEulerAngles = (Vector3)Value(typeof(Vector3), p.Value, null, null, root, null); return true;
+		case "localPosition": go.transform.localPosition = (Vector3)Value(typeof(Vector3), p.Value, null, null, root, null, null); return true;
+		case "localEulerAngles": go.transform.localEulerAngles = (Vector3)Value(typeof(Vector3), p.Value, null, null, root, null, null); return true;
 		case "components":
 			foreach (JsonProperty c in p.Value.EnumerateObject()) {
 				Type t = TypeNamed(c.Name);
@@ -117,7 +118,12 @@ public class Scene
 				Fill(child, c, root);
 			}
 			return true;
-		case "prefab": if (p.Value.GetBoolean()) Engine.Prefab(go); return true;
+		case "prefab":
+			if (p.Value.GetBoolean()) {
+				go.transform.parent = null;
+				Engine.Prefab(go);
+			}
+			return true;
 		}
 		return false;
 	}
@@ -126,8 +132,9 @@ public class Scene
 		return typeof(UIFunctions).Assembly.GetTypes().First(t => t.Name == name && (t.Namespace == null || t.Namespace == "UnityEngine"));
 	}
 
-	// The value of a field from JSON; a reference by name is joined once all the data is loaded, through set
-	object Value(Type type, JsonElement json, string name, object current, GameObject root, Action<object> set) {
+	// The value of a field from JSON; a new object is made a child of the object that holds the field (parent);
+	// a reference by name is joined once all the data is loaded, through set
+	object Value(Type type, JsonElement json, string name, object current, GameObject root, GameObject parent, Action<object> set) {
 		if (type == typeof(int)) return json.GetInt32();
 		if (type == typeof(float)) return json.GetSingle();
 		if (type == typeof(bool)) return json.GetBoolean();
@@ -149,7 +156,7 @@ public class Scene
 			for (int i = 0; i < items.Length; i++)
 			{
 				int n = i;
-				a.SetValue(Value(e, items[i], name + "[" + i + "]", cur != null && i < cur.Length ? cur.GetValue(i) : null, root, v => a.SetValue(v, n)), i);
+				a.SetValue(Value(e, items[i], name + "[" + i + "]", cur != null && i < cur.Length ? cur.GetValue(i) : null, root, parent, v => a.SetValue(v, n)), i);
 			}
 			return a;
 		}
@@ -161,9 +168,10 @@ public class Scene
 			}
 			if (json.ValueKind == JsonValueKind.Null) return null;
 			GameObject go = current is Component cc ? cc.gameObject : current as GameObject;
-			if (go == null) go = new GameObject(name);
+			bool made = go == null;
+			if (made) go = Child(name, parent);
 			Placeholder(go, type);	// the component first, so that the data can fill its fields
-			Fill(go, json, go.transform.parent == null ? go : root);	// names inside a new object (a prefab) are looked up in it first
+			Fill(go, json, made || go.transform.parent == null ? go : root);	// names inside a new object (a prefab) are looked up in it first
 			return Placeholder(go, type);
 		}
 		// a plain serialisable class: fill its fields
@@ -206,19 +214,26 @@ public class Scene
 					if (f.GetValue(c) == null || !(bool)(Component)f.GetValue(c)) f.SetValue(c, manager[f.FieldType]);
 				}
 				else if (IsObject(f.FieldType)) {
-					if (f.GetValue(c) == null) f.SetValue(c, Blank(f.Name, f.FieldType));
+					if (f.GetValue(c) == null) f.SetValue(c, Blank(f.Name, f.FieldType, c.gameObject));
 				}
 				else if (f.FieldType.IsArray && IsObject(f.FieldType.GetElementType())) {
 					Array a = (Array)f.GetValue(c);
 					if (a == null) f.SetValue(c, a = Array.CreateInstance(f.FieldType.GetElementType(), 0));
 					for (int i = 0; i < a.Length; i++)
-						if (a.GetValue(i) == null) a.SetValue(Blank(f.Name + "[" + i + "]", f.FieldType.GetElementType()), i);
+						if (a.GetValue(i) == null) a.SetValue(Blank(f.Name + "[" + i + "]", f.FieldType.GetElementType(), c.gameObject), i);
 				}
 			}
 	}
 
-	object Blank(string name, Type type) {
-		if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return Placeholder(new GameObject(name), type);
+	// A new object under its parent, as the scene's UI objects stand under the object that uses them
+	static GameObject Child(string name, GameObject parent) {
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent.transform;
+		return go;
+	}
+
+	object Blank(string name, Type type, GameObject parent) {
+		if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return Placeholder(Child(name, parent), type);
 		UnityEngine.Object o = (UnityEngine.Object)Activator.CreateInstance(type);
 		o.name = name;
 		return o;
