@@ -67,12 +67,16 @@ public class Host
 
 	// Object.Method [number]
 	void Press(string line) {
-		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		int dot = words[0].LastIndexOf('.');
+		string number = null;	// a number after the last space (object names may hold spaces)
+		int space = line.LastIndexOf(' ');
+		if (space > 0 && double.TryParse(line.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out _)) {
+			number = line.Substring(space + 1);
+			line = line.Substring(0, space).Trim();
+		}
+		int dot = line.LastIndexOf('.');
 		if (dot < 0) throw new ArgumentException("unknown command: " + line);
-		GameObject go = Object(words[0].Substring(0, dot));
-		string method = words[0].Substring(dot + 1);
-		string number = words.Length > 1 ? words[1] : null;
+		GameObject go = Object(line.Substring(0, dot));
+		string method = line.Substring(dot + 1);
 		MethodInfo m = go.GetComponents<MonoBehaviour>().Select(b => b.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)).FirstOrDefault(x => x != null);
 		if (m == null) throw new ArgumentException(go.name + " has no method " + method);
 		ParameterInfo[] ps = m.GetParameters();

@@ -12,7 +12,8 @@ public class Aircraft : MonoBehaviour {
 	
 	public float flightSpeed = 1.3f; //units a second
 	public float approachDistance = 8f;
-	public float releaseDistance = 1f; //bomb release offered within this of the aim point
+	public float releaseDistance = 0.25f; //release offered within this of the aim point
+	public float torpedoRelease = 3.3f; //a torpedo is dropped this far (1,000 yards) short of the aim point
 	public float timerLong; //seconds it may stay over the battle
 	
 	public bool bombsAway;
@@ -32,6 +33,7 @@ public class Aircraft : MonoBehaviour {
 		goingDown = false;
 		aaChecked = false;
 		gone = false;
+		projectile.enabled = false; //carried: it does not fly of itself
 		projectile.gameObject.SetActive(true);
 		projectile.shellbox.enabled = false;
 		projectile.blastzone.collisionvolume.enabled = false;
@@ -48,6 +50,8 @@ public class Aircraft : MonoBehaviour {
 		transform.Rotate(0, 180, 0);
 		if (projectile.weaponType != 0) { //bombs fall ahead: release short of the aim point
 			aimPoint -= transform.forward * flightSpeed * Mathf.Sqrt(2f * (transform.position.y - 1000f) / 1.6f);
+		} else { //a torpedo runs in from its release point
+			aimPoint -= transform.forward * torpedoRelease;
 		}
 	}
 	

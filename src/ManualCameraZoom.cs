@@ -11,14 +11,16 @@ public class ManualCameraZoom : MonoBehaviour
 	public static float y;					// Elevation of the view, degrees.
 	public static bool followingAircraft;
 	public static bool binoculars;
-	public static Transform cameraMount;	// Binoculars' mount, placed on the ship by Vessel.
+	public static Transform cameraMount;	// The binoculars' mount.
 	public static Transform maincameratransform;
 	public static bool underwater;
 
-	public LevelLoadManager levelloadmanager;	// Switches the light when the camera crosses the surface.
+	public LevelLoadManager levelloadmanager;
 
 	private void Start () {
 		maincameratransform = transform;
+		x = transform.eulerAngles.y;	// As placed in the scene.
+		y = transform.eulerAngles.x;
 		GameDataManager.manualcamerazoom = this;
 	}
 

@@ -7,7 +7,7 @@ public class Projectile_DepthCharge : MonoBehaviour {
 	
 	public float dcExplodeDepth;
 	public int explodeSprite; //10 = exploded
-	public Blastzone[] blastzones;
+	public Blastzone[] blastzones = new Blastzone[0]; //none for hedgehog bombs
 	
 	private UIFunctions uifunctions;
 	private float sinkSpeed = 0.1f; //units a second

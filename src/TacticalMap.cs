@@ -4,20 +4,20 @@ using System.Collections.Generic;
 // The tactical map: a contact on every vessel of the level, a highlight on the active one.
 public class TacticalMap : MonoBehaviour
 {
-	public static bool tacMapEnabled;	// True while the map is shown instead of the 3D view.
+	public static bool tacMapEnabled;	// Shown instead of the 3D view.
 
-	public List<Vessel> allVesselsList = new List<Vessel>();	// Every vessel on the level.
-	public GameObject[] mapContact = new GameObject[0];	// A contact per vessel, in the order of allVesselsList.
-	public GameObject highlight;		// Marks the active contact.
+	public List<Vessel> allVesselsList = new List<Vessel>();
+	public GameObject[] mapContact = new GameObject[0];	// One per vessel.
+	public GameObject highlight;
 	public GameObject tacMapHudDisplay;
-	public Color sonarColor;			// Colour of a sonar contact's text.
-	public int tacActiveShip;			// Index of the highlighted contact.
-	public int tacPlayerShip;			// Index of the player's active ship.
+	public Color sonarColor;
+	public int tacActiveShip;			// The highlighted contact.
+	public int tacPlayerShip;			// The player's active ship.
 
-	// Shows the map while it is enabled: each contact over its vessel, the highlight on the active one.
+	// Each contact over its vessel, the highlight on the active one, shown while the map is.
 	public void SetTacticalMap () {
 		tacMapHudDisplay.SetActive(tacMapEnabled);
-		for (int i = 0; i < mapContact.Length && i < allVesselsList.Count; i++) {
+		for (int i = 0; i < mapContact.Length; i++) {
 			Vector3 p = allVesselsList[i].transform.position;
 			mapContact[i].transform.position = new Vector3(p.x, mapContact[i].transform.position.y, p.z);
 			mapContact[i].SetActive(tacMapEnabled);
@@ -25,13 +25,11 @@ public class TacticalMap : MonoBehaviour
 				tacPlayerShip = i;
 			}
 		}
-		if (tacActiveShip < mapContact.Length) {
-			highlight.transform.position = mapContact[tacActiveShip].transform.position;
-		}
+		highlight.transform.position = mapContact[tacActiveShip].transform.position;
 		highlight.SetActive(tacMapEnabled);
 	}
 
-	// Distance from a vessel to the nearest enemy of it whose sonar works.
+	// Distance from a vessel to the nearest enemy with a working sonar.
 	public float GetNearestSonar (Vessel target) {
 		float nearest = float.MaxValue;
 		foreach (Vessel v in allVesselsList) {
@@ -42,15 +40,12 @@ public class TacticalMap : MonoBehaviour
 		return nearest;
 	}
 
-	// Empties the map when the level ends.
 	public void TacticalMapCleanup () {
 		foreach (GameObject contact in mapContact) {
 			Destroy(contact);
 		}
 		mapContact = new GameObject[0];
 		allVesselsList.Clear();
-		tacActiveShip = 0;
-		tacPlayerShip = 0;
 		tacMapEnabled = false;
 	}
 }

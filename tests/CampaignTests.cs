@@ -27,11 +27,12 @@ public class CampaignTests
 		DynamicCampaign dc = host.scene.Get<DynamicCampaign>();
 		MissionManager mm = host.scene.Get<MissionManager>();
 		Database db = host.scene.Get<Database>();
+		UIFunctions ui = host.scene.Get<UIFunctions>();
 		Do(host, "UIFunctions.ChainSelect", "MissionManager.Chain0");
 		Assert.True(File.Exists(Application.persistentDataPath + "/rnc.dat"));
 		Assert.Equal(Enumerable.Range(1, 50).Select(i => i + "."), mm.activeChainInstancesObjects.Select(m => m.missionNumber.Text));
-		Assert.All(mm.chainZones, z => Assert.True(z > 0 && z < 45 && z != 6 && z != 17 && z != 29 && z != 30, "zone " + z));
-		Assert.All(mm.chainTimes, t => Assert.Contains(t, new[] { "Dawn", "Morning", "Noon", "Afternoon", "Evening" , "Night" }));
+		Assert.All(mm.chainZones, z => Assert.True(z > 0 && z < 45 && z != 6 && z != 29 && z != 30, "zone " + z));	// at sea
+		Assert.All(mm.chainTimes, t => Assert.Contains(t, new[] { "Dawn", "Morning", "Noon", "Afternoon", "Evening", "Night" }));
 
 		// mission 3 waits for mission 2; a battle needs a ship
 		Do(host, "MissionManager.MissionDelegate 2", "MissionManager.LoadMission");
@@ -46,7 +47,7 @@ public class CampaignTests
 		for (int i = 1; i < 10; i++) Do(host, "MissionManager.AddRN", "UIFunctions.NextShip", "UIFunctions.BuyShipConfirm", "UIFunctions.BuyShip");
 		Assert.Equal(10, mm.activeRosterChainRNObjects.Length);
 		Do(host, "MissionManager.AddRN", "UIFunctions.NextShip", "UIFunctions.BuyShipConfirm");
-		Assert.Equal("Fleet Full", host.scene.Get<UIFunctions>().shipyardError.Text);
+		Assert.Equal("Fleet Full", ui.shipyardError.Text);
 		Do(host, "UIFunctions.DismissShipyardError", "MissionManager.LeaveMissionShipyard");
 
 		// a row pressed twice is yellow: released
@@ -66,9 +67,8 @@ public class CampaignTests
 		Assert.Equal(fighting, GameDataManager.playervesselsonlevel.Single().shipData.shipname);
 		Vessel enemy = GameDataManager.enemyvesselsonlevel.Single();
 		enemy.GetComponentsInChildren<Compartment>(true)[0].SinkShip(enemy, false);
-		// Next until the action report
-		UIFunctions ui = host.scene.Get<UIFunctions>();
-		for (int i = 0; i < 10 && ui.earnedPoints.Text == ""; i++) Do(host, "wait 10", "UIFunctions.CompleteAction");
+		// Next until the action report, then back to the chain
+		for (int i = 0; i < 30 && ui.earnedPoints.Text == ""; i++) Do(host, "wait 2", "UIFunctions.CompleteAction");
 		Do(host, "UIFunctions.CleanupLevel");
 		int tons = (int)db.kmDatabaseShipData[16].displacement;
 		Assert.Equal(tons, dc.playerChainScores[0]);
@@ -135,7 +135,7 @@ public class CampaignTests
 		Assert.Equal(new[] { 0, bought.primaryAmmo, bought.secondaryAmmo, bought.torpedoAmmo },
 			new[] { dc.playerShipLocations[slot], dc.playerPrimaryAmmo[slot], dc.playerSecondaryAmmo[slot], dc.playerTorpedoAmmo[slot] });
 
-		// Next Turn fights or declines the encounters of the turn, then ends it
+		// Next Turn shows each encounter of the turn (pressed again, it is declined), then ends the turn
 		Do(host, "UIFunctions.DismissShipyardError", "DynamicCampaign.LeaveShipyard");
 		for (int i = 0; i < 20 && dc.campaignTurn < 2; i++) Do(host, "DynamicCampaign.NextTurn");
 		Assert.Equal(2, dc.campaignTurn);

@@ -709,7 +709,7 @@ public partial class UIFunctions : MonoBehaviour {
 		torpedo.runDepth = depth;
 		if (activeVessel.playercontrolled){
 			torpedo.runDepth = 999.98f;
-			if (activeVessel.torpedoSource.torpedoSubTarget[torpedoIncrement]){
+			if (activeVessel.torpedoSource.torpedoSubTarget[i]){
 				torpedo.runDepth = 999.89f;	
 			}
 		}

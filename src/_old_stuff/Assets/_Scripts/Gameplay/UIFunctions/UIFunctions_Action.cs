@@ -179,7 +179,7 @@ public partial class UIFunctions : MonoBehaviour {
 						// store vertical targeting if at a sub
 						if (activeVessel.lastTarget != null) {
 							if (activeVessel.lastTarget.submerged) {
-								activeVessel.torpedoSource.torpedoSubTarget[activeVessel.torpedoSource.torpedoNumber] = true;
+								activeVessel.torpedoSource.torpedoSubTarget[activeVessel.torpedoSource.torpedoNumber - 1] = true;
 							}
 						}
 						return;

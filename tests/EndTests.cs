@@ -1,0 +1,109 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 16: the end of a battle: quit, scuttle, disengage, withdraw, the action report, back to the menus
+[Collection("scene")]
+public class EndTests
+{
+	// Lines pressed in turn, with no error
+	internal static void Do(Host host, params string[] lines) {
+		foreach (string line in lines) host.Do(line);
+		Assert.DoesNotContain("\n! ", host.output.ToString());
+		Assert.Empty(Engine.Errors);
+	}
+
+	// A single battle for that navy, the AI off, the player moving first
+	internal static Host Battle(int mission, int navy = 0) {
+		Host host = Play.Start();
+		Do(host, "MissionManager.InitialiseMissions", "MissionManager.MissionDelegate " + mission, "MissionManager.whichnavyButton = " + navy,
+			"MissionManager.NextMission", "MissionManager.initiativeButton = " + navy, "MissionManager.aidisabledButton = 1", "MissionManager.LoadMission");
+		return host;
+	}
+
+	// The report's status of each ship of a side, and tonnage lost
+	static string[] Report(UIFunctions ui, bool allies) {
+		return ui.actionReportRosterObjects.Where(r => r.gameObject.activeSelf).Select(r => (allies ? r.statusPointsAllies : r.statusPointsAxis).Text).ToArray();
+	}
+
+	[Fact]
+	public void QuitAsksThenEndsWithTheReport() {
+		Host host = Battle(10);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		Vessel[] vessels = GameDataManager.playervesselsonlevel.Concat(GameDataManager.enemyvesselsonlevel).ToArray();
+		Do(host, "UIFunctions.QuitLevel");
+		Assert.Equal(new Vector3(-500f, 1f, 0f), ui.dialogueBox.transform.position);
+		Assert.False(ui.HUDholder.activeSelf || ui.withdrawButton.activeSelf);	// the enemy is afloat
+		Assert.Equal("Scuttle Edinburgh", ui.scuttleIndividualShip.Text);
+		Do(host, "UIFunctions.QuitLevelNo");
+		Assert.Equal(new Vector3(-480f, -250f, 0f), ui.dialogueBox.transform.position);
+		Assert.True(ui.HUDholder.activeSelf);
+
+		Do(host, "UIFunctions.QuitLevel", "UIFunctions.QuitLevelYes");
+		Assert.Equal(new Vector3(-500f, 1f, 0f), ui.endLevelScreen.position);
+		Assert.Equal(new[] { "Medium\n", "\n", "\n" }, Report(ui, true));	// Edinburgh's torpedo damage
+		Assert.Equal("Score 0", ui.earnedText.Text + " " + ui.earnedPoints.Text);
+
+		Do(host, "UIFunctions.CleanupLevel");
+		Assert.True(host.scene.Get<MissionManager>().missionGUI.activeSelf);
+		Assert.All(vessels, v => Assert.True(v == null));
+	}
+
+	// Each ship scuttled in turn: the turn is DONE and ends the battle, the tonnage lost the score
+	[Fact]
+	public void ScuttledOneByOneTheBattleEnds() {
+		Host host = Battle(10);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		for (int i = 0; i < 3; i++) Do(host, "UIFunctions.QuitLevel", "UIFunctions.ScuttleIndividualShip", "wait 2");
+		Assert.Equal("DONE", ui.completeActionText.Text);
+		Do(host, "UIFunctions.CompleteAction");
+		Assert.Equal(new[] { "Scuttled\n9,100", "Scuttled\n1,405", "Scuttled\n1,405" }, Report(ui, true));
+		Assert.Equal("-11,910", ui.earnedPoints.Text);
+	}
+
+	// Edinburgh (8 kn) is too slow to leave; with the option, a hostile within 83.2 keeps a ship in; ScuttleShip spares those gone
+	[Fact]
+	public void DisengageThenScuttleTheRest() {
+		Host host = Battle(10);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		bool[] options = host.scene.Get<GameDataManager>().optionsSettings;
+		Assert.False(ui.disengageButton.activeSelf);	// not three turns in smoke
+		Do(host, "UIFunctions.DisengageShip");
+		Assert.Equal("Minimum 10kn required to leave combat", ui.USNactionTextlocal.Text);
+		options[9] = true;
+		Do(host, "GameDataManager.CurrentAction = 23", "UIFunctions.DoAction", "wait 2", "UIFunctions.DisengageShip");
+		Assert.Equal("Hostile vessel too close", ui.USNactionTextlocal.Text);
+		options[9] = false;
+		Do(host, "UIFunctions.DisengageShip");
+		Vessel foresight = GameDataManager.playervesselsonlevel[1];
+		Assert.True(foresight.shipData.disengaged && !foresight.gameObject.activeSelf);
+		Do(host, "wait 2", "UIFunctions.QuitLevel", "UIFunctions.ScuttleShip");
+		Assert.Equal(new[] { "Scuttled\n9,100", "\n", "Scuttled\n1,405" }, Report(ui, true));
+	}
+
+	// A submarine sees through the periscope; no hostile within 16.6, she may leave, whatever the option; then the turn is DONE
+	[Fact]
+	public void SubmarinePeriscopeThenDisengages() {
+		Host host = Battle(12, 1);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		Do(host, "UIFunctions.binoculars = 1", "UIFunctions.ZoomViewButton");
+		Assert.True(ui.periscopeMask.activeSelf && !ui.binocularMask.activeSelf && ui.disengageButton.activeSelf);
+		host.scene.Get<GameDataManager>().optionsSettings[9] = true;
+		Do(host, "UIFunctions.DisengageShip");
+		Assert.True(GameDataManager.playervesselsonlevel[0].shipData.disengaged);
+		Assert.Equal("DONE", ui.completeActionText.Text);
+	}
+
+	// Every enemy sunk: the quit choice offers to withdraw; the tonnage sunk is the score
+	[Fact]
+	public void EnemySunkWithdrawScores() {
+		Host host = Battle(10);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		foreach (Vessel v in GameDataManager.enemyvesselsonlevel) v.bouyancyCompartments[0].SinkShip(v, false);
+		Do(host, "UIFunctions.QuitLevel");
+		Assert.Equal("Withdraw", ui.withdrawButton.activeSelf ? ui.withdrawText.Text : null);
+		Do(host, "UIFunctions.WithdrawAll");
+		Assert.Equal(new[] { "Sunk\n2,223", "Sunk\n2,600", "Sunk\n2,600" }, Report(ui, false));
+		Assert.Equal("7,423", ui.earnedPoints.Text);
+	}
+}
