@@ -25,7 +25,7 @@ public class CombatAI : MonoBehaviour {
 
 	public Color currentAmbient;
 
-	const float escapeDistance = 90f;	// beyond this a withdrawing ship leaves the battle
+	const float escapeDistance = 83.2f;	// beyond this a withdrawing ship leaves the battle
 
 	// Index in GameDataManager.playervesselsonlevel of the live player vessel closest to this one.
 	// mode "A": any vessel, "S": vessels on the surface only.
@@ -88,7 +88,7 @@ public class CombatAI : MonoBehaviour {
 		if (!engaged && IsVesselInCombat(target) && target.detected && distance < target.shipData.visualRange) {
 			engaged = true; //enemy sighted
 		}
-		bool flee = (activeVessel.shipData.disengage || disengage) && !aggressive;
+		bool flee = false;
 		string name = activeVessel.shipData.shipDesignation + " " + activeVessel.shipData.shipname;
 
 		if (activeVessel.takenaction < 2) {
