@@ -88,7 +88,7 @@ public class CombatAI : MonoBehaviour {
 		if (!engaged && IsVesselInCombat(target) && target.detected && distance < target.shipData.visualRange) {
 			engaged = true; //enemy sighted
 		}
-		bool flee = false;
+		bool flee = (activeVessel.shipData.disengage || disengage) && !aggressive;
 		string name = activeVessel.shipData.shipDesignation + " " + activeVessel.shipData.shipname;
 
 		if (activeVessel.takenaction < 2) {
