@@ -377,7 +377,6 @@ public class LevelLoadManager : MonoBehaviour {
 		DamageSystem damage = ship.AddComponent<DamageSystem>();
 		ShipData shipdata = ship.AddComponent<ShipData>();
 		Rigidbody body = ship.AddComponent<Rigidbody>();
-		body.useGravity = false;
 		ship.AddComponent<AudioSource>();
 		ship.AddComponent<BoxCollider>().size = new Vector3(beam, 0.1f, length);
 		Transform mesh = Part(root, "mesh", 0f, 0f, 0f);

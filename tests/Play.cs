@@ -21,6 +21,7 @@ public static class Play
 		if (saves != null && Directory.Exists(saves)) Directory.Delete(saves, true);
 		saves = Path.Combine(Path.GetTempPath(), "naval-tests-" + Guid.NewGuid().ToString("N"));
 		System.Environment.SetEnvironmentVariable("NAVAL_DATA_PATH", saves);
+		UnityEngine.Random.InitState(0);	// each test plays the same whatever ran before it
 		return Restart();
 	}
 
