@@ -106,4 +106,30 @@ public class EndTests
 		Assert.Equal(new[] { "Sunk\n2,223", "Sunk\n2,600", "Sunk\n2,600" }, Report(ui, false));
 		Assert.Equal("7,423", ui.earnedPoints.Text);
 	}
+
+	// A campaign battle won: the tonnage sunk is shared out among the ships as XP and earned as renown, and saved
+	[Fact]
+	public void CampaignBattleEarnsXPAndRenownAndIsSaved() {
+		Host host = Play.Start();
+		DynamicCampaign dc = host.scene.Get<DynamicCampaign>();
+		Do(host, "UIFunctions.CampaignSelect", "MissionManager.Chain2");
+		for (int i = 0; i < 30 && !dc.combatBox.activeSelf; i++) Do(host, "DynamicCampaign.NextTurn");
+		Do(host, "MissionManager.LoadMission");
+		Vessel[] players = GameDataManager.playervesselsonlevel;
+		float[] xp = players.Select(v => dc.playerXP[v.shipData.rosterIndex]).ToArray();
+		int renown = dc.currentRenown;
+		foreach (Vessel v in GameDataManager.enemyvesselsonlevel) v.bouyancyCompartments[0].SinkShip(v, false);
+		Do(host, "UIFunctions.QuitLevel", "UIFunctions.WithdrawAll");
+		GameDataManager data = host.scene.Get<GameDataManager>();
+		int sunk = data.totalenemytonnagesunk, share = (sunk + data.totalenemymerchanttonnagesunk) / players.Length;
+		Assert.True(sunk > 0);
+		Assert.Equal(renown + sunk, dc.currentRenown);
+		for (int i = 0; i < players.Length; i++) Assert.Equal(xp[i] + share, dc.playerXP[players[i].shipData.rosterIndex]);
+		Do(host, "UIFunctions.CleanupLevel");
+		Assert.True(dc.filterBar.activeSelf);
+
+		host = Play.Restart();
+		Do(host, "UIFunctions.CampaignSelect", "MissionManager.Chain2");
+		Assert.Equal(renown + sunk, host.scene.Get<DynamicCampaign>().currentRenown);
+	}
 }
