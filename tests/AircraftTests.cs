@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Job 14: carrier wings (prepare, launch, sorties, recover, abort), land-based air strikes, bombs and aerial torpedoes
 [Collection("scene")]
@@ -16,17 +17,6 @@ public class AircraftTests
 		else Do(host, "MissionManager.InitialiseMissions", "MissionManager.MissionDelegate " + n, "MissionManager.NextMission", "MissionManager.LoadMission");
 		return host;
 	}
-
-	static void Do(Host host, params string[] lines) {
-		StringWriter output = (StringWriter)host.output;
-		foreach (string line in lines) {
-			int from = output.GetStringBuilder().Length;
-			host.Do(line);
-			Assert.DoesNotContain("\n! ", "\n" + output.ToString().Substring(from));
-		}
-	}
-
-	static bool Shown(Host host, string text) { return host.output.ToString().Contains(text); }
 
 	static void RunUntil(Func<bool> done, float seconds) {
 		for (int i = 0; i < seconds * 50 && !done(); i++) Engine.Frame();

@@ -2,22 +2,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Jobs 4 to 8: single and custom battles, training, the shipyard, the battle's start and ship handling, through the host
 [Collection("scene")]
 public class BattleTests
 {
-	// Each line pressed as a button; none may end in an error
-	static void Do(Host host, params string[] lines) {
-		StringWriter output = (StringWriter)host.output;
-		foreach (string line in lines) {
-			int from = output.GetStringBuilder().Length;
-			host.Do(line);
-			Assert.DoesNotContain("\n! ", "\n" + output.ToString().Substring(from));
-		}
-		Assert.Empty(Engine.Errors);
-	}
-
 	static string[] Names(Vessel[] fleet) { return fleet.Select(v => v.shipData.shipname).ToArray(); }
 
 	static string[] Rows(ShipRosterObject[] rows) { return rows.Select(r => r.shipName.Text).ToArray(); }

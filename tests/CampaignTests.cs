@@ -2,23 +2,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Jobs 17 and 18: the chain campaign and the dynamic campaign, pressed through the host from the main menu
 [Collection("scene")]
 public class CampaignTests
 {
-	// Each line pressed as a button; none may end in an error
-	static void Do(Host host, params string[] lines) {
-		StringWriter output = (StringWriter)host.output;
-		foreach (string line in lines) {
-			int from = output.GetStringBuilder().Length;
-			host.Do(line);
-			Assert.DoesNotContain("\n! ", "\n" + output.ToString().Substring(from));
-		}
-	}
-
-	static bool Shown(Host host, string text) { return host.output.ToString().Contains(text); }
-
 	// A new chain is made and saved; fifty missions with zone, weather and time; ten ships bought, one released;
 	// the first mission won; the program started again loads the chain with its score, stars and renown
 	[Fact]

@@ -1,18 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Job 16: the end of a battle: quit, scuttle, disengage, withdraw, the action report, back to the menus
 [Collection("scene")]
 public class EndTests
 {
-	// Lines pressed in turn, with no error
-	internal static void Do(Host host, params string[] lines) {
-		foreach (string line in lines) host.Do(line);
-		Assert.DoesNotContain("\n! ", host.output.ToString());
-		Assert.Empty(Engine.Errors);
-	}
-
 	// A single battle for that navy, the AI off, the player moving first
 	internal static Host Battle(int mission, int navy = 0) {
 		Host host = Play.Start();

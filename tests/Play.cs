@@ -30,6 +30,20 @@ public static class Play
 		return new Host(data, new StringWriter());
 	}
 
+	// Lines pressed in turn, as a player types them; none may end in an error, in the host or in the game's loop
+	public static void Do(Host host, params string[] lines) {
+		StringWriter output = (StringWriter)host.output;
+		foreach (string line in lines) {
+			int from = output.GetStringBuilder().Length;
+			host.Do(line);
+			Assert.DoesNotContain("\n! ", "\n" + output.ToString().Substring(from));
+		}
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Whether the screen has shown that text
+	public static bool Shown(Host host, string text) { return host.output.ToString().Contains(text); }
+
 	// The root object that a call brought into play, new or taken from its pool
 	public static GameObject Spawned(Action call) {
 		HashSet<GameObject> before = new HashSet<GameObject>(Engine.Objects.Where(g => g.activeInHierarchy));

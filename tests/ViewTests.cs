@@ -1,13 +1,12 @@
 using System.Globalization;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Job 19: the view: binoculars, zoom, free look, following the enemy, bearing to view, target, aircraft camera
 [Collection("scene")]
 public class ViewTests
 {
-	static void Do(Host host, params string[] lines) { EndTests.Do(host, lines); }
-
 	// Binoculars: the camera on the mount over the ship, along x, 15° wide, halved by each zoom step; CancelZoom: orbit
 	[Fact]
 	public void BinocularsZoomAndCancel() {
