@@ -117,11 +117,22 @@ public class Host
 				toggle.Press();
 			}
 			else if (o is SpriteText text) text.Text = value;
+			else if (o is UIButton button && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float by)) Drag(button, by);
 			else if (o is AutoSpriteControlBase control) control.Text = value;
 			else f.SetValue(c, Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
 			return;
 		}
 		throw new ArgumentException(go.name + " has no field " + field);
+	}
+
+	// Drags a button (a tape's grab box) up by that much for a frame, then lets it go back
+	static void Drag(UIButton button, float by) {
+		Vector3 at = button.transform.localPosition;
+		button.IsDragging = true;
+		button.transform.localPosition = at + new Vector3(0f, by, 0f);
+		Engine.Frame();
+		button.IsDragging = false;
+		button.transform.localPosition = at;
 	}
 
 	// What the 3D view shows: each vessel, its side, designation, name, position, heading, speed, damage and state

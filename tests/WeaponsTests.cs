@@ -263,15 +263,11 @@ public static class Battle
 	// The range tape dragged to that gun elevation, or the bearing tape to that bearing, as the player drags them
 	public static void Drag(Host host, float value, bool bearing = false) {
 		UIFunctions ui = host.scene.Get<UIFunctions>();
-		UIButton box = bearing ? ui.grabBox2 : ui.grabBox;
 		Engine.Frame();
 		float from = (bearing ? ui.tapeBearingSolution : ui.tapeRange).GetTextureOffset("_MainTex").y;
 		float to = bearing ? -value / 767.26f : (value + 0.3054f) / 63.991f;
-		box.transform.localPosition = new Vector3(0f, (to - from) * (bearing ? ui.factorx : ui.factor), 0f);
-		box.IsDragging = true;
-		Engine.Frame();
-		box.IsDragging = false;
-		box.transform.localPosition = Vector3.zero;
+		float by = (to - from) * (bearing ? ui.factorx : ui.factor);
+		host.Do("UIFunctions." + (bearing ? "grabBox2" : "grabBox") + " = " + by.ToString(CultureInfo.InvariantCulture));
 	}
 
 	// The elevation the target's information gives the main battery, or ([..]) the secondaries
