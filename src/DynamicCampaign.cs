@@ -530,7 +530,7 @@ public class DynamicCampaign : MonoBehaviour {
 				continue;
 			}
 			ShipRosterObject p = NewRow(data[classes[s]], instances[s], navy, rows.Count);
-			p.shipIndex = s;
+			p.shipIndex = data[classes[s]].shipDesignation == "MS" ? classes[s] : s;	// a merchant row holds its class, as the action report reads it
 			p.shipDamage.Text = DamageText(uifunctions.database.GetRosterShipDamage(s, player ? "player" : "enemy"));
 			if (list == zoneList) {
 				p.shipToggle.SetValueChangedDelegate(ShipToggle);

@@ -26,7 +26,6 @@ public class LevelLoadManager : MonoBehaviour {
 
 	static readonly float[] weatherVisualRange = {133.1f, 116.5f, 99.8f, 83.2f, 49.9f, 41.6f, 33.3f, 24.9f};	// By weather, daytime
 	static readonly float[] daylight = {0.45f, 0.65f, 0.75f, 0.7f, 0.45f, 0.15f};	// By time of day
-	static readonly string[] timesOfDay = {"Dawn", "Morning", "Noon", "Afternoon", "Evening", "Night"};
 	const float metresPerUnit = 274.8f;
 	const float fleetSpacing = 4f;
 
@@ -150,9 +149,13 @@ public class LevelLoadManager : MonoBehaviour {
 		uifunctions.CompleteAction();
 	}
 
-	static int TimeIndex(string timeofday) {
-		int i = System.Array.IndexOf(timesOfDay, timeofday);
-		return i < 0 ? 2 : i;
+	int TimeIndex(string timeofday) {
+		for (int i = 0; i < 6; i++) {
+			if (uifunctions.dynamiccampaign.TimeofDayName(i) == timeofday) {
+				return i;
+			}
+		}
+		return 2;
 	}
 
 	static void AddShips(List<int[]> fleet, int[] classes, int[] instances) {

@@ -126,4 +126,15 @@ public class EndTests
 		Do(host, "UIFunctions.CampaignSelect", "MissionManager.Chain2");
 		Assert.Equal(renown + sunk, host.scene.Get<DynamicCampaign>().currentRenown);
 	}
+
+	// A campaign battle against a merchant: its roster row holds its class, which the battle and the report read
+	[Fact]
+	public void CampaignBattleWithAMerchant() {
+		Host host = Play.Start();
+		Do(host, "UIFunctions.CampaignSelect", "MissionManager.Chain2", "DynamicCampaign.ZoneDelegate 0", "DynamicCampaign.ShipToggle 0",
+			"DynamicCampaign.ZoneDelegate 39", "DynamicCampaign.NextTurn", "MissionManager.LoadMission");
+		Assert.Equal("Altmark", GameDataManager.enemyvesselsonlevel.Single().shipData.shipname);
+		Do(host, "UIFunctions.QuitLevel", "UIFunctions.ScuttleShip", "wait 3", "UIFunctions.CompleteAction");
+		Assert.Equal("MS Altmark\n", host.scene.Get<UIFunctions>().actionReportRosterObjects[0].shipClassNameAxis.Text);
+	}
 }
