@@ -9,7 +9,7 @@ using UnityEngine;
 // The host: plays Unity's part. It builds the scene, runs the player loop, takes one button press a line from standard
 // input and prints every text on screen that changed, as "name: text".
 //   Object.Method [number]   the message a button sends (a method taking an IUIObject: the control bound to it whose Data is number)
-//   Object.field = value     works a control: a slider's Value, a toggle's state, a text (or sets a plain value)
+//   Object.field = value     works a control: a slider's Value, a toggle's state, a text, a drag of a button (or sets a plain value)
 //   wait S                   runs S seconds of game time
 //   look                     what the 3D view shows: each vessel
 //   # ...                    a comment
@@ -52,7 +52,6 @@ public class Host
 			else Press(line);
 		}
 		catch (Exception e) {
-			if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
 			output.WriteLine("! " + e.GetType().Name + ": " + e.Message);
 		}
 		Engine.Frame();
@@ -81,6 +80,7 @@ public class Host
 		if (m == null) throw new ArgumentException(go.name + " has no method " + method);
 		ParameterInfo[] ps = m.GetParameters();
 		if (ps.Length == 1 && ps[0].ParameterType == typeof(IUIObject)) Click(go, method, number);
+		else if (ps.Length == 1 && number == null) throw new ArgumentException(go.name + "." + method + " takes a number");
 		else if (ps.Length == 1) go.SendMessage(method, Convert.ChangeType(number, ps[0].ParameterType, CultureInfo.InvariantCulture));
 		else go.SendMessage(method);
 	}
@@ -113,8 +113,7 @@ public class Host
 			object o = f.GetValue(c);
 			if (o is UISlider slider) slider.Slide(float.Parse(value, CultureInfo.InvariantCulture));
 			else if (o is UIStateToggleBtn toggle) {
-				toggle.SetToggleState((int.Parse(value) + toggle.stateCount - 1) % toggle.stateCount);
-				toggle.Press();
+				if (toggle.controlIsEnabled) toggle.SetToggleState(int.Parse(value));
 			}
 			else if (o is SpriteText text) text.Text = value;
 			else if (o is UIButton button && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float by)) Drag(button, by);
@@ -127,6 +126,7 @@ public class Host
 
 	// Drags a button (a tape's grab box) up by that much for a frame, then lets it go back
 	static void Drag(UIButton button, float by) {
+		if (!button.controlIsEnabled) return;
 		Vector3 at = button.transform.localPosition;
 		button.IsDragging = true;
 		button.transform.localPosition = at + new Vector3(0f, by, 0f);

@@ -29,7 +29,7 @@ public class Scene
 
 	public T Get<T>() where T : Component { return (T)manager[typeof(T)]; }
 
-	// The object of that name: a manager first, then any object of the scene (vessels are named after their ship)
+	// The object of that name, one at the top of the scene first (managers, vessels named after their ship), else any
 	public static GameObject Find(string name) {
 		GameObject found = null;
 		foreach (GameObject go in Engine.Objects)

@@ -12,12 +12,6 @@ public class SpriteText : MonoBehaviour
 		set { text = value; }
 	}
 
-	public Color Color
-	{
-		get { return color; }
-		set { color = value; }
-	}
-
 	public void SetColor(Color c)
 	{
 		color = c;

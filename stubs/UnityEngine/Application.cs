@@ -26,7 +26,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+	public enum ScreenOrientation { LandscapeLeft, AutoRotation }
 
 	public static class Screen
 	{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { RequireReceiver }
 
 	public sealed class GameObject : Object
 	{
@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public string tag = "Untagged";
 		public int layer;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) {
 			this.name = name;
@@ -101,7 +99,6 @@ namespace UnityEngine
 		// Calls the method of that name (public or private, no parameter or one) on every MonoBehaviour here
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
 			bool received = false;

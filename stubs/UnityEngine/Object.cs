@@ -44,10 +44,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-		public static Object Instantiate(Object original) { return Clone(original, null, null); }
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 
 		// Clones the whole hierarchy of the original's GameObject; references inside it are pointed at the clone's parts

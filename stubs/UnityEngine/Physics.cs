@@ -19,8 +19,6 @@ namespace UnityEngine
 
 		internal Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
 
-		public void AddForce(Vector3 force) { this.force += force; }
-
 		public void AddRelativeForce(Vector3 force) { this.force += transform.rotation * force; }
 
 		// A force at a world point also turns the body about its centre of mass.
@@ -61,18 +59,6 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Bounds
-	{
-		public Vector3 center;
-		public Vector3 size;
-
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-
-		public Vector3 extents { get { return size * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
-	}
-
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -87,14 +73,6 @@ namespace UnityEngine
 						return rb;
 				}
 				return null;
-			}
-		}
-
-		// The world axis-aligned box around the collider.
-		public Bounds bounds {
-			get {
-				Physics.Shape s = new Physics.Shape(this, null);
-				return new Bounds((s.min + s.max) * 0.5f, s.max - s.min);
 			}
 		}
 	}

@@ -9,21 +9,6 @@ namespace UnityEngine
 		public float depth;
 		public float nearClipPlane = 0.3f;
 		public Rect rect = new Rect(0, 0, 1, 1);
-
-		// The first enabled camera tagged "MainCamera", else the first camera.
-		public static Camera main {
-			get {
-				Camera first = null;
-				foreach (GameObject go in Engine.Objects)
-					foreach (Camera cam in go.GetComponents<Camera>()) {
-						if (cam.enabled && go.activeInHierarchy && go.tag == "MainCamera")
-							return cam;
-						if (first == null)
-							first = cam;
-					}
-				return first;
-			}
-		}
 	}
 
 	public class Texture : Object
@@ -49,15 +34,12 @@ namespace UnityEngine
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		public void SetColor(string name, Color value) { colors[name] = value; }
 		public Color GetColor(string name) { Color c; colors.TryGetValue(name, out c); return c; }
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public float GetFloat(string name) { float f; floats.TryGetValue(name, out f); return f; }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
-		public Texture GetTexture(string name) { Texture t; textures.TryGetValue(name, out t); return t; }
 		public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
 		public Vector2 GetTextureOffset(string name) { Vector2 v; offsets.TryGetValue(name, out v); return v; }
 	}
@@ -69,13 +51,10 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh;
-
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material sharedMaterial;
 
 		// This renderer's own copy of its material, made on first use, as Unity does.

@@ -34,10 +34,6 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static T Load<T>(string path) where T : Object {
-			return (T)Load(path, typeof(T));
-		}
-
 		public static void UnloadUnusedAssets() { }
 	}
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform root { get { return (object)parentRef == null ? this : parentRef.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
@@ -91,8 +90,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
-
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		// Points forward at the target, keeping up towards world y
 		public void LookAt(Vector3 worldPosition) {
