@@ -99,6 +99,16 @@ public class CampaignTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// A screen left hides the rows of its lists: in the campaign, row 0 is the port's first ship, not the mission's
+	[Fact]
+	public void RowsOfAScreenLeftCannotBePressed() {
+		Host host = Play.Start();
+		DynamicCampaign dc = host.scene.Get<DynamicCampaign>();
+		Do(host, "MissionManager.InitialiseMissions", "MissionManager.MissionDelegate 2", "MissionManager.NextMission", "MissionManager.BackToMain",
+			"UIFunctions.CampaignSelect", "MissionManager.Chain2", "DynamicCampaign.ZoneDelegate 0", "DynamicCampaign.ShipToggle 0");
+		Assert.Equal(1, dc.playerShipToggles[dc.activePortRosterObjects[0].shipIndex]);
+	}
+
 	// A new Royal Navy campaign; ships bought in the shipyard join the fleet in port, armed, until the renown runs
 	// out; the turns go by; the program started again loads the same campaign; the Kriegsmarine's starts in 1941
 	[Fact]

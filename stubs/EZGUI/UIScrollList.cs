@@ -1,4 +1,4 @@
-// Stand-in for the EZ GUI library: the scroll list (keeps its items) and the list item container.
+// Stand-in for the EZ GUI library: the scroll list (keeps its items, children of the list) and the list item container.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +8,7 @@ public class UIScrollList : MonoBehaviour
 
 	public void AddItem(GameObject item)
 	{
+		item.transform.parent = transform;
 		items.Add(item);
 	}
 
