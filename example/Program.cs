@@ -9,6 +9,7 @@ using UnityEngine;
 // The host: plays Unity's part. It builds the scene, runs the player loop, takes one button press a line from standard
 // input and prints every text on screen that changed, as "name: text".
 //   Object.Method [number]   the message a button sends (a method taking an IUIObject: the control bound to it whose Data is number)
+//   ... in List              that control among the rows of the scroll list List only (RN and KM rows share Data)
 //   Object.field = value     works a control: a slider's Value, a toggle's state, a text, a drag of a button (or sets a plain value)
 //   wait S                   runs S seconds of game time
 //   look                     what the 3D view shows: each vessel
@@ -64,8 +65,14 @@ public class Host
 		return go;
 	}
 
-	// Object.Method [number]
+	// Object.Method [number] [in List]
 	void Press(string line) {
+		GameObject list = null;	// "... in List": the scroll list whose rows alone may be pressed
+		int at = line.LastIndexOf(" in ");
+		if (at > 0) {
+			list = Object(line.Substring(at + 4).Trim());
+			line = line.Substring(0, at).Trim();
+		}
 		string number = null;	// a number after the last space (object names may hold spaces)
 		int space = line.LastIndexOf(' ');
 		if (space > 0 && double.TryParse(line.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out _)) {
@@ -79,15 +86,15 @@ public class Host
 		MethodInfo m = go.GetComponents<MonoBehaviour>().Select(b => b.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)).FirstOrDefault(x => x != null);
 		if (m == null) throw new ArgumentException(go.name + " has no method " + method);
 		ParameterInfo[] ps = m.GetParameters();
-		if (ps.Length == 1 && ps[0].ParameterType == typeof(IUIObject)) Click(go, method, number);
+		if (ps.Length == 1 && ps[0].ParameterType == typeof(IUIObject)) Click(go, method, number, list);
 		else if (ps.Length == 1 && number == null) throw new ArgumentException(go.name + "." + method + " takes a number");
 		else if (ps.Length == 1) go.SendMessage(method, Convert.ChangeType(number, ps[0].ParameterType, CultureInfo.InvariantCulture));
 		else go.SendMessage(method);
 	}
 
-	// Clicks the control whose value-changed delegate is that method of that object, and whose Data is the number
-	void Click(GameObject go, string method, string number) {
-		foreach (GameObject o in Engine.Objects) {
+	// Clicks the control whose value-changed delegate is that method of that object, and whose Data is the number, in the list if one is named
+	void Click(GameObject go, string method, string number, GameObject list) {
+		foreach (GameObject o in list != null ? list.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject) : Engine.Objects) {
 			if (!o.activeInHierarchy) continue;
 			foreach (AutoSpriteControlBase control in o.GetComponents<AutoSpriteControlBase>()) {
 				EZValueChangedDelegate d = control.ChangeDelegate;
@@ -99,7 +106,7 @@ public class Host
 				return;
 			}
 		}
-		throw new ArgumentException("no control bound to " + go.name + "." + method + (number != null ? " with Data " + number : ""));
+		throw new ArgumentException("no control bound to " + go.name + "." + method + (number != null ? " with Data " + number : "") + (list != null ? " in " + list.name : ""));
 	}
 
 	// Object.field = value

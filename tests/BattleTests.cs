@@ -96,6 +96,16 @@ public class BattleTests
 		Assert.Equal(1, GameDataManager.enemyvesselsonlevel[0].takenaction);
 	}
 
+	// RN and KM rows share Data: a KM row is pressed by naming its list, and that ship is released
+	[Fact]
+	public void RowPressedInTheListNamed() {
+		Host host = Play.Start();
+		Do(host, "MissionManager.InitialiseMissions", "MissionManager.NextMission", "MissionManager.AddRN", "UIFunctions.BuyShipConfirm",
+			"MissionManager.AddKM", "UIFunctions.BuyShipConfirm", "MissionManager.AddKM", "UIFunctions.NextShip", "UIFunctions.BuyShipConfirm",
+			"DynamicCampaign.ShipToggle 0 in kmRoster", "MissionManager.DelKM");
+		Assert.Equal(new[] { "Gneisenau" }, Rows(host.scene.Get<MissionManager>().activeRosterKMObjects));
+	}
+
 	// A training lesson chosen and launched: its ships and its tutorial pages
 	[Fact]
 	public void TrainingLessonWithItsTutorial() {
