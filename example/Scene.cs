@@ -26,6 +26,7 @@ public class Scene
 	public readonly Dictionary<Type, Component> manager = new Dictionary<Type, Component>();
 	readonly Queue<Component> toWire = new Queue<Component>();
 	readonly List<Action> references = new List<Action>();
+	readonly List<GameObject> prefabs = new List<GameObject>();
 
 	public T Get<T>() where T : Component { return (T)manager[typeof(T)]; }
 
@@ -54,6 +55,7 @@ public class Scene
 		foreach (Action join in scene.references) join();
 		foreach (Component c in scene.manager.Values) scene.toWire.Enqueue(c);
 		while (scene.toWire.Count > 0) scene.Wire(scene.toWire.Dequeue());
+		foreach (GameObject go in scene.prefabs) Engine.Prefab(go);	// once its children are filled and joined: only clones are live
 		return scene;
 	}
 
@@ -121,7 +123,7 @@ public class Scene
 		case "prefab":
 			if (p.Value.GetBoolean()) {
 				go.transform.parent = null;
-				Engine.Prefab(go);
+				prefabs.Add(go);
 			}
 			return true;
 		}
