@@ -148,6 +148,18 @@ public class DamageTests
 		Assert.Equal(engines - 1, values[0]);
 		Assert.Empty(Engine.Errors);
 	}
+
+	// The damage report closes: its rows, its list and the ship's texts stand under the panel DismissInfo closes
+	[Fact]
+	public void DamageReportClosesWithItsPanel() {
+		Host host = Damage.Battle(10, 1);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		Play.Do(host, "Edinburgh.CameraShipSelection");
+		Assert.Equal(18, ui.activeDamageObjects.Count(r => r.gameObject.activeInHierarchy));
+		Play.Do(host, "UIFunctions.DismissInfo");
+		Assert.DoesNotContain(ui.activeDamageObjects, r => r.gameObject.activeInHierarchy);
+		Assert.False(ui.shipname.gameObject.activeInHierarchy || ui.shipclass.gameObject.activeInHierarchy);
+	}
 }
 
 public static class Damage
