@@ -104,6 +104,11 @@ public class CombatAI : MonoBehaviour {
 				SubmarineDepth(activeVessel);
 			}
 			Steer(activeVessel, target, flee);
+			if (flee && activeVessel.damagesystem.canSmoke) {
+				uifunctions.VesselSetSmoke(activeVessel, true); //smoke covers the withdrawal
+			} else if (activeVessel.damagesystem.smokeCounter > 0) {
+				uifunctions.VesselSetSmoke(activeVessel, false);
+			}
 			shipsMoving = 0;
 			uifunctions.MoveShip(activeVessel);
 			uifunctions.enemyactionText.Text = name;

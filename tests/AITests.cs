@@ -132,6 +132,22 @@ public class AITests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// A withdrawing enemy ship lays smoke on each move; when the fleet no longer withdraws, the smoke stops
+	[Fact]
+	public void AWithdrawingEnemyLaysSmoke() {
+		Host host = Battle(kgvBismarck);
+		DamageSystem bismarck = GameDataManager.enemyvesselsonlevel[0].damagesystem;
+		host.Do("CombatAI.disengage = true");
+		PassTurn(host, null);
+		PassTurn(host, null);
+		Assert.True(bismarck.isSmoking);
+		Assert.Equal(2, bismarck.smokedFor);
+		host.Do("CombatAI.disengage = false");
+		PassTurn(host, null);
+		Assert.False(bismarck.isSmoking);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// A ship sunk weighs the fleets (fleetFactor: warship tonnage afloat, enemy to player): far the stronger, the enemy
 	// fights on whatever it loses; far the weaker, its ships disengage
 	[Fact]
