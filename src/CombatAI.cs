@@ -203,6 +203,9 @@ public class CombatAI : MonoBehaviour {
 		if (!IsVesselInCombat(target) || target.submerged || !target.detected || target.damagesystem.isSmoking || distance > target.shipData.visualRange) {
 			return string.Empty;
 		}
+		if (AirStrike(activeVessel, target)) {
+			return "Air Strike";
+		}
 		bool surfaced = !activeVessel.submerged;
 		bool canTorpedo = activeVessel.hasTorpedoes && (surfaced || activeVessel.submarineFunctions.currentDepth <= 1)
 			&& distance < activeVessel.torpedoSource.torpedoRange / 300.52f
@@ -220,6 +223,27 @@ public class CombatAI : MonoBehaviour {
 			return "Firing";
 		}
 		return string.Empty;
+	}
+
+	// The side's land-based strike, flown at the target as the player's (action 14): one a turn, called by its first ship in combat.
+	bool AirStrike(Vessel activeVessel, Vessel target) {
+		AircraftManager air = uifunctions.aircraftmanager;
+		bool allies = activeVessel.whichNavy == 0;
+		if ((allies ? air.alliesAirStrikes : air.axisAirStrikes) == 0 || activeVessel != System.Array.Find(enemyVessels, IsVesselInCombat)) {
+			return false;
+		}
+		if (allies) {
+			air.alliesAirStrikes--;
+		} else {
+			air.axisAirStrikes--;
+		}
+		air.startHeight = (allies ? air.alliesStrikeLoadout : air.axisStrikeLoadout) == 1 ? 1000.2f : 1005f; //torpedo bombers come in low
+		float heading = activeVessel.transform.eulerAngles.y + uifunctions.GetBearingToVessel(activeVessel, target) + 180f; //facing away from the attack, made from the ship's side
+		Vector3 aim = new Vector3(target.transform.position.x, air.startHeight, target.transform.position.z);
+		GameObject aircraft = ObjectPoolManager.CreatePooled(allies ? air.alliesStrikeAircraft : air.axisStrikeAircraft, aim, Quaternion.Euler(0f, heading, 0f));
+		uifunctions.AircraftCamera(aircraft.transform, false, aircraft.GetComponent<Aircraft>().startcameradist);
+		engaged = true;
+		return true;
 	}
 
 	bool FireGuns(Vessel activeVessel, GunSource guns, int weapon, Vessel target, float distance) {

@@ -148,6 +148,21 @@ public class AITests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// The enemy's land-based strikes: its first ship calls one in at the player's ship each turn
+	[Fact]
+	public void TheEnemyFliesItsLandBasedStrikes() {
+		Host host = Battle(kgvBismarck.Concat(new[] { "MissionManager.kmPlanes = 3" }).ToArray());
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		List<string> seen = new List<string>();
+		System.Action texts = Texts(ui, seen);
+		bool flown = false;
+		PassTurn(host, () => { texts(); flown |= GameDataManager.enemyinair > 0; });
+		Assert.Equal(new[] { "BB Bismarck", "BB Bismarck Air Strike" }, seen);
+		Assert.True(flown);
+		Assert.Equal(2, host.scene.Get<AircraftManager>().axisAirStrikes);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// A ship sunk weighs the fleets (fleetFactor: warship tonnage afloat, enemy to player): far the stronger, the enemy
 	// fights on whatever it loses; far the weaker, its ships disengage
 	[Fact]
