@@ -25,8 +25,8 @@ public class AircraftManager : MonoBehaviour {
 	public int axisAirStrikes;
 	public int alliesStrikeLoadout;
 	public int axisStrikeLoadout;
-	public GameObject alliesStrikeAircraft;
-	public GameObject axisStrikeAircraft;
+	public GameObject alliesStrikeAircraft { get { return alliesWingAircraft[alliesStrikeLoadout]; } }	// the aircraft that carries the strike's loadout
+	public GameObject axisStrikeAircraft { get { return axisWingAircraft[axisStrikeLoadout]; } }
 
 	// Aerial torpedoes dropped and not yet run: an Aircraft puts its torpedo at [TorpNumber] with Used false and counts it
 	public Projectile[] alliesAerialTorps = new Projectile[0];

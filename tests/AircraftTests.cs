@@ -140,6 +140,19 @@ public class AircraftTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// A custom battle's land-based strike chosen with torpedoes: the aircraft carries an aerial torpedo
+	[Fact]
+	public void LandBasedStrikeCarriesItsLoadout() {
+		Host host = Play.Start();
+		Do(host, "MissionManager.InitialiseMissions", "MissionManager.NextMission", "MissionManager.AddRN", "UIFunctions.BuyShipConfirm", "MissionManager.AddKM",
+			"UIFunctions.BuyShipConfirm", "MissionManager.rnPlanes = 1", "MissionManager.rnPlaneChoice = 1", "MissionManager.initiativeButton = 0", "MissionManager.LoadMission");
+		MoveThenChoose(host, 14);
+		Assert.True(Shown(host, "airStrikeLoadoutName: Torpedo"));
+		Aircraft aircraft = Play.Spawned(() => Do(host, "UIFunctions.DoAction")).GetComponent<Aircraft>();
+		Assert.Equal("allies_aerialtorpedo", aircraft.projectile.name);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// What the code refuses: a land-based strike with none granted, recovering over a wing on deck, air operations
 	// on a burning carrier
 	[Fact]
