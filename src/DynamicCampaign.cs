@@ -300,7 +300,7 @@ public class DynamicCampaign : MonoBehaviour {
 		activeRosterObjects = FillRoster(playerCombatList, true, zone, 0);
 		activeCombatRosterObjects = FillRoster(enemyCombatList, false, zone, submarines ? 1 : 2);
 		foreach (ShipRosterObject row in activeCombatRosterObjects) {
-			enemyLastDisturbed[row.shipIndex] = campaignTurn;
+			enemyLastDisturbed[row.fleetSlot] = campaignTurn;
 		}
 		combatBox.SetActive(true);
 	}
@@ -531,6 +531,7 @@ public class DynamicCampaign : MonoBehaviour {
 			}
 			ShipRosterObject p = NewRow(data[classes[s]], instances[s], navy, rows.Count);
 			p.shipIndex = data[classes[s]].shipDesignation == "MS" ? classes[s] : s;	// a merchant row holds its class, as the action report reads it
+			p.fleetSlot = s;
 			p.shipDamage.Text = DamageText(uifunctions.database.GetRosterShipDamage(s, player ? "player" : "enemy"));
 			if (list == zoneList) {
 				p.shipToggle.SetValueChangedDelegate(ShipToggle);

@@ -164,14 +164,10 @@ public class LevelLoadManager : MonoBehaviour {
 		}
 	}
 
-	// Campaign roster rows: a merchant row holds its class, the others their slot in the fleet arrays.
+	// Campaign roster rows: the ships in their slots of the fleet arrays.
 	static void AddRosterRows(List<int[]> fleet, ShipRosterObject[] rows, int[] classes, int[] instances) {
 		foreach (ShipRosterObject row in rows) {
-			if (row.shipClass.Text == "MS") {
-				fleet.Add(new int[] {row.shipIndex, 0, row.shipIndex});
-			} else {
-				fleet.Add(new int[] {classes[row.shipIndex], instances[row.shipIndex], row.shipIndex});
-			}
+			fleet.Add(new int[] {classes[row.fleetSlot], instances[row.fleetSlot], row.fleetSlot});
 		}
 	}
 

@@ -9,4 +9,5 @@ public class ShipRosterObject : MonoBehaviour
 	public UIButton shipToggle;
 	public UIButton shipToggle2;
 	public int shipIndex;		// Slot of the ship in its roster.
+	public int fleetSlot;		// Campaign: slot of the ship in the fleet arrays (a merchant's shipIndex holds her class).
 }

@@ -147,4 +147,22 @@ public class CampaignTests
 		Assert.True(Shown(host, "renownDisplay: 3 January 1941 / Renown 50,000"));
 		Assert.Empty(Engine.Errors);
 	}
+
+	// A new Royal Navy campaign: Hood sails to zone 39 and meets Altmark there
+	static readonly string[] hoodToAltmark = { "UIFunctions.CampaignSelect", "MissionManager.Chain2", "DynamicCampaign.ZoneDelegate 0",
+		"DynamicCampaign.ShipToggle 0", "DynamicCampaign.ZoneDelegate 39", "DynamicCampaign.NextTurn" };
+
+	// Altmark's fleet slot (32; her roster row holds her class, 15) is marked as met this turn; sunk, her slot is
+	// free and she is not met again
+	[Fact]
+	public void MerchantSunkInTheCampaignStaysSunk() {
+		Host host = Play.Start();
+		DynamicCampaign dc = host.scene.Get<DynamicCampaign>();
+		Do(host, hoodToAltmark);
+		Assert.Equal(new[] { 32 }, Enumerable.Range(0, 40).Where(s => dc.enemyLastDisturbed[s] == 0));
+		Do(host, "MissionManager.LoadMission", "UIFunctions.QuitLevel", "UIFunctions.WithdrawAll", "UIFunctions.CleanupLevel", "DynamicCampaign.NextTurn");
+		Assert.Equal(-1, dc.enemyShipClasses[32]);
+		Assert.False(dc.combatBox.activeSelf);
+		Assert.Equal(1, dc.eMerchantsSunk);
+	}
 }

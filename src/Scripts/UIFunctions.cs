@@ -731,6 +731,17 @@ public partial class UIFunctions : MonoBehaviour
 				this.dynamiccampaign.eMerchantsSunk++;
 				this.dynamiccampaign.eMerchantTons += (int)num2;
 			}
+			if (text == "Sunk" || text == "Scuttled")
+			{
+				if (currentVessel.whichNavy == GameDataManager.playerNavy)
+				{
+					this.dynamiccampaign.playerShipClasses[currentVessel.shipData.rosterIndex] = -1;
+				}
+				else
+				{
+					this.dynamiccampaign.enemyShipClasses[currentVessel.shipData.rosterIndex] = -1;
+				}
+			}
 		}
 		else if (GameDataManager.chainMode && (text == "Sunk" || text == "Scuttled") && currentVessel.whichNavy == GameDataManager.playerNavy)
 		{
