@@ -305,6 +305,25 @@ public class DynamicCampaign : MonoBehaviour {
 		combatBox.SetActive(true);
 	}
 
+	// The combat box's choice to fight no battle: the action report lists both sides of the encounter.
+	public void AutoResolve() {
+		combatBox.SetActive(false);
+		uifunctions.InitialiseEndOfLevelAutoResolve();
+		for (int m = 0; m < Mathf.Max(activeRosterObjects.Length, activeCombatRosterObjects.Length); m++) {
+			uifunctions.actionReportList.AddItem(uifunctions.actionReportRosterObjects[m].gameObject);
+			uifunctions.actionReportRosterObjects[m].gameObject.SetActive(true);
+		}
+		uifunctions.endLevelScreen.position = new Vector3(-500f, 1f, 0f);
+	}
+
+	// The report closed: the campaign goes on as after a battle (UIFunctions.CleanupLevel).
+	public void EndAutoResolve() {
+		uifunctions.endLevelScreen.position = new Vector3(-480f, -250f, 0f);
+		encounterInZonesDone[currentZone] = (activeCombatRosterObjects[0].shipClass.Text == "SS") ? 2 : 1;
+		uifunctions.database.dynamiccampaigndata.Save();
+		NextTurn();
+	}
+
 	// Ships in their own ports are rearmed; damaged ones go into dock and come out refitted.
 	void ServiceShips(bool player) {
 		int[] classes = player ? playerShipClasses : enemyShipClasses;

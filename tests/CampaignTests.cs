@@ -165,4 +165,19 @@ public class CampaignTests
 		Assert.False(dc.combatBox.activeSelf);
 		Assert.Equal(1, dc.eMerchantsSunk);
 	}
+
+	// The combat box's Auto Resolve: the action report lists both sides, then the turn goes on
+	[Fact]
+	public void EncounterAutoResolved() {
+		Host host = Play.Start();
+		DynamicCampaign dc = host.scene.Get<DynamicCampaign>();
+		Do(host, hoodToAltmark);
+		Assert.True(Shown(host, "Auto Resolve: Auto Resolve"));
+		Do(host, "DynamicCampaign.AutoResolve");
+		Assert.Equal(new Vector3(-500f, 1f, 0f), host.scene.Get<UIFunctions>().endLevelScreen.position);
+		Assert.True(Shown(host, "shipClassNameAllies: BC Hood") && Shown(host, "shipClassNameAxis: MS Altmark"));
+		Do(host, "DynamicCampaign.EndAutoResolve");
+		Assert.Equal(1, dc.campaignTurn);
+		Assert.Equal(0, dc.eMerchantsSunk);
+	}
 }
