@@ -300,9 +300,28 @@ public class DynamicCampaign : MonoBehaviour {
 		activeRosterObjects = FillRoster(playerCombatList, true, zone, 0);
 		activeCombatRosterObjects = FillRoster(enemyCombatList, false, zone, submarines ? 1 : 2);
 		foreach (ShipRosterObject row in activeCombatRosterObjects) {
-			enemyLastDisturbed[row.shipIndex] = campaignTurn;
+			enemyLastDisturbed[row.fleetSlot] = campaignTurn;
 		}
 		combatBox.SetActive(true);
+	}
+
+	// The combat box's choice to fight no battle: the action report lists both sides of the encounter.
+	public void AutoResolve() {
+		combatBox.SetActive(false);
+		uifunctions.InitialiseEndOfLevelAutoResolve();
+		for (int m = 0; m < Mathf.Max(activeRosterObjects.Length, activeCombatRosterObjects.Length); m++) {
+			uifunctions.actionReportList.AddItem(uifunctions.actionReportRosterObjects[m].gameObject);
+			uifunctions.actionReportRosterObjects[m].gameObject.SetActive(true);
+		}
+		uifunctions.endLevelScreen.position = new Vector3(-500f, 1f, 0f);
+	}
+
+	// The report closed: the campaign goes on as after a battle (UIFunctions.CleanupLevel).
+	public void EndAutoResolve() {
+		uifunctions.endLevelScreen.position = new Vector3(-480f, -250f, 0f);
+		encounterInZonesDone[currentZone] = (activeCombatRosterObjects[0].shipClass.Text == "SS") ? 2 : 1;
+		uifunctions.database.dynamiccampaigndata.Save();
+		NextTurn();
 	}
 
 	// Ships in their own ports are rearmed; damaged ones go into dock and come out refitted.
@@ -531,6 +550,7 @@ public class DynamicCampaign : MonoBehaviour {
 			}
 			ShipRosterObject p = NewRow(data[classes[s]], instances[s], navy, rows.Count);
 			p.shipIndex = data[classes[s]].shipDesignation == "MS" ? classes[s] : s;	// a merchant row holds its class, as the action report reads it
+			p.fleetSlot = s;
 			p.shipDamage.Text = DamageText(uifunctions.database.GetRosterShipDamage(s, player ? "player" : "enemy"));
 			if (list == zoneList) {
 				p.shipToggle.SetValueChangedDelegate(ShipToggle);

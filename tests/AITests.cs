@@ -132,6 +132,37 @@ public class AITests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// A withdrawing enemy ship lays smoke on each move; when the fleet no longer withdraws, the smoke stops
+	[Fact]
+	public void AWithdrawingEnemyLaysSmoke() {
+		Host host = Battle(kgvBismarck);
+		DamageSystem bismarck = GameDataManager.enemyvesselsonlevel[0].damagesystem;
+		host.Do("CombatAI.disengage = true");
+		PassTurn(host, null);
+		PassTurn(host, null);
+		Assert.True(bismarck.isSmoking);
+		Assert.Equal(2, bismarck.smokedFor);
+		host.Do("CombatAI.disengage = false");
+		PassTurn(host, null);
+		Assert.False(bismarck.isSmoking);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// The enemy's land-based strikes: its first ship calls one in at the player's ship each turn
+	[Fact]
+	public void TheEnemyFliesItsLandBasedStrikes() {
+		Host host = Battle(kgvBismarck.Concat(new[] { "MissionManager.kmPlanes = 3" }).ToArray());
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		List<string> seen = new List<string>();
+		System.Action texts = Texts(ui, seen);
+		bool flown = false;
+		PassTurn(host, () => { texts(); flown |= GameDataManager.enemyinair > 0; });
+		Assert.Equal(new[] { "BB Bismarck", "BB Bismarck Air Strike" }, seen);
+		Assert.True(flown);
+		Assert.Equal(2, host.scene.Get<AircraftManager>().axisAirStrikes);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// A ship sunk weighs the fleets (fleetFactor: warship tonnage afloat, enemy to player): far the stronger, the enemy
 	// fights on whatever it loses; far the weaker, its ships disengage
 	[Fact]

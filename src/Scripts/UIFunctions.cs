@@ -731,6 +731,10 @@ public partial class UIFunctions : MonoBehaviour
 				this.dynamiccampaign.eMerchantsSunk++;
 				this.dynamiccampaign.eMerchantTons += (int)num2;
 			}
+			if (text == "Sunk" || text == "Scuttled")
+			{
+				(currentVessel.whichNavy == GameDataManager.playerNavy ? this.dynamiccampaign.playerShipClasses : this.dynamiccampaign.enemyShipClasses)[currentVessel.shipData.rosterIndex] = -1;
+			}
 		}
 		else if (GameDataManager.chainMode && (text == "Sunk" || text == "Scuttled") && currentVessel.whichNavy == GameDataManager.playerNavy)
 		{
