@@ -188,6 +188,41 @@ public class WeaponsTests
 		Assert.Equal(0, damage.smokedFor);
 		Assert.Empty(Engine.Errors);
 	}
+
+	// Prince of Wales makes smoke alone; the next turn Hood moves the whole line without it: her screen stops too
+	[Fact]
+	public void AFleetMoveWithoutSmokeStopsEachShipsScreen() {
+		Host host = Battle.Mission(7);
+		Battle.Pass(host);
+		DamageSystem damage = Battle.Active.damagesystem;
+		Battle.Move(host, "Smoke");
+		Battle.Turn(host);
+		Assert.True(damage.isSmoking);
+		host.Do("UIFunctions.allMove = 1");
+		Battle.Move(host);
+		Assert.False(damage.isSmoking || damage.smoke.isPlaying || damage.smokeScreenCollider.enabled);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Altmark: Cossack fires, fires again (refused, yet counted: a third action), then moves: the turn still passes
+	[Fact]
+	public void ARefusedSalvoCountsAndTheTurnStillPasses() {
+		Host host = Battle.Mission(2);
+		Vessel altmark = Battle.Ship("Altmark");
+		Battle.Select(host, "Main Battery");
+		Battle.Aim(host, altmark);
+		host.Do("UIFunctions.DoAction");
+		Engine.Run(10f);
+		host.Do("UIFunctions.DoAction");
+		Assert.Equal("No Guns on Target", host.scene.Get<UIFunctions>().USNactionTextlocal.Text);
+		Vector3 at = altmark.transform.position;
+		host.Do("GameDataManager.CurrentAction = -1");
+		host.Do("UIFunctions.DoAction");
+		Battle.Turn(host);
+		Assert.Equal(0, Battle.Active.takenaction);
+		Assert.NotEqual(at, altmark.transform.position);
+		Assert.Empty(Engine.Errors);
+	}
 }
 
 // A battle played through the host as the player plays it: choose a mission, move, choose an action, aim, fire

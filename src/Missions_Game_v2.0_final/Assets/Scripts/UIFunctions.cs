@@ -803,7 +803,7 @@ public partial class UIFunctions : MonoBehaviour
 		
 		Vessel activeVessel = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot];
 		
-		if(activeVessel.takenaction == 2)
+		if(activeVessel.takenaction >= 2)
 		{
 			GameDataManager.PlayersTurn = false;
 			GameDataManager.ActionDone = true;

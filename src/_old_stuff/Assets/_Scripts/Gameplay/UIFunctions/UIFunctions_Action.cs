@@ -521,7 +521,7 @@ public partial class UIFunctions : MonoBehaviour {
 								if (GameDataManager.playervesselsonlevel[i].damagesystem.canSmoke) {
 									if (moveAction == 3) { //deploy smoke
 										DeploySmoke(GameDataManager.playervesselsonlevel[i]);
-									} else if (activeVessel.damagesystem.smokeCounter > 0) {
+									} else if (GameDataManager.playervesselsonlevel[i].damagesystem.smokeCounter > 0) {
 										StopSmoke(GameDataManager.playervesselsonlevel[i]);
 									}
 								}
