@@ -10,9 +10,20 @@ public class TacticalMap : MonoBehaviour
 	public GameObject[] mapContact = new GameObject[0];	// One per vessel.
 	public GameObject highlight;
 	public GameObject tacMapHudDisplay;
+	public UIButton tacMapButton;		// The HUD's map button.
 	public Color sonarColor;
 	public int tacActiveShip;			// The highlighted contact.
 	public int tacPlayerShip;			// The player's active ship.
+
+	void Start () {
+		tacMapButton.SetValueChangedDelegate(TacMapDelegate);
+	}
+
+	// The HUD's map button: the map shown, or hidden again.
+	void TacMapDelegate (IUIObject control) {
+		tacMapEnabled = !tacMapEnabled;
+		SetTacticalMap();
+	}
 
 	// Each contact over its vessel, the highlight on the active one, shown while the map is.
 	public void SetTacticalMap () {

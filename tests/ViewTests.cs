@@ -82,4 +82,22 @@ public class ViewTests
 		Do(host, "UIFunctions.QuitLevel", "UIFunctions.QuitLevelYes", "UIFunctions.CleanupLevel");
 		Assert.True(mm.trainingGUI.activeSelf && !mm.missionGUI.activeSelf && pages == null);
 	}
+
+	// The HUD's map button shows the tactical map, a contact on each vessel, and a ship picked there opens no panel;
+	// pressed again, it hides the map
+	[Fact]
+	public void TacticalMapShownAndHiddenByItsButton() {
+		Host host = EndTests.Battle(10);
+		TacticalMap map = host.scene.Get<TacticalMap>();
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		Transform hud = ui.HUDholder.transform;
+		Assert.Same(ui.tacmapHUDbutton, map.tacMapButton.gameObject);	// the button that UpdateHUD shows
+		Do(host, "TacticalMap.TacMapDelegate", "Edinburgh.CameraShipSelection");
+		Assert.True(TacticalMap.tacMapEnabled && map.tacMapHudDisplay.activeSelf && map.highlight.activeSelf);
+		Assert.All(map.mapContact, c => Assert.True(c.activeSelf));
+		Assert.Equal(0f, hud.localPosition.z);	// the HUD stays in
+		Do(host, "TacticalMap.TacMapDelegate", "Edinburgh.CameraShipSelection");
+		Assert.False(TacticalMap.tacMapEnabled || map.tacMapHudDisplay.activeSelf || map.highlight.activeSelf);
+		Assert.Equal(-500f, hud.localPosition.z);	// out for the ship's panel
+	}
 }
