@@ -138,9 +138,16 @@ public class LevelLoadManager : MonoBehaviour {
 		StartCoroutine(BeginBattle(initiative == navy));
 	}
 
-	// The first turn, once the vessels have run Start: the side with the initiative moves first.
+	// The first turn, once the vessels have run Start: the guns loaded from the magazines that Start filled,
+	// then the side with the initiative moves first.
 	IEnumerator BeginBattle(bool playerFirst) {
 		yield return null;
+		foreach (Vessel v in tacticalmap.allVesselsList) {
+			LoadBarrels(v.gunSource);
+			if (v.hasSecondaryGuns) {
+				LoadBarrels(v.secondaryGunSource);
+			}
+		}
 		if (!playerFirst) {
 			foreach (Vessel v in GameDataManager.playervesselsonlevel) {
 				v.takenaction = 2;
@@ -588,6 +595,14 @@ public class LevelLoadManager : MonoBehaviour {
 
 		damage.DamageInit();
 		return vessel;
+	}
+
+	// Each mount's barrels loaded from the magazine while it has shells, as TorpedoSource.InitialLoadTubes loads the tubes.
+	static void LoadBarrels(GunSource guns) {
+		for (int i = 0; i < guns.numberOfLoadedBarrels.Length; i++) {
+			guns.numberOfLoadedBarrels[i] = Mathf.Min(guns.numberOfLoadedBarrels[i], guns.ammoShells);
+			guns.ammoShells -= guns.numberOfLoadedBarrels[i];
+		}
 	}
 
 	// Gun mounts with barrels and muzzles: main turrets named gun0.. forward then aft, secondaries gunp / guns.

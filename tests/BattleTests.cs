@@ -29,8 +29,8 @@ public class BattleTests
 		foreach (Vessel v in GameDataManager.playervesselsonlevel.Concat(GameDataManager.enemyvesselsonlevel)) {
 			DatabaseShipData c = (v.whichNavy == 0 ? db.rnDatabaseShipData : db.kmDatabaseShipData)[v.shipData.classID];
 			Assert.True(v.gameObject.activeSelf && !v.isSinking && !v.isCapsizing, v.name);
-			Assert.Equal(c.primaryAmmo, v.gunSource.ammoShells);
-			Assert.Equal(c.secondaryAmmo, v.hasSecondaryGuns ? v.secondaryGunSource.ammoShells : 0);
+			Assert.Equal(c.primaryAmmo, v.gunSource.ammoShells + v.gunSource.numberOfLoadedBarrels.Sum());
+			Assert.Equal(c.secondaryAmmo, v.hasSecondaryGuns ? v.secondaryGunSource.ammoShells + v.secondaryGunSource.numberOfLoadedBarrels.Sum() : 0);
 			Assert.Equal(c.torpedoAmmo, v.torpedoSource.currentTorpsOnBoard + v.torpedoSource.numberOfLoadedTubes.Sum());
 			Assert.Equal(new[] { true, true, v.hasSecondaryGuns, v.hasSecondaryGuns, false, true }, v.capableactions.Take(6));
 			Assert.True(v.capableactions[23]);

@@ -111,6 +111,7 @@ public class EndTests
 		Do(host, "MissionManager.LoadMission");
 		Vessel[] players = GameDataManager.playervesselsonlevel;
 		float[] xp = players.Select(v => dc.playerXP[v.shipData.rosterIndex]).ToArray();
+		int[] shells = players.Select(v => dc.playerPrimaryAmmo[v.shipData.rosterIndex]).ToArray();
 		int renown = dc.currentRenown;
 		foreach (Vessel v in GameDataManager.enemyvesselsonlevel) v.bouyancyCompartments[0].SinkShip(v, false);
 		Do(host, "UIFunctions.QuitLevel", "UIFunctions.WithdrawAll");
@@ -119,6 +120,7 @@ public class EndTests
 		Assert.True(sunk > 0);
 		Assert.Equal(renown + sunk, dc.currentRenown);
 		for (int i = 0; i < players.Length; i++) Assert.Equal(xp[i] + share, dc.playerXP[players[i].shipData.rosterIndex]);
+		Assert.Equal(shells, players.Select(v => dc.playerPrimaryAmmo[v.shipData.rosterIndex]));	// none fired, none gained
 		Do(host, "UIFunctions.CleanupLevel");
 		Assert.True(dc.filterBar.activeSelf);
 
