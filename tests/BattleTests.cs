@@ -127,7 +127,9 @@ public class BattleTests
 		Assert.Equal("Ship Class not ready for action.\nAvailable: 14 December 1940", ui.shipyardError.Text);
 		Assert.True(dc.dialogueErrorBox.activeSelf && !dc.fleetManager.activeSelf);
 
-		Do(host, "UIFunctions.DismissShipyardError", "UIFunctions.NextShip", "DynamicCampaign.currentRenown = 15599", "UIFunctions.BuyShipConfirm");
+		Do(host, "UIFunctions.DismissShipyardError");
+		Assert.True(dc.fleetManager.activeSelf && !dc.dialogueErrorBox.activeSelf);	// the shipyard back, the error gone
+		Do(host, "UIFunctions.NextShip", "DynamicCampaign.currentRenown = 15599", "UIFunctions.BuyShipConfirm");
 		Assert.Equal("", dc.availableDate.Text);
 		Assert.Equal("Insufficient Renown", ui.shipyardError.Text);
 		int ships = dc.GetNumberInGroup(dc.playerShipClasses);

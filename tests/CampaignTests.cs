@@ -37,7 +37,9 @@ public class CampaignTests
 		Assert.Equal(10, mm.activeRosterChainRNObjects.Length);
 		Do(host, "MissionManager.AddRN", "UIFunctions.NextShip", "UIFunctions.BuyShipConfirm");
 		Assert.Equal("Fleet Full", ui.shipyardError.Text);
-		Do(host, "UIFunctions.DismissShipyardError", "MissionManager.LeaveMissionShipyard");
+		Do(host, "UIFunctions.DismissShipyardError");
+		Assert.True(dc.fleetManager.activeSelf && !dc.dialogueErrorBox.activeSelf);
+		Do(host, "MissionManager.LeaveMissionShipyard");
 
 		// a row pressed twice is yellow: released
 		string released = mm.activeRosterChainRNObjects[0].shipName.Text;

@@ -408,6 +408,7 @@ public partial class UIFunctions : MonoBehaviour {
 	void DismissShipyardError(){
 		if (!warwon){
 			panelManager.BringIn("Fleet Manager");
+			dynamiccampaign.dialogueErrorBox.SetActive(false);
 		}else{
 			
 			//next mission outcome is win;
