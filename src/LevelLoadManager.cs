@@ -297,7 +297,7 @@ public class LevelLoadManager : MonoBehaviour {
 		int[] order = navy == 0 ? database.rnRenderOrder : database.kmRenderOrder;
 		DatabaseShipData data = (navy == 0 ? database.rnDatabaseShipData : database.kmDatabaseShipData)[order[DynamicCampaign.currentShipToRender]];
 		GameDataManager.ActiveShip = data.classID;
-		int instance = uifunctions.dynamiccampaign.currentShipInstance + 50 * uifunctions.dynamiccampaign.nextFifty;
+		int instance = Mathf.Min(uifunctions.dynamiccampaign.currentShipInstance + 50 * uifunctions.dynamiccampaign.nextFifty, data.instancesInClass.Length - 1);	// may still be the pick in the class turned from
 		Vessel preview = BuildVessel(data, navy, instance, 0, false, new Vector3(0f, 1000f, 0f), 150f);
 		GameDataManager.enemyshipsonlevel = new GameObject[] {preview.gameObject};
 		GameDataManager.enemyvesselsonlevel = new Vessel[] {preview};
@@ -377,8 +377,7 @@ public class LevelLoadManager : MonoBehaviour {
 	Vessel BuildVessel(DatabaseShipData data, int navy, int instance, int roster, bool player, Vector3 position, float heading) {
 		float length = data.length / metresPerUnit;
 		float beam = data.beam / metresPerUnit;
-		string shipname = instance >= 0 && instance < data.instancesInClass.Length ? data.instancesInClass[instance] : data.shipclass;
-		GameObject ship = new GameObject(shipname);
+		GameObject ship = new GameObject(data.shipclass);
 		ship.layer = 13;	// the ships' layer, for rays that pick a target
 		Transform root = ship.transform;
 		root.position = position;
@@ -410,7 +409,8 @@ public class LevelLoadManager : MonoBehaviour {
 		shipdata.instanceOfClass = instance;
 		shipdata.rosterIndex = roster;
 		shipdata.shipclass = data.shipclass;
-		shipdata.shipname = shipname;
+		uifunctions.database.InitialiseClassInstance(shipdata, navy, data.shipclass, instance);
+		ship.name = shipdata.shipname;
 		shipdata.shipDesignation = data.shipDesignation;
 		shipdata.length = data.length;
 		shipdata.beam = data.beam;
