@@ -138,9 +138,16 @@ public class LevelLoadManager : MonoBehaviour {
 		StartCoroutine(BeginBattle(initiative == navy));
 	}
 
-	// The first turn, once the vessels have run Start: the side with the initiative moves first.
+	// The first turn, once the vessels have run Start: the guns loaded from the magazines that Start filled,
+	// then the side with the initiative moves first.
 	IEnumerator BeginBattle(bool playerFirst) {
 		yield return null;
+		foreach (Vessel v in tacticalmap.allVesselsList) {
+			LoadBarrels(v.gunSource);
+			if (v.hasSecondaryGuns) {
+				LoadBarrels(v.secondaryGunSource);
+			}
+		}
 		if (!playerFirst) {
 			foreach (Vessel v in GameDataManager.playervesselsonlevel) {
 				v.takenaction = 2;
@@ -286,7 +293,7 @@ public class LevelLoadManager : MonoBehaviour {
 		int[] order = navy == 0 ? database.rnRenderOrder : database.kmRenderOrder;
 		DatabaseShipData data = (navy == 0 ? database.rnDatabaseShipData : database.kmDatabaseShipData)[order[DynamicCampaign.currentShipToRender]];
 		GameDataManager.ActiveShip = data.classID;
-		int instance = uifunctions.dynamiccampaign.currentShipInstance + 50 * uifunctions.dynamiccampaign.nextFifty;
+		int instance = Mathf.Min(uifunctions.dynamiccampaign.currentShipInstance + 50 * uifunctions.dynamiccampaign.nextFifty, data.instancesInClass.Length - 1);	// may still be the pick in the class turned from
 		Vessel preview = BuildVessel(data, navy, instance, 0, false, new Vector3(0f, 1000f, 0f), 150f);
 		GameDataManager.enemyshipsonlevel = new GameObject[] {preview.gameObject};
 		GameDataManager.enemyvesselsonlevel = new Vessel[] {preview};
@@ -366,8 +373,7 @@ public class LevelLoadManager : MonoBehaviour {
 	Vessel BuildVessel(DatabaseShipData data, int navy, int instance, int roster, bool player, Vector3 position, float heading) {
 		float length = data.length / metresPerUnit;
 		float beam = data.beam / metresPerUnit;
-		string shipname = instance >= 0 && instance < data.instancesInClass.Length ? data.instancesInClass[instance] : data.shipclass;
-		GameObject ship = new GameObject(shipname);
+		GameObject ship = new GameObject(data.shipclass);
 		ship.layer = 13;	// the ships' layer, for rays that pick a target
 		Transform root = ship.transform;
 		root.position = position;
@@ -399,7 +405,8 @@ public class LevelLoadManager : MonoBehaviour {
 		shipdata.instanceOfClass = instance;
 		shipdata.rosterIndex = roster;
 		shipdata.shipclass = data.shipclass;
-		shipdata.shipname = shipname;
+		uifunctions.database.InitialiseClassInstance(shipdata, navy, data.shipclass, instance);
+		ship.name = shipdata.shipname;
 		shipdata.shipDesignation = data.shipDesignation;
 		shipdata.length = data.length;
 		shipdata.beam = data.beam;
@@ -584,6 +591,14 @@ public class LevelLoadManager : MonoBehaviour {
 
 		damage.DamageInit();
 		return vessel;
+	}
+
+	// Each mount's barrels loaded from the magazine while it has shells, as TorpedoSource.InitialLoadTubes loads the tubes.
+	static void LoadBarrels(GunSource guns) {
+		for (int i = 0; i < guns.numberOfLoadedBarrels.Length; i++) {
+			guns.numberOfLoadedBarrels[i] = Mathf.Min(guns.numberOfLoadedBarrels[i], guns.ammoShells);
+			guns.ammoShells -= guns.numberOfLoadedBarrels[i];
+		}
 	}
 
 	// Gun mounts with barrels and muzzles: main turrets named gun0.. forward then aft, secondaries gunp / guns.
