@@ -10,6 +10,7 @@ using UnityEngine;
 // input and prints every text on screen that changed, as "name: text".
 //   Object.Method [number]   the message a button sends (a method taking an IUIObject: the control bound to it whose Data is number)
 //   Object.field = value     works a control: a slider's Value, a toggle's state, a text, a drag of a button (or sets a plain value)
+//   Object.field[N] = value  the same for one element of an array
 //   wait S                   runs S seconds of game time
 //   look                     what the 3D view shows: each vessel
 //   # ...                    a comment
@@ -107,10 +108,15 @@ public class Host
 		int dot = target.LastIndexOf('.');
 		GameObject go = Object(target.Substring(0, dot));
 		string field = target.Substring(dot + 1);
+		int bracket = field.IndexOf('[');	// field[N]: one element of an array
+		int index = bracket < 0 ? -1 : int.Parse(field.Substring(bracket + 1).TrimEnd(']'));
+		if (bracket >= 0) field = field.Substring(0, bracket);
 		foreach (Component c in go.GetComponents<Component>()) {
 			FieldInfo f = c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
 			if (f == null) continue;
 			object o = f.GetValue(c);
+			Array array = o as Array;
+			if (index >= 0) o = array.GetValue(index);
 			if (o is UISlider slider) slider.Slide(float.Parse(value, CultureInfo.InvariantCulture));
 			else if (o is UIStateToggleBtn toggle) {
 				if (toggle.controlIsEnabled) toggle.SetToggleState(int.Parse(value));
@@ -118,6 +124,7 @@ public class Host
 			else if (o is SpriteText text) text.Text = value;
 			else if (o is UIButton button && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float by)) Drag(button, by);
 			else if (o is AutoSpriteControlBase control) control.Text = value;
+			else if (index >= 0) array.SetValue(Convert.ChangeType(value, array.GetType().GetElementType(), CultureInfo.InvariantCulture), index);
 			else f.SetValue(c, Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
 			return;
 		}

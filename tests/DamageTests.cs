@@ -82,6 +82,18 @@ public class DamageTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Options, set through the host: with option 9, hits that flood Prinz Eugen past 0.2 make her withdraw; the wind meter shows
+	[Fact]
+	public void WithOption9ADamagedEnemyWithdraws() {
+		Host host = Battle.Mission(7, 0, 1, "Windmeter.windmeterenabled = true", "MissionManager.aidisabledButton = 1");
+		Assert.True(host.scene.Get<LevelLoadManager>().windmeterobject.gameObject.activeInHierarchy);
+		Vessel hood = Battle.Ship("Hood"), eugen = Battle.Ship("Prinz Eugen");
+		Play.Do(host, "GameDataManager.optionsSettings[9] = true");
+		for (int n = 0; n < 20 && !eugen.shipData.disengage; n++) Damage.Shell(host, hood, eugen, Damage.Hull[n % 10], 6f);
+		Assert.True(eugen.shipData.disengage && !eugen.isSinking && eugen.vesselTotalFlooding > 0.2f);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// Fire: a hit sets Cossack's midships afire; at the start of her turns fires spread, after her moves they may go out
 	[Fact]
 	public void FiresStartSpreadAndGoOut() {
