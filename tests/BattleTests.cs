@@ -184,6 +184,19 @@ public class BattleTests
 		Assert.Equal(0f, pow.shipSpeed.z);
 	}
 
+	// Denmark Strait: Hood's rudder follows the slider: hard to starboard in turn 1; in turn 2 the HUD centres the slider
+	[Fact]
+	public void RudderFollowsTheSliderCentredEachTurn() {
+		Host host = Battle.Mission(7);
+		Vessel hood = Battle.Active;
+		Do(host, "UIFunctions.RudderSlider = 1");
+		Assert.Equal(30f, hood.RudderAngle);
+		Battle.Pass(host);
+		Battle.Pass(host);
+		Assert.Same(hood, Battle.Active);
+		Assert.Equal(0f, hood.RudderAngle);
+	}
+
 	// The lesson on movement: Hardy (36 kn) on a clear sea, or with Altmark stopped dead across her bow
 	static Host Lesson() {
 		Host host = Play.Start();

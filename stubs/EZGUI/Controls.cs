@@ -79,20 +79,26 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 public class UISlider : AutoSpriteControlBase
 {
 	float sliderValue;
+	MonoBehaviour scriptWithMethodToInvoke = null;	// set in the inspector (data/): the script whose method is called when the value changes
+	string methodToInvoke = "";
 
-	// 0 to 1
+	// 0 to 1; a value set, by the game or by the player, is told to the delegate and to the inspector's method
 	public float Value
 	{
 		get { return sliderValue; }
-		set { sliderValue = Mathf.Clamp01(value); }
+		set
+		{
+			sliderValue = Mathf.Clamp01(value);
+			ValueChanged();
+			if (scriptWithMethodToInvoke != null)
+				scriptWithMethodToInvoke.gameObject.SendMessage(methodToInvoke);
+		}
 	}
 
 	// stand-in only: the player drags the slider to v
 	public void Slide(float v)
 	{
-		if (!controlIsEnabled)
-			return;
-		Value = v;
-		ValueChanged();
+		if (controlIsEnabled)
+			Value = v;
 	}
 }
