@@ -38,10 +38,8 @@ public class ObjectPoolManager : MonoBehaviour
 				if (body != null) {
 					body.velocity = Vector3.zero;
 				}
-				foreach (MonoBehaviour behaviour in go.GetComponentsInChildren<MonoBehaviour>(true)) {
-					behaviour.started = false;	// Starts again as a fresh object would
-				}
 				go.SetActive(true);
+				go.SendMessage("Start", null, SendMessageOptions.DontRequireReceiver);	// Starts again as a fresh object would
 				return go;
 			}
 		}

@@ -72,7 +72,7 @@ public class Projectile : MonoBehaviour {
 			flareScript.enabled = false;
 		}
 		if (weaponType == 0) {
-			timerProjectile = torpedoSpeed / 6.67f; //first run, as ActivateTorpedo gives each later turn
+			timerProjectile = -1f; //first run: set on the first step, from the speed its launcher gives it
 		}
 		if (trail) {
 			trail.Play();
@@ -137,6 +137,9 @@ public class Projectile : MonoBehaviour {
 	
 	void TorpedoRun () {
 		blastzone.collisionvolume.enabled = false; //closed until the warhead goes off
+		if (timerProjectile == -1f) {
+			timerProjectile = torpedoSpeed / 6.67f; //first run, as ActivateTorpedo gives each later turn
+		}
 		
 		if (alreadyHit > 0 && explodeSprite < 100) { //100 = dud
 			Detonate();

@@ -30,8 +30,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool started;
-
 		// Runs the routine at once up to its first yield, then from the player loop
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
 	}

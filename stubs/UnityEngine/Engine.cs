@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> scene = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();	// Start has run
 		internal static long frame;
 
 		// Exceptions thrown by Start, updates and coroutines: logged and the loop goes on, as in Unity
@@ -33,6 +34,7 @@ namespace UnityEngine
 			}
 			scene.Clear();
 			behaviours.Clear();
+			started.Clear();
 			Coroutine.Clear();
 			frame = 0;
 			Time.time = 0f;
@@ -57,6 +59,7 @@ namespace UnityEngine
 			Coroutine.RunAll();
 			Call(LateUpdate);
 			behaviours.RemoveAll(b => b.destroyed || !b.go.inScene);
+			started.RemoveWhere(b => b.destroyed || !b.go.inScene);
 		}
 
 		public static void Run(float seconds) {
@@ -71,15 +74,15 @@ namespace UnityEngine
 			int count = behaviours.Count;
 			for (int i = 0; i < count; i++) {
 				MonoBehaviour b = behaviours[i];
-				if (!b.started && Live(b)) {
-					b.started = true;
+				if (!started.Contains(b) && Live(b)) {
+					started.Add(b);
 					Run(b, Start);
 				}
 			}
 			count = behaviours.Count;
 			for (int i = 0; i < count; i++) {
 				MonoBehaviour b = behaviours[i];
-				if (b.started && Live(b)) Run(b, which);
+				if (started.Contains(b) && Live(b)) Run(b, which);
 			}
 		}
 

@@ -63,7 +63,7 @@ namespace UnityEngine
 			foreach (object clone in map.Values)
 				if (clone is GameObject g) Engine.AddToScene(g);
 			foreach (object clone in map.Values)
-				if (clone is MonoBehaviour mb) { mb.started = false; Engine.Track(mb); }
+				if (clone is MonoBehaviour mb) Engine.Track(mb);
 			return (Object)map[original];
 		}
 
