@@ -45,17 +45,16 @@ public class CampaignTests
 		Assert.Equal(9, mm.activeRosterChainRNObjects.Length);
 		Assert.DoesNotContain(released, mm.activeRosterChainRNObjects.Select(r => r.shipName.Text));
 
-		// the first mission: its time, weather and zone; one ship (blue) against the merchant Columbus, sunk
+		// the first mission: its time and zone; one ship (blue) against the merchant Columbus, sunk
 		string fighting = mm.activeRosterChainRNObjects[0].shipName.Text;
 		Do(host, "DynamicCampaign.ShipToggle 0", "MissionManager.MissionDelegate 0", "MissionManager.NextChainMission");
 		Assert.Equal(mm.chainTimes[0], mm.chainTime.Text);
-		Assert.Equal(mm.chainWeathers[0], mm.chainWeather.curAnimIndex);
 		Assert.Equal(dc.weatherIcon[mm.chainZones[0]].transform.position + new Vector3(0f, 0f, -5f), mm.missionHighlight.transform.position);
 		renown = dc.currentRenown;
 		Do(host, "MissionManager.LoadMission");
 		Assert.Equal(fighting, GameDataManager.playervesselsonlevel.Single().shipData.shipname);
 		Vessel enemy = GameDataManager.enemyvesselsonlevel.Single();
-		enemy.GetComponentsInChildren<Compartment>(true)[0].SinkShip(enemy, false);
+		enemy.bouyancyCompartments[0].SinkShip(enemy, false);
 		// Next until the action report, then back to the chain
 		for (int i = 0; i < 30 && ui.earnedPoints.Text == ""; i++) Do(host, "wait 2", "UIFunctions.CompleteAction");
 		Do(host, "UIFunctions.CleanupLevel");

@@ -176,10 +176,10 @@ public static class Damage
 	// A shell from the firing ship into that part of the target, level from its side just above the waterline
 	public static Compartment Shell(Host host, Vessel firer, Vessel target, string part, float calibre) {
 		UIFunctions ui = host.scene.Get<UIFunctions>();
-		Compartment c = target.GetComponentsInChildren<Compartment>(true).First(x => x.name == part);
+		Compartment c = target.gameObject.GetComponentsInChildren<Compartment>(true).First(x => x.name == part);
 		Vector3 side = target.transform.right * (c.transform.localPosition.x < 0 ? -1f : 1f);
 		Vector3 at = new Vector3(c.transform.position.x, target.transform.position.y + 0.025f, c.transform.position.z), from = at + side * 0.5f + Vector3.up * 0.01f;
-		GameObject shell = ObjectPoolManager.CreatePooled(firer.whichNavy == 0 ? ui.alliesProjectile : ui.axisProjectile, from, Quaternion.LookRotation(at - from));
+		GameObject shell = ObjectPoolManager.CreatePooled(firer.whichNavy == 0 ? ui.alliesProjectile : ui.axisProjectile, from, Quaternion.LookRotation(at - from, Vector3.up));
 		shell.rigidbody.velocity = (at - from).normalized * 10f;
 		Projectile p = shell.GetComponent<Projectile>();
 		p.projectileCalibre = calibre;

@@ -70,7 +70,7 @@ public class DatabaseTests
 
 		GameObject blast = Play.Spawned(() => db.CreateMagazineExplosion(at, "BB", "King George V"));
 		Assert.Equal(new Vector3(100f, 1000f, 200f), blast.transform.position);
-		Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 30f, 0f), blast.transform.rotation) < 0.01f);
+		Assert.True(Play.Angle(Quaternion.Euler(0f, 30f, 0f), blast.transform.rotation) < 0.01f);
 
 		UnityEngine.Random.InitState(7);
 		Assert.Equal(new[] { "secondary0", "secondary1" }, Seen(() => db.CreateSecondaryEffect(at, "SS", false)));

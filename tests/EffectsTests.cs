@@ -83,7 +83,7 @@ public class EffectsTests
 	public void WindmeterTurnsWithCameraAndWind() {
 		Host host = Play.Start();
 		Windmeter meter = host.scene.Get<LevelLoadManager>().windmeterobject;
-		Windmeter[] parts = meter.GetComponentsInChildren<Windmeter>(true);
+		Windmeter[] parts = meter.gameObject.GetComponentsInChildren<Windmeter>(true);
 		Windmeter tilt = parts.Single(w => w.yrotation), turn = parts.Single(w => w.xrotation);
 		HUDOn(host);
 		Windmeter.windmeterenabled = true;
@@ -93,12 +93,12 @@ public class EffectsTests
 		ManualCameraZoom.y = 40f;
 		meter.Start();
 		Engine.Frame();
-		Assert.True(Quaternion.Angle(Quaternion.Euler(-40f, 0f, 0f), tilt.transform.rotation) < 0.01f);
-		Assert.True(Quaternion.Angle(Quaternion.Euler(0f, -80f, 0f), turn.transform.localRotation) < 0.01f);
+		Assert.True(Play.Angle(Quaternion.Euler(-40f, 0f, 0f), tilt.transform.rotation) < 0.01f);
+		Assert.True(Play.Angle(Quaternion.Euler(0f, -80f, 0f), turn.transform.localRotation) < 0.01f);
 		Assert.Equal(Color.red, turn.windmeter.Color);
 		ManualCameraZoom.y = 10f;
 		Engine.Frame();
-		Assert.True(Quaternion.Angle(Quaternion.Euler(-20f, 0f, 0f), tilt.transform.rotation) < 0.01f);
+		Assert.True(Play.Angle(Quaternion.Euler(-20f, 0f, 0f), tilt.transform.rotation) < 0.01f);
 
 		Windmeter.windmeterenabled = false;
 		meter.Start();

@@ -41,6 +41,14 @@ public static class Play
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Degrees between two rotations, and the shortest turn from one heading to another (-180 to 180)
+	public static float Angle(Quaternion a, Quaternion b) {
+		float d = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
+		return d > 0.999999f ? 0f : (float)(Math.Acos(d) * 360.0 / Math.PI);
+	}
+
+	public static float Delta(float from, float to) { return ((to - from) % 360f + 540f) % 360f - 180f; }
+
 	// Whether the screen has shown that text
 	public static bool Shown(Host host, string text) { return host.output.ToString().Contains(text); }
 

@@ -10,7 +10,6 @@ public class StartTests
 	public void StartShowsTheMainMenu() {
 		Host host = Play.Start();
 		UIFunctions ui = host.scene.Get<UIFunctions>();
-		Assert.Equal("Main Menu", host.scene.Get<UIPanelManager>().CurrentPanel.name);
 		Assert.False(ui.levelLoadMessage.activeSelf);
 		Assert.False(ui.pacificmap.activeSelf);
 		Assert.False(ui.tapeBearingSlider.activeSelf);

@@ -16,12 +16,12 @@ public class ViewTests
 		Do(host, "UIFunctions.binoculars = 1", "UIFunctions.ZoomViewButton", "ManualCameraZoom.x = 90");
 		Assert.True(ui.binocularMask.activeSelf && ui.zoomToggle.gameObject.activeSelf && !GameDataManager.followIJN);
 		Assert.Equal(0f, Vector3.Distance(new Vector3(ship.position.x, 1000.2f, ship.position.z), camera.position), 3);
-		Assert.Equal(new Vector2(90f, 15f), new Vector2(camera.eulerAngles.y, camera.camera.fieldOfView));
+		Assert.Equal(new Vector2(90f, 15f), new Vector2(camera.eulerAngles.y, ui.MainCamera.camera.fieldOfView));
 		Do(host, "UIFunctions.zoomToggle = 3", "UIFunctions.ZoomView");
-		Assert.Equal(1.875f, camera.camera.fieldOfView);
+		Assert.Equal(1.875f, ui.MainCamera.camera.fieldOfView);
 
 		Do(host, "UIFunctions.CancelZoom");
-		Assert.Equal(30f, camera.camera.fieldOfView);
+		Assert.Equal(30f, ui.MainCamera.camera.fieldOfView);
 		Assert.False(ui.binocularMask.activeSelf || ui.zoomToggle.gameObject.activeSelf || !GameDataManager.followIJN || ManualCameraZoom.underwater);
 		Vector3 orbit = ship.position + Quaternion.Euler(ManualCameraZoom.y, 90f, 0f) * new Vector3(0f, 0f, -ManualCameraZoom.distance);
 		Assert.Equal(0f, Vector3.Distance(orbit, camera.position), 3);
@@ -35,7 +35,7 @@ public class ViewTests
 		UIFunctions ui = host.scene.Get<UIFunctions>();
 		Transform ship = GameDataManager.playervesselsonlevel[0].transform, z24 = GameDataManager.enemyvesselsonlevel[1].transform;
 		Vector3 d = z24.position - ship.position;
-		float bearing = (Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg + 360f) % 360f;
+		float bearing = ((float)System.Math.Atan2(d.x, d.z) * Mathf.Rad2Deg + 360f) % 360f;
 		Do(host, "GameDataManager.CurrentAction = 0", "UIFunctions.SwitchToGuns", "UIFunctions.binoculars = 1", "UIFunctions.ZoomViewButton",
 			"ManualCameraZoom.x = " + bearing.ToString(CultureInfo.InvariantCulture), "UIFunctions.SetBearingToView", "UIFunctions.SetWeaponsToTarget");
 		Assert.Equal(string.Format("{0:0.0}$", bearing - ship.eulerAngles.y), ui.HeadingDisplay[1].Text);

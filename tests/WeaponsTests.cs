@@ -104,7 +104,7 @@ public class WeaponsTests
 		Battle.Aim(host, liberty);
 		string info = host.scene.Get<UIFunctions>().targetInfo.Text;
 		int at = info.IndexOf("Torp. ") + 6;
-		float solution = Mathf.DeltaAngle(0f, float.Parse(info.Substring(at, info.IndexOf('$', at) - at), CultureInfo.InvariantCulture));
+		float solution = Play.Delta(0f, float.Parse(info.Substring(at, info.IndexOf('$', at) - at), CultureInfo.InvariantCulture));
 		foreach (float bearing in new[] { solution, solution + 15f }) {
 			Battle.Drag(host, bearing, true);
 			host.Do("UIFunctions.MarkTorpedo");
@@ -113,8 +113,8 @@ public class WeaponsTests
 		host.Do("UIFunctions.TorpedoesAway");
 		Engine.Run(2f);
 		Projectile hit = tubes.torpedoesInWater[0], miss = tubes.torpedoesInWater[1];
-		Assert.InRange(Mathf.DeltaAngle(u30.transform.eulerAngles.y + solution, hit.transform.eulerAngles.y), -5f, 5f);
-		Assert.InRange(Mathf.DeltaAngle(hit.transform.eulerAngles.y + 15f, miss.transform.eulerAngles.y), -5f, 5f);
+		Assert.InRange(Play.Delta(u30.transform.eulerAngles.y + solution, hit.transform.eulerAngles.y), -5f, 5f);
+		Assert.InRange(Play.Delta(hit.transform.eulerAngles.y + 15f, miss.transform.eulerAngles.y), -5f, 5f);
 		Battle.Turn(host);
 		Assert.True(liberty.vesselTotalDamage > 0.1f);
 		Assert.True(tubes.torpedoSlotsUsed[0] && !hit.gameObject.activeSelf);
@@ -255,7 +255,7 @@ public static class Battle
 	// The view turned onto the target, "bearing to view", and the ray that takes the target
 	public static void Aim(Host host, Vessel target) {
 		Vector3 d = target.transform.position - Active.transform.position;
-		host.Do("ManualCameraZoom.x = " + (Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg).ToString(CultureInfo.InvariantCulture));
+		host.Do("ManualCameraZoom.x = " + ((float)Math.Atan2(d.x, d.z) * Mathf.Rad2Deg).ToString(CultureInfo.InvariantCulture));
 		host.Do("UIFunctions.SetBearingToView");
 		host.Do("UIFunctions.GetRayInfo");
 	}

@@ -31,7 +31,7 @@ public class UIPanel : MonoBehaviour
 public class UIPanelManager : MonoBehaviour
 {
 	public UIPanel initialPanel;	// brought in when the scene starts
-	public UIPanel CurrentPanel { get; private set; }
+	UIPanel currentPanel;
 
 	void Start()
 	{
@@ -49,10 +49,10 @@ public class UIPanelManager : MonoBehaviour
 		}
 		if (panel == null)
 			return;
-		if (CurrentPanel != null && CurrentPanel != panel)
-			CurrentPanel.Dismiss();
+		if (currentPanel != null && currentPanel != panel)
+			currentPanel.Dismiss();
 		panel.BringIn();
-		CurrentPanel = panel;
+		currentPanel = panel;
 	}
 
 	public void BringInImmediate(string panelName)
@@ -62,8 +62,8 @@ public class UIPanelManager : MonoBehaviour
 
 	public void DismissImmediate()
 	{
-		if (CurrentPanel != null)
-			CurrentPanel.Dismiss();
-		CurrentPanel = null;
+		if (currentPanel != null)
+			currentPanel.Dismiss();
+		currentPanel = null;
 	}
 }

@@ -1,10 +1,9 @@
-// Stand-in for the EZ GUI library: SpriteRoot (colour, hidden) and PackedSprite (records the animation played).
+// Stand-in for the EZ GUI library: SpriteRoot (holds its colour) and PackedSprite; nothing is drawn or animated.
 using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour
 {
 	public Color color = Color.white;
-	public bool hidden;	// stand-in only: what Hide set
 
 	public Color Color
 	{
@@ -19,16 +18,12 @@ public class SpriteRoot : MonoBehaviour
 
 	public void Hide(bool tf)
 	{
-		hidden = tf;
 	}
 }
 
 public class PackedSprite : SpriteRoot
 {
-	public int curAnimIndex = -1;	// stand-in only: the animation last played, -1 before any
-
 	public void PlayAnim(int index)
 	{
-		curAnimIndex = index;
 	}
 }

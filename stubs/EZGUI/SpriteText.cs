@@ -1,10 +1,9 @@
-// Stand-in for the EZ GUI library: SpriteText, a text on screen (holds its string and colour).
+// Stand-in for the EZ GUI library: SpriteText, a text on screen (holds its string; its colour is not drawn).
 using UnityEngine;
 
 public class SpriteText : MonoBehaviour
 {
 	public string text = "";
-	public Color color = Color.white;
 
 	public string Text
 	{
@@ -14,6 +13,5 @@ public class SpriteText : MonoBehaviour
 
 	public void SetColor(Color c)
 	{
-		color = c;
 	}
 }

@@ -17,20 +17,17 @@ namespace UnityEngine
 			}
 		}
 
-		// The last address asked for (no browser here).
-		public static string lastURL { get; private set; }
-
+		// No browser here: the address is printed.
 		public static void OpenURL(string url) {
-			lastURL = url;
 			Console.WriteLine("OpenURL: " + url);
 		}
 	}
 
-	public enum ScreenOrientation { LandscapeLeft, AutoRotation }
+	public enum ScreenOrientation { AutoRotation }
 
 	public static class Screen
 	{
-		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+		public static ScreenOrientation orientation;
 	}
 
 	// No touches or keys: the host drives buttons by message.
@@ -55,8 +52,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 }

@@ -15,11 +15,9 @@ namespace UnityEngine
 		public bool active { get { return go.active; } set { go.active = value; } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 
 		// Old shortcuts
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
-		public Camera camera { get { return go.camera; } }
 		public AudioSource audio { get { return go.audio; } }
 	}
 

@@ -36,10 +36,7 @@ namespace UnityEngine
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 
-		// The last clip played once.
-		public AudioClip lastOneShot { get; private set; }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public class AudioListener : Behaviour

@@ -5,8 +5,7 @@ namespace UnityEngine
 {
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
-		public const float Rad2Deg = 180f / PI;
+		public const float Rad2Deg = 57.29578f;
 
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
@@ -20,7 +19,6 @@ namespace UnityEngine
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Atan(float f) { return (float)Math.Atan(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
 		// Round halves to even, as Unity does
 		public static float Round(float f) { return (float)Math.Round(f); }
@@ -28,13 +26,5 @@ namespace UnityEngine
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-
-		// t wrapped into 0..length
-		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-		// Shortest signed difference between two angles in degrees, -180..180
-		public static float DeltaAngle(float current, float target) {
-			float d = Repeat(target - current, 360f);
-			return d > 180f ? d - 360f : d;
-		}
 	}
 }

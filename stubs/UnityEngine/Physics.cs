@@ -7,10 +7,8 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity; // world space, radians per second
-		public float mass = 1;
-		public float drag;
-		public float angularDrag = 0.05f;
+		Vector3 angularVelocity; // world space, radians per second
+		const float angularDrag = 0.05f; // a body of unit mass, no linear drag
 		public bool useGravity = true;
 		public bool isKinematic;
 		public Vector3 centerOfMass; // relative to the transform's position and rotation
@@ -34,11 +32,11 @@ namespace UnityEngine
 				force = torque = Vector3.zero;
 				return;
 			}
-			Vector3 acceleration = force / mass;
+			Vector3 acceleration = force;
 			if (useGravity)
 				acceleration += Physics.gravity;
-			velocity = (velocity + acceleration * dt) * Mathf.Max(0, 1 - drag * dt);
-			float inertia = mass * 2 * Mathf.Max(extents.sqrMagnitude, 1e-4f) / 9;
+			velocity = velocity + acceleration * dt;
+			float inertia = 2 * Mathf.Max(extents.sqrMagnitude, 1e-4f) / 9;
 			angularVelocity = (angularVelocity + torque / inertia * dt) * Mathf.Max(0, 1 - angularDrag * dt);
 			if (angularVelocity.magnitude > 7)
 				angularVelocity = angularVelocity.normalized * 7;
@@ -77,15 +75,14 @@ namespace UnityEngine
 		}
 	}
 
+	// Centred on its transform.
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 	}
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 	}
 
@@ -127,13 +124,13 @@ namespace UnityEngine
 				Vector3 scale = t.lossyScale;
 				Vector3 extents;
 				if (c is SphereCollider sphere) {
-					center = t.TransformPoint(sphere.center);
+					center = t.position;
 					radius = Mathf.Abs(sphere.radius) * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
 					extents = new Vector3(radius, radius, radius);
 				} else {
 					BoxCollider box = c as BoxCollider;
 					Vector3 size = box == null ? Vector3.zero : box.size;
-					center = t.TransformPoint(box == null ? Vector3.zero : box.center);
+					center = t.position;
 					axes = new Vector3[] { t.right, t.up, t.forward };
 					half = new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)) * 0.5f;
 					extents = Vector3.zero;

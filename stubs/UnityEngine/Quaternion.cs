@@ -53,12 +53,6 @@ namespace UnityEngine
 
 		static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-		// Angle in degrees between two rotations
-		public static float Angle(Quaternion a, Quaternion b) {
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)(Math.Acos(d) * 2.0 * 180.0 / Math.PI);
-		}
-
 		static Quaternion Normalize(Quaternion q) {
 			float m = (float)Math.Sqrt(Dot(q, q));
 			return m < 1e-12f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
@@ -92,8 +86,6 @@ namespace UnityEngine
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1 + d));
 		}
-
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		// z axis along forward, y axis as near to upwards as it can be
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {

@@ -1,10 +1,8 @@
-// Stand-in for Unity (UnityEngine): Rect, e.g. a camera's viewport.
+// Stand-in for Unity (UnityEngine): Rect, a camera's viewport (nothing is drawn: it keeps no values).
 namespace UnityEngine
 {
 	public struct Rect
 	{
-		public float x, y, width, height;
-
-		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public Rect(float x, float y, float width, float height) { }
 	}
 }
