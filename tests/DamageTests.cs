@@ -82,6 +82,18 @@ public class DamageTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Options, set through the host: with option 9, hits that flood Prinz Eugen past 0.2 make her withdraw; the wind meter shows
+	[Fact]
+	public void WithOption9ADamagedEnemyWithdraws() {
+		Host host = Battle.Mission(7, 0, 1, "Windmeter.windmeterenabled = true", "MissionManager.aidisabledButton = 1");
+		Assert.True(host.scene.Get<LevelLoadManager>().windmeterobject.gameObject.activeInHierarchy);
+		Vessel hood = Battle.Ship("Hood"), eugen = Battle.Ship("Prinz Eugen");
+		Play.Do(host, "GameDataManager.optionsSettings[9] = true");
+		for (int n = 0; n < 20 && !eugen.shipData.disengage; n++) Damage.Shell(host, hood, eugen, Damage.Hull[n % 10], 6f);
+		Assert.True(eugen.shipData.disengage && !eugen.isSinking && eugen.vesselTotalFlooding > 0.2f);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// Fire: a hit sets Cossack's midships afire; at the start of her turns fires spread, after her moves they may go out
 	[Fact]
 	public void FiresStartSpreadAndGoOut() {
@@ -176,10 +188,10 @@ public static class Damage
 	// A shell from the firing ship into that part of the target, level from its side just above the waterline
 	public static Compartment Shell(Host host, Vessel firer, Vessel target, string part, float calibre) {
 		UIFunctions ui = host.scene.Get<UIFunctions>();
-		Compartment c = target.GetComponentsInChildren<Compartment>(true).First(x => x.name == part);
+		Compartment c = target.gameObject.GetComponentsInChildren<Compartment>(true).First(x => x.name == part);
 		Vector3 side = target.transform.right * (c.transform.localPosition.x < 0 ? -1f : 1f);
 		Vector3 at = new Vector3(c.transform.position.x, target.transform.position.y + 0.025f, c.transform.position.z), from = at + side * 0.5f + Vector3.up * 0.01f;
-		GameObject shell = ObjectPoolManager.CreatePooled(firer.whichNavy == 0 ? ui.alliesProjectile : ui.axisProjectile, from, Quaternion.LookRotation(at - from));
+		GameObject shell = ObjectPoolManager.CreatePooled(firer.whichNavy == 0 ? ui.alliesProjectile : ui.axisProjectile, from, Quaternion.LookRotation(at - from, Vector3.up));
 		shell.rigidbody.velocity = (at - from).normalized * 10f;
 		Projectile p = shell.GetComponent<Projectile>();
 		p.projectileCalibre = calibre;

@@ -15,11 +15,9 @@ namespace UnityEngine
 		public bool active { get { return go.active; } set { go.active = value; } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 
 		// Old shortcuts
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
-		public Camera camera { get { return go.camera; } }
 		public AudioSource audio { get { return go.audio; } }
 	}
 
@@ -30,8 +28,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool started;
-
 		// Runs the routine at once up to its first yield, then from the player loop
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
 	}
