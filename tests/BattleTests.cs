@@ -139,9 +139,11 @@ public class BattleTests
 
 		Do(host, "UIFunctions.DismissShipyardError");
 		Assert.True(dc.fleetManager.activeSelf && !dc.dialogueErrorBox.activeSelf);	// the shipyard back, the error gone
+		Assert.False(ui.shipyardError.gameObject.activeInHierarchy);	// the text stands in the box
 		Do(host, "UIFunctions.NextShip", "DynamicCampaign.currentRenown = 15599", "UIFunctions.BuyShipConfirm");
 		Assert.Equal("", dc.availableDate.Text);
 		Assert.Equal("Insufficient Renown", ui.shipyardError.Text);
+		Assert.True(ui.shipyardError.gameObject.activeInHierarchy);	// shown again with the box
 		int ships = dc.GetNumberInGroup(dc.playerShipClasses);
 		Do(host, "UIFunctions.DismissShipyardError", "DynamicCampaign.currentRenown = 15600", "UIFunctions.BuyShipConfirm");
 		Assert.Equal("Purchase BB Queen Elizabeth\nfor 15,600 Renown?", ui.buyShipConfirm.Text);
