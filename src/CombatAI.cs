@@ -143,7 +143,7 @@ public class CombatAI : MonoBehaviour {
 		}
 		if ((hunted || activeVessel.shipData.disengage) && depth < 3) {
 			uifunctions.DiveSub(activeVessel);
-		} else if (!hunted && depth > 1) {
+		} else if (!hunted && !activeVessel.shipData.disengage && depth > 1) {
 			uifunctions.SurfaceSub(activeVessel);
 		}
 	}

@@ -591,8 +591,8 @@ public class DynamicCampaign : MonoBehaviour {
 			if (row == null) {
 				return;
 			}
-			playerShipToggles[row.shipIndex] = 1 - playerShipToggles[row.shipIndex];
-			toggle.SetColor((playerShipToggles[row.shipIndex] == 1) ? colorYellow : colorGray);
+			playerShipToggles[row.fleetSlot] = 1 - playerShipToggles[row.fleetSlot];
+			toggle.SetColor((playerShipToggles[row.fleetSlot] == 1) ? colorYellow : colorGray);
 			return;
 		}
 		MissionManager mm = uifunctions.missionmanager;

@@ -83,7 +83,7 @@ public class Projectile : MonoBehaviour {
 		if (flare) {
 			return;
 		}
-		if (!shellbox.enabled && !detonated && (firingVessel == null || Vector3.Distance(transform.position, firingVessel.transform.position) > armDistance)) {
+		if (!shellbox.enabled && !detonated && !runEnded && (firingVessel == null || Vector3.Distance(transform.position, firingVessel.transform.position) > armDistance)) {
 			shellbox.enabled = true;
 		}
 		

@@ -119,6 +119,13 @@ public class WeaponsTests
 		Assert.True(liberty.vesselTotalDamage > 0.1f);
 		Assert.True(tubes.torpedoSlotsUsed[0] && !hit.gameObject.activeSelf);
 		Assert.True(Vector3.Distance(miss.transform.position, u30.transform.position) > Vector3.Distance(liberty.transform.position, u30.transform.position));
+		// a hull over the torpedo waiting for the next turn's run does not set it off
+		Vector3 was = liberty.transform.position;
+		float damage = liberty.vesselTotalDamage;
+		liberty.transform.position = new Vector3(miss.transform.position.x, was.y, miss.transform.position.z);
+		Engine.Run(1f);
+		Assert.True(miss.gameObject.activeSelf && miss.alreadyHit == 0 && liberty.vesselTotalDamage == damage);
+		liberty.transform.position = was;
 		Battle.Pass(host);
 		Assert.True(tubes.torpedoSlotsUsed[1] && !miss.gameObject.activeSelf);
 		Assert.Empty(Engine.Errors);

@@ -743,8 +743,8 @@ public class MissionManager : MonoBehaviour {
 					p.shipToggle.gameObject.SetActive(true);
 					p.shipToggle2.gameObject.SetActive(false);
 					p.shipToggle.SetColor(colorBlue);
-					p.shipToggle2.Data = index;
-					p.shipToggle2.SetValueChangedDelegate(dynamiccampaign.ShipToggle);
+					p.shipToggle.Data = index;
+					p.shipToggle.SetValueChangedDelegate(dynamiccampaign.ShipToggle);
 					chainrn.AddItem(p.gameObject);
 					index++;
 					index2++;

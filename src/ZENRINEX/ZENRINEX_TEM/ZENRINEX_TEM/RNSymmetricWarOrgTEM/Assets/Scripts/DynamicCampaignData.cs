@@ -169,8 +169,13 @@ public class DynamicCampaignData : MonoBehaviour {
 			bf.Binder=new CampaignDataBinder();
 			FileStream file=File.Open(Application.persistentDataPath+saveFile,FileMode.Open);
 			
-			CampaignSaveData csd=(CampaignSaveData)bf.Deserialize(file);
-			file.Close();
+			CampaignSaveData csd;
+			try{
+				csd=(CampaignSaveData)bf.Deserialize(file);
+			}
+			finally{
+				file.Close();
+			}
 						
 			dynamicCampaign.campaignTurn=csd.campaignTurn;
 			dynamicCampaign.campaignOver=csd.campaignOver;
@@ -323,8 +328,13 @@ public class DynamicCampaignData : MonoBehaviour {
 			bf.Binder=new CampaignDataBinder();
 			FileStream file=File.Open(Application.persistentDataPath+saveFile,FileMode.Open);
 
-			ChainSaveData csd=(ChainSaveData)bf.Deserialize(file);
-			file.Close();
+			ChainSaveData csd;
+			try{
+				csd=(ChainSaveData)bf.Deserialize(file);
+			}
+			finally{
+				file.Close();
+			}
 						
 			dynamicCampaign.currentRenown=(int)csd.currentRenown;
 
@@ -397,8 +407,13 @@ public class DynamicCampaignData : MonoBehaviour {
 			bf.Binder=new CampaignDataBinder();
 			FileStream file=File.Open(Application.persistentDataPath+saveFile,FileMode.Open);
 			
-			CampaignCompletedData ccd=(CampaignCompletedData)bf.Deserialize(file);
-			file.Close();
+			CampaignCompletedData ccd;
+			try{
+				ccd=(CampaignCompletedData)bf.Deserialize(file);
+			}
+			finally{
+				file.Close();
+			}
 
 			GameDataManager.rnChainComplete=ccd.rnChainComplete;
 			GameDataManager.kmChainComplete=ccd.kmChainComplete;
