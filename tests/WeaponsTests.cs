@@ -39,6 +39,28 @@ public class WeaponsTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Hood fires at Bismarck a salvo short, then one over: the splash history shows both, the earlier one too
+	[Fact]
+	public void SplashHistoryShowsEachSalvoAtTheTarget() {
+		Host host = Battle.Mission(7);
+		Vessel bismarck = Battle.Ship("Bismarck");
+		float[] fired = new float[2];
+		for (int salvo = 0; salvo < 2; salvo++) {
+			Battle.Move(host);
+			Battle.Aim(host, bismarck);
+			fired[salvo] = Battle.Elevation(host) + (salvo == 0 ? -2f : 2f);
+			Battle.Drag(host, fired[salvo]);
+			host.Do("UIFunctions.DoAction");
+			Battle.Until(() => Battle.Active.name == "Prince of Wales", 30);
+			Battle.Pass(host);
+		}
+		Battle.Move(host);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		foreach (float e in fired)
+			Assert.Contains(ui.splashReadout, r => r.gameObject.activeSelf && r.Text == e.ToString("0.0", CultureInfo.InvariantCulture));
+		Assert.Empty(Engine.Errors);
+	}
+
 	// North Cape: dead ahead no secondary mount bears (a mistake the HUD tells); on the target's bearing one side fires
 	[Fact]
 	public void SecondariesFireOnlyFromTheSideThatBears() {

@@ -497,87 +497,90 @@ public partial class UIFunctions: MonoBehaviour
 			int shotsfired = gunSource.shotsfired;
 			if (shotsfired >= 0)
 			{
-				if (shotsfired <= gunSource.shotsfired && gunSource.targetFiredAt[shotsfired] == this.currentTarget.shipData.shipname)
+				for (; shotsfired >= 0; shotsfired--)
 				{
-					float splashRange = gunSource.shotHistory[shotsfired].y;
-					float offset = splashRange - targetDistance;
-					if (offset > 4f)
+					if (shotsfired <= gunSource.shotsfired && gunSource.targetFiredAt[shotsfired] == this.currentTarget.shipData.shipname)
 					{
-						if (!hasSplash[4])
+						float splashRange = gunSource.shotHistory[shotsfired].y;
+						float offset = splashRange - targetDistance;
+						if (offset > 4f)
 						{
-							splashOffsets[4] = offset;
-							splashElevations[4] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[4] = true;
+							if (!hasSplash[4])
+							{
+								splashOffsets[4] = offset;
+								splashElevations[4] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[4] = true;
+							}
+							else if (offset < splashOffsets[4])
+							{
+								splashOffsets[4] = offset;
+								splashElevations[4] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[4] = true;
+							}
 						}
-						else if (offset < splashOffsets[4])
+						else if (offset > 2f)
 						{
-							splashOffsets[4] = offset;
-							splashElevations[4] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[4] = true;
+							if (!hasSplash[3])
+							{
+								splashOffsets[3] = offset;
+								splashElevations[3] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[3] = true;
+							}
+							else if (offset < splashOffsets[3])
+							{
+								splashOffsets[3] = offset;
+								splashElevations[3] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[3] = true;
+							}
 						}
-					}
-					else if (offset > 2f)
-					{
-						if (!hasSplash[3])
+						else if (offset <= 2f && offset >= -2f)
 						{
-							splashOffsets[3] = offset;
-							splashElevations[3] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[3] = true;
+							if (offset < 0f)
+							{
+								offset *= -1f;
+							}
+							if (!hasSplash[2])
+							{
+								splashOffsets[2] = offset;
+								splashElevations[2] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[2] = true;
+							}
+							else if (offset < splashOffsets[2])
+							{
+								splashOffsets[2] = offset;
+								splashElevations[2] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[2] = true;
+							}
 						}
-						else if (offset < splashOffsets[3])
+						else if (offset < -4f)
 						{
-							splashOffsets[3] = offset;
-							splashElevations[3] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[3] = true;
+							if (!hasSplash[0])
+							{
+								splashOffsets[0] = offset;
+								splashElevations[0] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[0] = true;
+							}
+							else if (offset < splashOffsets[0])
+							{
+								splashOffsets[0] = offset;
+								splashElevations[0] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[0] = true;
+							}
 						}
-					}
-					else if (offset <= 2f && offset >= -2f)
-					{
-						if (offset < 0f)
+						else if (offset < -2f)
 						{
-							offset *= -1f;
-						}
-						if (!hasSplash[2])
-						{
-							splashOffsets[2] = offset;
-							splashElevations[2] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[2] = true;
-						}
-						else if (offset < splashOffsets[2])
-						{
-							splashOffsets[2] = offset;
-							splashElevations[2] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[2] = true;
-						}
-					}
-					else if (offset < -4f)
-					{
-						if (!hasSplash[0])
-						{
-							splashOffsets[0] = offset;
-							splashElevations[0] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[0] = true;
-						}
-						else if (offset < splashOffsets[0])
-						{
-							splashOffsets[0] = offset;
-							splashElevations[0] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[0] = true;
-						}
-					}
-					else if (offset < -2f)
-					{
-						if (!hasSplash[1])
-						{
-							splashOffsets[1] = offset;
-							splashElevations[1] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[1] = true;
-						}
-						else if (offset < splashOffsets[1])
-						{
-							splashOffsets[1] = offset;
-							splashElevations[1] = gunSource.shotHistory[shotsfired].x;
-							hasSplash[1] = true;
+							if (!hasSplash[1])
+							{
+								splashOffsets[1] = offset;
+								splashElevations[1] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[1] = true;
+							}
+							else if (offset < splashOffsets[1])
+							{
+								splashOffsets[1] = offset;
+								splashElevations[1] = gunSource.shotHistory[shotsfired].x;
+								hasSplash[1] = true;
+							}
 						}
 					}
 				}
