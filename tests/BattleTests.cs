@@ -198,6 +198,19 @@ public class BattleTests
 		Assert.Equal(0f, pow.shipSpeed.z);
 	}
 
+	// Denmark Strait: Hood's action bar stepped on twice, then back once: the action picked stands, and the bar goes on from it
+	[Fact]
+	public void PreviousActionOnTheBarStands() {
+		Host host = Battle.Mission(7);
+		Battle.Move(host);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		Do(host, "UIFunctions.NextAction", "UIFunctions.NextAction", "UIFunctions.GetAction -1");
+		Assert.Equal(1, GameDataManager.CurrentAction);
+		Assert.Equal("15\" Main Battery HE", ui.ActionDisplayBar[0].Text);
+		Do(host, "UIFunctions.GetAction -1", "UIFunctions.NextAction");
+		Assert.Equal(1, GameDataManager.CurrentAction);
+	}
+
 	// Denmark Strait: Hood's rudder follows the slider: hard to starboard in turn 1; in turn 2 the HUD centres the slider
 	[Fact]
 	public void RudderFollowsTheSliderCentredEachTurn() {

@@ -744,6 +744,7 @@ public partial class UIFunctions : MonoBehaviour
 			{
 				if(activeVessel.capableactions[actionorder[slot]])
 				{
+					activeVessel.lastActionTaken = actionorder[slot];
 					break;
 				}
 			}
