@@ -719,7 +719,7 @@ public partial class UIFunctions : MonoBehaviour
 				}
 			}
 		}
-		else if (!GameDataManager.missionMode && !GameDataManager.chainMode)
+		else if (!GameDataManager.missionMode && !GameDataManager.chainMode && (text == "Sunk" || text == "Scuttled"))
 		{
 			if (currentVessel.whichNavy == GameDataManager.playerNavy)
 			{

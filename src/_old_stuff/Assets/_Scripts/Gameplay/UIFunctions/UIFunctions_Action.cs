@@ -268,7 +268,7 @@ public partial class UIFunctions : MonoBehaviour {
 						Vector2 dcDetonationDepth = GetASWDepth();
 						Vector3 spawnPosition = new Vector3(asw_marker.transform.position.x, dcDetonationDepth.y, asw_marker.transform.position.z);
 						GameObject activeDepthCharge = allies_SquidArray;
-						activeDepthCharge = ObjectPoolManager.CreatePooled(activeDepthCharge, asw_marker.transform.position, Quaternion.identity);
+						activeDepthCharge = ObjectPoolManager.CreatePooled(activeDepthCharge, spawnPosition, Quaternion.identity);
 						activeDepthCharge.transform.rotation = Quaternion.Slerp(activeDepthCharge.transform.rotation, Quaternion.Euler(0, activeVesselObj.transform.eulerAngles.y, 0), 1f);
 						Projectile_DepthCharge activeDepthChargeScript = activeDepthCharge.GetComponent<Projectile_DepthCharge>();
 						activeDepthChargeScript.dcExplodeDepth = dcDetonationDepth.x;
