@@ -169,6 +169,36 @@ public class WeaponsTests
 		Assert.Empty(Engine.Errors);
 	}
 
+	// Two U-boats, the first deep: the sonar's longer reach for it does not carry to the second, at periscope depth 40 units off
+	[Fact]
+	public void SonarReachForADeepBoatDoesNotCarryToTheNext() {
+		Host host = Battle.Mission(0, 0, 1, "MissionManager.AddRN", "DynamicCampaign.currentShipToRender = 32", "UIFunctions.NextShip", "MissionManager.AddShip",
+			"MissionManager.AddKM", "DynamicCampaign.currentShipToRender = 15", "UIFunctions.NextShip", "MissionManager.AddShip", "MissionManager.AddShip");
+		Vessel deep = GameDataManager.enemyvesselsonlevel[0], near = GameDataManager.enemyvesselsonlevel[1];
+		Vector3 at = Battle.Active.transform.position;
+		deep.submarineFunctions.currentDepth = 2;
+		near.transform.position = new Vector3(at.x + 40f, near.transform.position.y, at.z);
+		near.detected = false;
+		host.Do("UIFunctions.SonarCheck");
+		Assert.True(near.submerged && Vector3.Distance(at, deep.transform.position) > 50f);
+		Assert.False(near.detected);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// A U-boat at periscope depth far off: its range error is that of a surfaced boat (only within 10 units is it less)
+	[Fact]
+	public void ASubmergedTargetBeyondShortRangeKeepsItsRangeError() {
+		Host host = Battle.Custom(33, 16, 0);
+		UIFunctions ui = host.scene.Get<UIFunctions>();
+		Vessel corvette = Battle.Active, u30 = GameDataManager.enemyvesselsonlevel[0];
+		Assert.True(u30.submerged && Vector3.Distance(corvette.transform.position, u30.transform.position) > 15f);
+		UnityEngine.Random.InitState(2);
+		float submerged = ui.CalculateSolutionModifier(corvette, u30, 0f);
+		u30.submerged = false;
+		UnityEngine.Random.InitState(2);
+		Assert.Equal(ui.CalculateSolutionModifier(corvette, u30, 0f), submerged);
+	}
+
 	// Hood makes smoke on its move: the screen is laid (and the ship seen); the next move without the order stops it
 	[Fact]
 	public void SmokeIsLaidOnTheMoveOrderAndStopsWithout() {

@@ -182,7 +182,7 @@ public partial class UIFunctions : MonoBehaviour
 		}
 		if (degreestotarget > 180f)
 		{
-			degreestotarget = -1f * (degreestotarget - 180f - 180f);
+			degreestotarget -= 360f;
 		}
 		return degreestotarget;
 	}
@@ -218,7 +218,7 @@ public partial class UIFunctions : MonoBehaviour
 		{
 			num *= 2f;
 		}
-		return degreesHeading;
+		return degreesHeading + num;
 	}
 
 	public void InitialiseEndOfLevel()

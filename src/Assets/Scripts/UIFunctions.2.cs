@@ -747,6 +747,7 @@ public partial class UIFunctions : MonoBehaviour
 		{
 			if(combatai.enemyVessels[l].submerged == true)
 			{
+				extendedRange = 30f;
 				if(combatai.enemyVessels[l].submarineFunctions.currentDepth > 1)
 				{
 					extendedRange +=20;
@@ -931,7 +932,7 @@ public partial class UIFunctions : MonoBehaviour
 			}
 		}
 		
-		float totaldistortion = distancemodifier + weathermodifier + y2 + bonusmodifier;
+		float totaldistortion = distancemodifier + weathermodifier + Mathf.Abs(y) / 10f + bonusmodifier;
 		if(totaldistortion > 0.1f)
 		{
 			totaldistortion = 0.1f;

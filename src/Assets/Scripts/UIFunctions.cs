@@ -90,7 +90,7 @@ public partial class UIFunctions : MonoBehaviour
 			activeVessel.aheadModifier = 0.3f;
 		}
 		
-		if (activeVessel.aheadModifier < 0f)
+		if (activeVessel.aheadModifier == 0f)
 		{
 			activeVessel.aheadtimer = 0f;
 		}

@@ -499,7 +499,7 @@ public partial class UIFunctions : MonoBehaviour {
 				f = shipdata.lastRangeGiven;
 			}
 			else {
-				f = GetModifiedDistance(f, shipdata.parentVessel.wakebones[0].transform.localEulerAngles.y/10, shipdata.parentVessel.damagesystem.isSmoking, shipdata.isIlluminated);
+				f = GetModifiedDistance(f, shipdata.parentVessel.wakebones[0].transform.localEulerAngles.y, shipdata.parentVessel.damagesystem.isSmoking, shipdata.isIlluminated);
 				shipdata.lastRangeGiven = f;
 			}
 

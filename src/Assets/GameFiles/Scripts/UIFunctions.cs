@@ -58,7 +58,7 @@ public partial class UIFunctions : MonoBehaviour {
 			else if(GameDataManager.playervesselsonlevel [GameDataManager.activePlayerSlot].turnsOnTarget == 4) {
 				addition += "++++ ";
 			}
-			else {
+			else if(GameDataManager.playervesselsonlevel [GameDataManager.activePlayerSlot].turnsOnTarget > 4) {
 				addition += "+++++ ";
 			}
 		}
@@ -411,7 +411,7 @@ public partial class UIFunctions : MonoBehaviour {
 		if (activeVessel.submerged) {
 			distancemodifier = distancemodifier * 2.0f;}
 		//submerged target
-		if (targetVessel.submerged && rangeError < 10f) {
+		if (targetVessel.submerged && Vector3.Distance (activeVessel.transform.position, targetVessel.transform.position) < 10f) {
 			distancemodifier = distancemodifier / 5.0f;}
 
 		distancemodifier = UnityEngine.Random.Range(-1.0f * distancemodifier, distancemodifier);
