@@ -323,6 +323,7 @@ public class DamageSystem : MonoBehaviour
 		if (!parentVessel.isSubmarine && !fires[fireNumber].isPlaying)
 		{
 			isBurning = true;
+			firesBurning[fireNumber] = true;
 			fires[fireNumber].Play();
 			
 			if (!fireSound.isPlaying)
@@ -427,21 +428,25 @@ public class DamageSystem : MonoBehaviour
 				if (fire.name == "fire1" && !fires[1].isPlaying)
 				{
 					fires[1].Play();
+					firesBurning[1] = true;
 					noFireOut = true;
 				}
 				else if (fire.name == "fire3" && !fires[1].isPlaying)
 				{
 					fires[1].Play();
+					firesBurning[1] = true;
 					noFireOut = true;
 				}
 				else if (Random.value < 0.5f && !fires[0].isPlaying)
 				{
 					fires[0].Play();
+					firesBurning[0] = true;
 					noFireOut = true;
 				}
 				else if (!fires[2].isPlaying)
 				{
 					fires[2].Play();
+					firesBurning[2] = true;
 					noFireOut = true;
 				}
 			}
@@ -489,7 +494,7 @@ public class DamageSystem : MonoBehaviour
 			}
 		}
 		
-		VesselStillBurning();
+		isBurning = VesselStillBurning();
 	}
 	
 	public void CheckSmokeScreenHeight()
@@ -501,6 +506,7 @@ public class DamageSystem : MonoBehaviour
 	{
 		for (int i = 0; i < firesBurning.Length; i++)
 		{
+			firesBurning[i] = on;
 			if (on)
 				fires[i].Play();
 			else

@@ -94,10 +94,13 @@ public class DamageTests
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Fire: a hit sets Cossack's midships afire; at the start of her turns fires spread, after her moves they may go out
-	[Fact]
-	public void FiresStartSpreadAndGoOut() {
-		Host host = Damage.Battle(2, 24);
+	// Fire: a hit sets Cossack's midships afire; at the start of her turns fires spread, after her moves they may go out;
+	// she is burning, with its sound, while a fire burns
+	[Theory]
+	[InlineData(24)]
+	[InlineData(4)]
+	public void FiresStartSpreadAndGoOut(int seed) {
+		Host host = Damage.Battle(2, seed);
 		Vessel cossack = Battle.Ship("Cossack"), altmark = Battle.Ship("Altmark");
 		ParticleSystem[] fires = cossack.damagesystem.fires;
 		for (int n = 0; n < 12 && !cossack.damagesystem.isBurning; n++) Damage.Shell(host, altmark, cossack, new[] { "21", "31", "41" }[n % 3], 6f);
@@ -106,6 +109,7 @@ public class DamageTests
 		for (int turn = 0; turn < 12 && fires.Any(f => f.isPlaying); turn++) {
 			Battle.Pass(host);
 			most = Mathf.Max(most, fires.Count(f => f.isPlaying));
+			Assert.Equal(fires.Any(f => f.isPlaying), cossack.damagesystem.isBurning && cossack.damagesystem.fireSound.isPlaying);
 		}
 		Assert.True(most > lit);
 		Assert.False(fires.Any(f => f.isPlaying) || cossack.damagesystem.isBurning);
