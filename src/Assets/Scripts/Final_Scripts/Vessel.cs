@@ -1124,7 +1124,7 @@ public void CameraShipSelection() {
 				
 				*/
 				if (aheadtimer == 0f) {
-					translateLocalValue = (-1 + Telegraphvalue) / 4f * shipSpeed.y; //4 = number of speeds
+					translateLocalValue = (-2 + Telegraphvalue) / 3f * shipSpeed.y; //3 = number of speeds ahead
 					translateLocalValue *= aheadModifier;
 					translateLocalValue = (translateLocalValue + shipSpeed.z + shipSpeed.z)/ 3;
 					
