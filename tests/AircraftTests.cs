@@ -170,7 +170,7 @@ public class AircraftTests
 		Engine.Run(4f);
 		Do(host, "GameDataManager.CurrentAction = 17", "UIFunctions.DoAction");
 		Assert.True(Shown(host, "USNactionTextlocal: Flight Deck not clear"));
-		ark.damagesystem.isBurning = true;
+		ark.damagesystem.SetFire(1, true);
 		Do(host, "GameDataManager.CurrentAction = 16", "UIFunctions.DoAction");
 		Assert.True(Shown(host, "USNactionTextlocal: Air Operations suspended"));
 		Assert.Equal(new[] { 1, 0, 0 }, ark.airwingsource.airWingStatus);
