@@ -534,7 +534,7 @@ public class Vessel : MonoBehaviour {
 				}
 				
 				if (thisshipspersistence[25] == -10) {
-					damagesystem.DestroySensor(0);
+					damagesystem.DestroySensor(2);
 					damagesystem.damageArrayValues[5] = -10;
 					damagesystem.damageArrayValues[8] = -10;
 				}
@@ -715,10 +715,10 @@ public class Vessel : MonoBehaviour {
 		bbb *= shipSpeed.z / (shipSpeed.x / 10);
 		
 		if (bbb > 0) {
-			engineSound.volume = bbb / 2;
 			if (submerged) {
 				bbb /= 2;
 			}
+			engineSound.volume = bbb / 2;
 			if (!engineSound.isPlaying) {
 				engineSound.Play();
 			}
@@ -1388,6 +1388,7 @@ public void CameraShipSelection() {
 			} else {
 				shipData.collidedVessel.shipData.collidedVessel = null;
 				shipData.collidedVessel = null;
+				return 0;
 			}
 			
 			if (collisionangle > -90 && collisionangle < 90) {

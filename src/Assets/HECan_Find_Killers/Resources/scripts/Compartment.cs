@@ -574,7 +574,7 @@ public class Compartment : MonoBehaviour
 				}
 			}
 		if (blasthitscript.parentprojectile.weaponType==0)
-			{if (this.compartmentType!=0)
+			{if ((this.compartmentType!=0)&&(this.compartmentType!=6))
 				{projectileDamageValue/=2f;}
 			else
 				{if (this.compartmentType==6)
@@ -1005,7 +1005,7 @@ public class Compartment : MonoBehaviour
 		vesselToSink.damagesystem.sinkingBubbles.Play();
 		
 		if (UnityEngine.Random.value<0.3f)
-			{this.isCapsizing=true;
+			{vesselToSink.isCapsizing=true;
 			for (int i=0; i < vesselToSink.bouyancyCompartments.Length; i++)
 				{vesselToSink.bouyancyCompartments[i].sinkRate*=Random.Range(0.1f,0.25f);
 				}
@@ -1061,7 +1061,7 @@ public class Compartment : MonoBehaviour
 				}
 			}
 
-		if (!activeVessel.shipData.scuttled)
+		if (!vesselToSink.shipData.scuttled)
 			{if (explosion || !vesselToSink.damagesystem.destroyedMesh)
 				{vesselToSink.uifunctions.database.CreateMagazineExplosion(biggestCompartment.transform.position,vesselToSink.shipData.shipDesignation,vesselToSink.shipData.shipclass);
 				if (!vesselToSink.damagesystem.destroyedMesh)
