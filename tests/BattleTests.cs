@@ -159,7 +159,7 @@ public class BattleTests
 		Assert.Equal("Ship already in Fleet or Sunk", ui.shipyardError.Text);
 	}
 
-	// Custom battle of King George V and Prince of Wales: telegraph, rudder, a move each, a second move at full ahead that rams
+	// Custom battle of King George V and Prince of Wales: telegraph, rudder, a move each, a second move that rams
 	[Fact]
 	public void ShipsSteerMoveAndRam() {
 		Host host = Play.Start();
@@ -175,10 +175,10 @@ public class BattleTests
 		Assert.Equal(30f, kgv.RudderAngle);
 		Vector3 from = kgv.transform.position, still = pow.transform.position;
 		Do(host, "UIFunctions.DoAction", "wait 4");
-		// half ahead from 21 kn: 20.2 kn (2.02 units) a turn, hard to starboard: 24.8 degrees
+		// 21 kn (2.1 units) a turn, hard to starboard: 25.6 degrees
 		Vector3 to = kgv.transform.position;
-		Assert.InRange(kgv.transform.eulerAngles.y, 24.3f, 25.3f);
-		Assert.InRange(Vector3.Distance(from, to), 1.95f, 2.03f);
+		Assert.InRange(kgv.transform.eulerAngles.y, 25.1f, 26.1f);
+		Assert.InRange(Vector3.Distance(from, to), 2.02f, 2.1f);
 		Assert.Equal(1, kgv.vesselNumberofMoves);
 		Assert.Equal(new Vector2(to.x, to.z), kgv.vesselPositionHistory[1]);
 		Assert.Equal(still, pow.transform.position);
@@ -186,11 +186,11 @@ public class BattleTests
 		Do(host, "GameDataManager.CurrentAction = 23", "UIFunctions.DoAction", "wait 2",
 			"UIFunctions.RudderSlider = 0", "UIFunctions.SolutionUpdate", "UIFunctions.DoAction", "wait 4",
 			"GameDataManager.CurrentAction = 23", "UIFunctions.DoAction", "wait 4");
-		Assert.InRange(pow.transform.eulerAngles.y, 334.7f, 335.7f);
+		Assert.InRange(pow.transform.eulerAngles.y, 333.9f, 334.9f);
 		Assert.Equal(0f, kgv.vesselTotalDamage);
-		Do(host, "UIFunctions.IncreaseTelegraph", "UIFunctions.RudderSlider = 1", "UIFunctions.SolutionUpdate", "UIFunctions.DoAction", "wait 4",
+		Do(host, "UIFunctions.RudderSlider = 1", "UIFunctions.SolutionUpdate", "UIFunctions.DoAction", "wait 4",
 			"GameDataManager.CurrentAction = 23", "UIFunctions.DoAction", "wait 2",
-			"UIFunctions.IncreaseTelegraph", "UIFunctions.RudderSlider = 0", "UIFunctions.SolutionUpdate", "UIFunctions.DoAction", "wait 4");
+			"UIFunctions.RudderSlider = 0", "UIFunctions.SolutionUpdate", "UIFunctions.DoAction", "wait 4");
 		Assert.Same(pow, kgv.shipData.collidedVessel);
 		Assert.Same(kgv, pow.shipData.collidedVessel);
 		Assert.True(kgv.vesselTotalDamage > 0f && pow.vesselTotalDamage > 0f);
@@ -218,7 +218,7 @@ public class BattleTests
 		return host;
 	}
 
-	// The telegraph stops at full astern; a move there still carries her way ahead: 1.0 units where half ahead gives 2.7;
+	// The telegraph stops at full astern; a move there still carries her way ahead: 1.2 units where half ahead gives 2.7;
 	// the position history keeps the last 39 positions
 	[Fact]
 	public void FullAsternCarriesWayAndHistoryKeepsTheLast39() {
@@ -229,8 +229,8 @@ public class BattleTests
 		Assert.Equal(new Vector3(-4.22f, 4.54f + 9.08f * -3f, 0f), host.scene.Get<UIFunctions>().telegraphMarker.localPosition);
 		Vector3 from = hardy.transform.position;
 		Do(host, "UIFunctions.DoAction", "wait 4");
-		Assert.InRange(hardy.transform.position.z - from.z, 0.97f, 1.0f);
-		Assert.Equal(1.0f, hardy.shipSpeed.z, 4);
+		Assert.InRange(hardy.transform.position.z - from.z, 1.17f, 1.2f);
+		Assert.Equal(1.2f, hardy.shipSpeed.z, 4);
 		for (int i = 1; i <= 40; i++) {
 			hardy.transform.position = new Vector3(i, 1000f, 0f);
 			hardy.SaveShipPosition();
@@ -240,7 +240,7 @@ public class BattleTests
 		Assert.Equal(new Vector2(40f, 0f), hardy.vesselPositionHistory[39]);
 	}
 
-	// Stop takes her way off: from 27 kn, 18 kn after a move, then 12; slow astern, 4 kn
+	// Stop takes her way off: from 27 kn, 18 kn after a move, then 12; slow astern, 5 kn
 	[Fact]
 	public void StopTakesTheWayOff() {
 		Host host = Lesson();
@@ -251,7 +251,7 @@ public class BattleTests
 		Do(host, "GameDataManager.CurrentAction = -1", "UIFunctions.DoAction", "wait 4");
 		Assert.Equal(1.2f, hardy.shipSpeed.z, 4);
 		Do(host, "UIFunctions.DecreaseTelegraph", "GameDataManager.CurrentAction = -1", "UIFunctions.DoAction", "wait 4");
-		Assert.Equal(0.4f, hardy.shipSpeed.z, 4);
+		Assert.Equal(0.5f, hardy.shipSpeed.z, 4);
 	}
 
 	// A ship that rams one stopped dead: both damaged, the rammer stopped at the impact and held there after

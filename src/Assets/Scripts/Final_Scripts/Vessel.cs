@@ -1124,7 +1124,7 @@ public void CameraShipSelection() {
 				
 				*/
 				if (aheadtimer == 0f) {
-					translateLocalValue = (-2 + Telegraphvalue) / 3f * shipSpeed.y; //3 = number of speeds ahead
+					translateLocalValue = (-1 + Telegraphvalue - (Telegraphvalue < 3 ? 1 : 0)) / 4f * shipSpeed.y; //4 = number of speeds; stop (2) gives none
 					translateLocalValue *= aheadModifier;
 					translateLocalValue = (translateLocalValue + shipSpeed.z + shipSpeed.z)/ 3;
 					
