@@ -231,7 +231,7 @@ public class BattleTests
 		return host;
 	}
 
-	// The telegraph stops at full astern; a move there still carries her way ahead: 1.5 units where half ahead gives 2.7;
+	// The telegraph stops at full astern; a move there still carries her way ahead: 1.2 units where half ahead gives 2.7;
 	// the position history keeps the last 39 positions
 	[Fact]
 	public void FullAsternCarriesWayAndHistoryKeepsTheLast39() {
@@ -242,8 +242,8 @@ public class BattleTests
 		Assert.Equal(new Vector3(-4.22f, 4.54f + 9.08f * -3f, 0f), host.scene.Get<UIFunctions>().telegraphMarker.localPosition);
 		Vector3 from = hardy.transform.position;
 		Do(host, "UIFunctions.DoAction", "wait 4");
-		Assert.InRange(hardy.transform.position.z - from.z, 1.47f, 1.5f);
-		Assert.Equal(1.5f, hardy.shipSpeed.z, 4);
+		Assert.InRange(hardy.transform.position.z - from.z, 1.17f, 1.2f);
+		Assert.Equal(1.2f, hardy.shipSpeed.z, 4);
 		for (int i = 1; i <= 40; i++) {
 			hardy.transform.position = new Vector3(i, 1000f, 0f);
 			hardy.SaveShipPosition();
@@ -251,6 +251,20 @@ public class BattleTests
 		Assert.Equal(39, hardy.vesselNumberofMoves);
 		Assert.Equal(new Vector2(1f, 0f), hardy.vesselPositionHistory[0]);
 		Assert.Equal(new Vector2(40f, 0f), hardy.vesselPositionHistory[39]);
+	}
+
+	// Stop takes her way off: from 27 kn, 18 kn after a move, then 12; slow astern, 5 kn
+	[Fact]
+	public void StopTakesTheWayOff() {
+		Host host = Lesson();
+		Vessel hardy = GameDataManager.playervesselsonlevel[0];
+		Do(host, "UIFunctions.DecreaseTelegraph", "UIFunctions.DecreaseTelegraph", "UIFunctions.DoAction", "wait 4");
+		Assert.Equal(2, hardy.Telegraphvalue);
+		Assert.Equal(1.8f, hardy.shipSpeed.z, 4);
+		Do(host, "GameDataManager.CurrentAction = -1", "UIFunctions.DoAction", "wait 4");
+		Assert.Equal(1.2f, hardy.shipSpeed.z, 4);
+		Do(host, "UIFunctions.DecreaseTelegraph", "GameDataManager.CurrentAction = -1", "UIFunctions.DoAction", "wait 4");
+		Assert.Equal(0.5f, hardy.shipSpeed.z, 4);
 	}
 
 	// A ship that rams one stopped dead: both damaged, the rammer stopped at the impact and held there after
