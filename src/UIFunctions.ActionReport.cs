@@ -1,4 +1,3 @@
-using RealNavyObjectList;
 using System;
 using UnityEngine;
 

@@ -1,9 +1,5 @@
 using UnityEngine;
 using System;
-using System.Security.Cryptography;
-using FoW;
-using UnityEngine.SocialPlatforms;
-using EVP;
 
 public partial class UIFunctions : MonoBehaviour {
 
