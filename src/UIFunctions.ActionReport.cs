@@ -50,50 +50,50 @@ public partial class UIFunctions : MonoBehaviour
 		Vessel vessel = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot];
 		GameDataManager.CurrentAction = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].lastActionTaken;
 		GameDataManager.freeLookMode = 1;
-		int i2 = -1;
-		Vessel vessel2;
+		int enemySlot = -1;
+		Vessel enemyVessel;
 		for (int j = 0; j < GameDataManager.enemyNumberofShips; j++)
 		{
-			vessel2 = GameDataManager.enemyvesselsonlevel[j];
-			if (!vessel2.isSinking && !vessel2.isCapsizing && vessel2.takenaction < 2)
+			enemyVessel = GameDataManager.enemyvesselsonlevel[j];
+			if (!enemyVessel.isSinking && !enemyVessel.isCapsizing && enemyVessel.takenaction < 2)
 			{
-				i2 = j;
+				enemySlot = j;
 				break;
 			}
 		}
 		if (CheckIfPlayersTurn())
 		{
-			i2 = -1;
+			enemySlot = -1;
 		}
-		if (i2 != -1)
+		if (enemySlot != -1)
 		{
 			if (!combatai.enemytorpchecked && CheckAllLiveTorpedoes(false))
 			{
 				return;
 			}
-			vessel2 = GameDataManager.enemyvesselsonlevel[i2];
-			vessel2.takenaction++;
+			enemyVessel = GameDataManager.enemyvesselsonlevel[enemySlot];
+			enemyVessel.takenaction++;
 			if (ManualCameraZoom.binoculars)
 			{
 				CancelZoom();
 			}
 			if (GameDataManager.followIJN)
 			{
-				Transform target = vessel2.transform;
-				ManualCameraZoom.minDistance = vessel2.shipData.cameraDistance;
+				Transform target = enemyVessel.transform;
+				ManualCameraZoom.minDistance = enemyVessel.shipData.cameraDistance;
 				ManualCameraZoom.target = target;
-				if (GameDataManager.followIJNAutoRotate && vessel2.takenaction == 1)
+				if (GameDataManager.followIJNAutoRotate && enemyVessel.takenaction == 1)
 				{
-					directionFinder.transform.position = vessel2.transform.position;
+					directionFinder.transform.position = enemyVessel.transform.position;
 					directionFinder.transform.LookAt(vessel.transform.position);
 					ManualCameraZoom.x = directionFinder.transform.eulerAngles.y;
 				}
 			}
-			if (GameDataManager.enemyvesselsonlevel[i2].takenaction == 1)
+			if (GameDataManager.enemyvesselsonlevel[enemySlot].takenaction == 1)
 			{
-				GameDataManager.enemyvesselsonlevel[i2].damagesystem.CheckFireSecondaries();
+				GameDataManager.enemyvesselsonlevel[enemySlot].damagesystem.CheckFireSecondaries();
 			}
-			StartCoroutine(combatai.EnemyResponse(GameDataManager.enemyvesselsonlevel[i2], 1f, i2));
+			StartCoroutine(combatai.EnemyResponse(GameDataManager.enemyvesselsonlevel[enemySlot], 1f, enemySlot));
 			if (MissionManager.noAI)
 			{
 				return;
@@ -148,10 +148,10 @@ public partial class UIFunctions : MonoBehaviour
 				GameDataManager.freeLookMode = 2;
 				for (int j = 0; j < GameDataManager.enemyNumberofShips; j++)
 				{
-					vessel2 = GameDataManager.enemyvesselsonlevel[j];
-					if (!vessel2.shipData.disengaged)
+					enemyVessel = GameDataManager.enemyvesselsonlevel[j];
+					if (!enemyVessel.shipData.disengaged)
 					{
-						vessel2.takenaction = 0;
+						enemyVessel.takenaction = 0;
 					}
 					combatai.enemytorpchecked = false;
 				}
