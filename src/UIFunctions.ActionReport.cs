@@ -285,12 +285,12 @@ public partial class UIFunctions : MonoBehaviour
 				actionReportRosterObjects[l].statusPointsAxis.Text = GetShipStatus(GameDataManager.playervesselsonlevel[l], true);
 			}
 		}
-		int num = GameDataManager.playerNumberofShips;
-		if (GameDataManager.enemyNumberofShips > num)
+		int rowCount = GameDataManager.playerNumberofShips;
+		if (GameDataManager.enemyNumberofShips > rowCount)
 		{
-			num = GameDataManager.enemyNumberofShips;
+			rowCount = GameDataManager.enemyNumberofShips;
 		}
-		for (int m = 0; m < num; m++)
+		for (int m = 0; m < rowCount; m++)
 		{
 			actionReportList.AddItem(actionReportRosterObjects[m].gameObject);
 			actionReportRosterObjects[m].gameObject.SetActive(true);
@@ -306,12 +306,12 @@ public partial class UIFunctions : MonoBehaviour
 		totalPoints.gameObject.SetActive(false);
 		if (!GameDataManager.missionMode)
 		{
-			int num2 = (gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk) / GameDataManager.playerNumberofShips;
+			int xpShare = (gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk) / GameDataManager.playerNumberofShips;
 			foreach (Vessel vessel in GameDataManager.playervesselsonlevel)
 			{
 				if (this.dynamiccampaign.playerShipClasses[vessel.shipData.rosterIndex] != -1)
 				{
-					this.dynamiccampaign.playerXP[vessel.shipData.rosterIndex] += num2;
+					this.dynamiccampaign.playerXP[vessel.shipData.rosterIndex] += xpShare;
 				}
 				if (this.dynamiccampaign.playerXP[vessel.shipData.rosterIndex] > 200001f)
 				{
@@ -332,26 +332,26 @@ public partial class UIFunctions : MonoBehaviour
 			this.previousTotal.Text = "Best";
 			this.earnedText.Text = "Earned";
 			this.totalPoints.Text = string.Format("{0:#,0}", this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying]);
-			int num4 = gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk;
-			this.totalChain.Text = string.Format("{0:#,0}", num4);
-			int num3 = num4 - (int)this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying];
-			if (num3 < 0)
+			int chainTonnage = gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk;
+			this.totalChain.Text = string.Format("{0:#,0}", chainTonnage);
+			int renownEarned = chainTonnage - (int)this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying];
+			if (renownEarned < 0)
 			{
-				num3 = 0;
+				renownEarned = 0;
 			}
 			if (gamedatamanager.optionsSettings[4])
 			{
-				num3 /= 2;
+				renownEarned /= 2;
 			}
-			this.dynamiccampaign.currentRenown += num3;
-			if (num4 > this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying])
+			this.dynamiccampaign.currentRenown += renownEarned;
+			if (chainTonnage > this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying])
 			{
-				this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying] = num4;
+				this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying] = chainTonnage;
 			}
 			this.missionmanager.chainRenownText.Text = "Renown " + string.Format("{0:#,0}", this.dynamiccampaign.currentRenown);
-			this.earnedPoints.Text = string.Format("{0:#,0}", num3);
-			float num5 = (float)num4 / (float)this.missionmanager.chainZoneTonnage[MissionManager.chainPlaying];
-			if (num5 >= 1f)
+			this.earnedPoints.Text = string.Format("{0:#,0}", renownEarned);
+			float tonnageShare = (float)chainTonnage / this.missionmanager.chainZoneTonnage[MissionManager.chainPlaying];
+			if (tonnageShare >= 1f)
 			{
 				this.victoryStars[0].gameObject.SetActive(true);
 				this.victoryStars[1].gameObject.SetActive(true);
@@ -361,13 +361,13 @@ public partial class UIFunctions : MonoBehaviour
 					this.warwon = true;
 				}
 			}
-			else if (num5 >= 0.66f)
+			else if (tonnageShare >= 0.66f)
 			{
 				this.victoryStars[0].gameObject.SetActive(false);
 				this.victoryStars[1].gameObject.SetActive(true);
 				this.victoryStars[2].gameObject.SetActive(true);
 			}
-			else if (num5 >= 0.33f)
+			else if (tonnageShare >= 0.33f)
 			{
 				this.victoryStars[0].gameObject.SetActive(true);
 				this.victoryStars[1].gameObject.SetActive(false);
