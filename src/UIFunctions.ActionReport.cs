@@ -481,10 +481,9 @@ public partial class UIFunctions : MonoBehaviour
 	private string GetShipStatus(Vessel currentVessel, bool playernavy)
 	{
 		string text = string.Empty;
-		float num = currentVessel.vesselTotalDamage;
-		float num2 = 0f;
-		num2 = ((currentVessel.whichNavy != 0) ? this.database.kmDatabaseShipData[currentVessel.shipData.classID].displacement : this.database.rnDatabaseShipData[currentVessel.shipData.classID].displacement);
-		float num3 = 3f;
+		float damage = currentVessel.vesselTotalDamage;
+		float tonnage = ((currentVessel.whichNavy != 0) ? this.database.kmDatabaseShipData[currentVessel.shipData.classID].displacement : this.database.rnDatabaseShipData[currentVessel.shipData.classID].displacement);
+		float maxDamage = 3f;
 		if (currentVessel.shipData.isMerchant && this.killAllMerhcants)
 		{
 			currentVessel.isSinking = true;
@@ -500,41 +499,41 @@ public partial class UIFunctions : MonoBehaviour
 				}
 				if (currentVessel.shipData.shipDesignation != "MS")
 				{
-					this.gamedatamanager.totalplayertonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayertonnagesunk += (int)tonnage;
 				}
 				else
 				{
-					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)tonnage;
 				}
 			}
 			else if (currentVessel.shipData.shipDesignation != "MS")
 			{
-				this.gamedatamanager.totalenemytonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemytonnagesunk += (int)tonnage;
 			}
 			else
 			{
-				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)tonnage;
 			}
 		}
-		else if (num == 0f)
+		else if (damage == 0f)
 		{
 			text = string.Empty;
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
-		else if (num < num3 / 4f)
+		else if (damage < maxDamage / 4f)
 		{
 			text = "Light";
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
-		else if (num < num3 / 2f)
+		else if (damage < maxDamage / 2f)
 		{
 			text = "Medium";
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
-		else if (num < num3)
+		else if (damage < maxDamage)
 		{
 			text = "Heavy";
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
 		else
 		{
@@ -543,20 +542,20 @@ public partial class UIFunctions : MonoBehaviour
 			{
 				if (currentVessel.shipData.shipDesignation != "MS")
 				{
-					this.gamedatamanager.totalplayertonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayertonnagesunk += (int)tonnage;
 				}
 				else
 				{
-					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)tonnage;
 				}
 			}
 			else if (currentVessel.shipData.shipDesignation != "MS")
 			{
-				this.gamedatamanager.totalenemytonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemytonnagesunk += (int)tonnage;
 			}
 			else
 			{
-				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)tonnage;
 			}
 		}
 		if (!GameDataManager.missionMode && currentVessel.shipData.shipDesignation != "MS" && !GameDataManager.chainMode)
@@ -566,7 +565,7 @@ public partial class UIFunctions : MonoBehaviour
 				if (currentVessel.whichNavy == GameDataManager.playerNavy)
 				{
 					this.dynamiccampaign.pShipsSunk++;
-					this.dynamiccampaign.pShipTons += (int)num2;
+					this.dynamiccampaign.pShipTons += (int)tonnage;
 					this.dynamiccampaign.playerShipClasses[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.playerShipLocations[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.playerXP[currentVessel.shipData.rosterIndex] = 0f;
@@ -593,7 +592,7 @@ public partial class UIFunctions : MonoBehaviour
 				else
 				{
 					this.dynamiccampaign.eShipsSunk++;
-					this.dynamiccampaign.eShipTons += (int)num2;
+					this.dynamiccampaign.eShipTons += (int)tonnage;
 					this.dynamiccampaign.enemyShipClasses[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.enemyShipLocations[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.enemyInFormationWith[currentVessel.shipData.rosterIndex] = -1;
@@ -723,12 +722,12 @@ public partial class UIFunctions : MonoBehaviour
 			if (currentVessel.whichNavy == GameDataManager.playerNavy)
 			{
 				this.dynamiccampaign.pMerchantsSunk++;
-				this.dynamiccampaign.pMerchantTons += (int)num2;
+				this.dynamiccampaign.pMerchantTons += (int)tonnage;
 			}
 			else
 			{
 				this.dynamiccampaign.eMerchantsSunk++;
-				this.dynamiccampaign.eMerchantTons += (int)num2;
+				this.dynamiccampaign.eMerchantTons += (int)tonnage;
 			}
 			if (text == "Sunk" || text == "Scuttled")
 			{
@@ -741,9 +740,9 @@ public partial class UIFunctions : MonoBehaviour
 			this.dynamiccampaign.playerShipInstances[currentVessel.shipData.rosterIndex] = -1;
 			this.dynamiccampaign.playerXP[currentVessel.shipData.rosterIndex] = 0f;
 		}
-		if (num2 > 0f)
+		if (tonnage > 0f)
 		{
-			text = text + "\n" + string.Format("{0:#,0}", num2);
+			text = text + "\n" + string.Format("{0:#,0}", tonnage);
 		}
 		else
 		{
