@@ -577,14 +577,14 @@ public partial class UIFunctions : MonoBehaviour
 					{
 						this.dynamiccampaign.playerWarshipsInZone[this.dynamiccampaign.currentZone]--;
 					}
-					int[] array = this.dynamiccampaign.playerShipClassesSunk;
-					int[] array2 = this.dynamiccampaign.playerShipInstancesSunk;
-					this.dynamiccampaign.playerShipClassesSunk = new int[array.Length + 1];
-					this.dynamiccampaign.playerShipInstancesSunk = new int[array.Length + 1];
-					for (int i = 0; i < array.Length; i++)
+					int[] oldClassesSunk = this.dynamiccampaign.playerShipClassesSunk;
+					int[] oldInstancesSunk = this.dynamiccampaign.playerShipInstancesSunk;
+					this.dynamiccampaign.playerShipClassesSunk = new int[oldClassesSunk.Length + 1];
+					this.dynamiccampaign.playerShipInstancesSunk = new int[oldClassesSunk.Length + 1];
+					for (int i = 0; i < oldClassesSunk.Length; i++)
 					{
-						this.dynamiccampaign.playerShipClassesSunk[i] = array[i];
-						this.dynamiccampaign.playerShipInstancesSunk[i] = array2[i];
+						this.dynamiccampaign.playerShipClassesSunk[i] = oldClassesSunk[i];
+						this.dynamiccampaign.playerShipInstancesSunk[i] = oldInstancesSunk[i];
 					}
 					this.dynamiccampaign.playerShipClassesSunk[this.dynamiccampaign.playerShipClassesSunk.Length - 1] = currentVessel.shipData.classID;
 					this.dynamiccampaign.playerShipInstancesSunk[this.dynamiccampaign.playerShipInstancesSunk.Length - 1] = currentVessel.shipData.instanceOfClass;
@@ -604,14 +604,14 @@ public partial class UIFunctions : MonoBehaviour
 					{
 						this.dynamiccampaign.enemyWarshipsInZone[this.dynamiccampaign.currentZone]--;
 					}
-					int[] array3 = this.dynamiccampaign.enemyShipClassesSunk;
-					int[] array4 = this.dynamiccampaign.enemyShipInstancesSunk;
-					this.dynamiccampaign.enemyShipClassesSunk = new int[array3.Length + 1];
-					this.dynamiccampaign.enemyShipInstancesSunk = new int[array3.Length + 1];
-					for (int j = 0; j < array3.Length; j++)
+					int[] oldClassesSunk = this.dynamiccampaign.enemyShipClassesSunk;
+					int[] oldInstancesSunk = this.dynamiccampaign.enemyShipInstancesSunk;
+					this.dynamiccampaign.enemyShipClassesSunk = new int[oldClassesSunk.Length + 1];
+					this.dynamiccampaign.enemyShipInstancesSunk = new int[oldClassesSunk.Length + 1];
+					for (int j = 0; j < oldClassesSunk.Length; j++)
 					{
-						this.dynamiccampaign.enemyShipClassesSunk[j] = array3[j];
-						this.dynamiccampaign.enemyShipInstancesSunk[j] = array4[j];
+						this.dynamiccampaign.enemyShipClassesSunk[j] = oldClassesSunk[j];
+						this.dynamiccampaign.enemyShipInstancesSunk[j] = oldInstancesSunk[j];
 					}
 					this.dynamiccampaign.enemyShipClassesSunk[this.dynamiccampaign.enemyShipClassesSunk.Length - 1] = currentVessel.shipData.classID;
 					this.dynamiccampaign.enemyShipInstancesSunk[this.dynamiccampaign.enemyShipInstancesSunk.Length - 1] = currentVessel.shipData.instanceOfClass;
@@ -620,40 +620,40 @@ public partial class UIFunctions : MonoBehaviour
 			}
 			else
 			{
-				int[] array5;
+				int[] damages;
 				if (currentVessel.whichNavy == GameDataManager.playerNavy)
 				{
-					array5 = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "player");
+					damages = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "player");
 				}
 				else
 				{
-					array5 = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "enemy");
+					damages = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "enemy");
 				}
 				for (int i = 0; i < 10; i++)
 				{
-					array5[i] = (int)(currentVessel.bouyancyCompartments[i].compartmentCurrentDamage * 100f);
+					damages[i] = (int)(currentVessel.bouyancyCompartments[i].compartmentCurrentDamage * 100f);
 				}
 				for (int i = 11; i < 27; i++)
 				{
-					array5[i] = currentVessel.damagesystem.damageArrayValues[i];
+					damages[i] = currentVessel.damagesystem.damageArrayValues[i];
 				}
-				array5[27] = (int)(currentVessel.vesselTotalSuperstructureDamage * 100f);
-				array5[29] = (int)(currentVessel.vesselTotalDamage * 100f);
+				damages[27] = (int)(currentVessel.vesselTotalSuperstructureDamage * 100f);
+				damages[29] = (int)(currentVessel.vesselTotalDamage * 100f);
 				if (currentVessel.damagesystem.damageArrayValues[3] == -10 && currentVessel.damagesystem.damageArrayValues[6] == -10)
 				{
-					array5[10] = -10;
+					damages[10] = -10;
 				}
 				if (currentVessel.damagesystem.damageArrayValues[4] == -10 && currentVessel.damagesystem.damageArrayValues[7] == -10)
 				{
-					array5[24] = -10;
+					damages[24] = -10;
 				}
 				if (currentVessel.damagesystem.damageArrayValues[5] == -10 && currentVessel.damagesystem.damageArrayValues[8] == -10)
 				{
-					array5[25] = -10;
+					damages[25] = -10;
 				}
 				if (currentVessel.damagesystem.damageArrayValues[9] == -10)
 				{
-					array5[28] = -10;
+					damages[28] = -10;
 				}
 			}
 			if (currentVessel.whichNavy == GameDataManager.playerNavy)
