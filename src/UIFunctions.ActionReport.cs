@@ -416,64 +416,64 @@ public partial class UIFunctions : MonoBehaviour
 		}
 		for (int k = 0; k < this.dynamiccampaign.activeCombatRosterObjects.Length; k++)
 		{
-			int num = this.dynamiccampaign.activeCombatRosterObjects[k].shipIndex;
+			int shipIndex = this.dynamiccampaign.activeCombatRosterObjects[k].shipIndex;
 			if (GameDataManager.playerNavy == 1)
 			{
 				if (!(this.dynamiccampaign.activeCombatRosterObjects[k].shipClass.Text != "MS"))
 				{
 				actionReportRosterObjects[k].shipClassNameAllies.Text = 
-                    database.rnDatabaseShipData[num].shipDesignation + " " +
-                    database.rnDatabaseShipData[num].instancesInClass[0] + "\n";
+                    database.rnDatabaseShipData[shipIndex].shipDesignation + " " +
+                    database.rnDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 				}
 				else
 				{
 				actionReportRosterObjects[k].shipClassNameAllies.Text = 
-                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].shipDesignation + " " +
-                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].instancesInClass[dynamiccampaign.enemyShipInstances[num]] + "\n";
+                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].shipDesignation + " " +
+                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].instancesInClass[dynamiccampaign.enemyShipInstances[shipIndex]] + "\n";
 				}
 			}
 			else if (!(this.dynamiccampaign.activeCombatRosterObjects[k].shipClass.Text != "MS"))
 			{
 				actionReportRosterObjects[k].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[num].shipDesignation + " " +
-                    database.kmDatabaseShipData[num].instancesInClass[0] + "\n";
+                    database.kmDatabaseShipData[shipIndex].shipDesignation + " " +
+                    database.kmDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 			}
 			else
 			{
 				actionReportRosterObjects[k].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].shipDesignation + " " +
-                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].instancesInClass[dynamiccampaign.enemyShipInstances[num]] + "\n";
+                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].shipDesignation + " " +
+                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].instancesInClass[dynamiccampaign.enemyShipInstances[shipIndex]] + "\n";
 			}
 		}
 		for (int l = 0; l < this.dynamiccampaign.activeRosterObjects.Length; l++)
 		{
-			int num2 = this.dynamiccampaign.activeRosterObjects[l].shipIndex;
+			int shipIndex = this.dynamiccampaign.activeRosterObjects[l].shipIndex;
 			if (GameDataManager.playerNavy == 0)
 			{
 				if (!(this.dynamiccampaign.activeRosterObjects[l].shipClass.Text != "MS"))
 				{
 				    this.actionReportRosterObjects[l].shipClassNameAllies.Text = 
-                        database.rnDatabaseShipData[num2].shipDesignation + " " +
-                        database.rnDatabaseShipData[num2].instancesInClass[0] + "\n";
+                        database.rnDatabaseShipData[shipIndex].shipDesignation + " " +
+                        database.rnDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 				}
 				else
 				{
 				    this.actionReportRosterObjects[l].shipClassNameAllies.Text = 
-                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].shipDesignation + " " +
-                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].instancesInClass[dynamiccampaign.playerShipInstances[num2]] + "\n";
+                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].shipDesignation + " " +
+                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].instancesInClass[dynamiccampaign.playerShipInstances[shipIndex]] + "\n";
 				}
 			}
 			else if (!(this.dynamiccampaign.activeRosterObjects[l].shipClass.Text != "MS"))
 			{
 				this.actionReportRosterObjects[l].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[num2].shipDesignation + " " +
-                    database.kmDatabaseShipData[num2].instancesInClass[0] + "\n";
+                    database.kmDatabaseShipData[shipIndex].shipDesignation + " " +
+                    database.kmDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 			}
 			else
 			{
 				this.actionReportRosterObjects[l].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].shipDesignation + " " +
-                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].instancesInClass[dynamiccampaign.playerShipInstances[num2]] + "\n";
+                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].shipDesignation + " " +
+                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].instancesInClass[dynamiccampaign.playerShipInstances[shipIndex]] + "\n";
 			}
 		}
 	}
