@@ -865,9 +865,7 @@ public partial class UIFunctions : MonoBehaviour
 			tacmapHUDbutton.SetActive(true);
 			playerDataButton.SetActive(true);
 
-			Vessel vessel = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot];
-			
-			RepairSubsystems(vessel);
+			RepairSubsystems(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot]);
 			
 			GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].damagesystem.CheckFireSecondaries();
 			
