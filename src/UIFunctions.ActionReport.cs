@@ -50,50 +50,50 @@ public partial class UIFunctions : MonoBehaviour
 		Vessel vessel = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot];
 		GameDataManager.CurrentAction = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].lastActionTaken;
 		GameDataManager.freeLookMode = 1;
-		int i2 = -1;
-		Vessel vessel2;
+		int enemySlot = -1;
+		Vessel enemyVessel;
 		for (int j = 0; j < GameDataManager.enemyNumberofShips; j++)
 		{
-			vessel2 = GameDataManager.enemyvesselsonlevel[j];
-			if (!vessel2.isSinking && !vessel2.isCapsizing && vessel2.takenaction < 2)
+			enemyVessel = GameDataManager.enemyvesselsonlevel[j];
+			if (!enemyVessel.isSinking && !enemyVessel.isCapsizing && enemyVessel.takenaction < 2)
 			{
-				i2 = j;
+				enemySlot = j;
 				break;
 			}
 		}
 		if (CheckIfPlayersTurn())
 		{
-			i2 = -1;
+			enemySlot = -1;
 		}
-		if (i2 != -1)
+		if (enemySlot != -1)
 		{
 			if (!combatai.enemytorpchecked && CheckAllLiveTorpedoes(false))
 			{
 				return;
 			}
-			vessel2 = GameDataManager.enemyvesselsonlevel[i2];
-			vessel2.takenaction++;
+			enemyVessel = GameDataManager.enemyvesselsonlevel[enemySlot];
+			enemyVessel.takenaction++;
 			if (ManualCameraZoom.binoculars)
 			{
 				CancelZoom();
 			}
 			if (GameDataManager.followIJN)
 			{
-				Transform target = vessel2.transform;
-				ManualCameraZoom.minDistance = vessel2.shipData.cameraDistance;
+				Transform target = enemyVessel.transform;
+				ManualCameraZoom.minDistance = enemyVessel.shipData.cameraDistance;
 				ManualCameraZoom.target = target;
-				if (GameDataManager.followIJNAutoRotate && vessel2.takenaction == 1)
+				if (GameDataManager.followIJNAutoRotate && enemyVessel.takenaction == 1)
 				{
-					directionFinder.transform.position = vessel2.transform.position;
+					directionFinder.transform.position = enemyVessel.transform.position;
 					directionFinder.transform.LookAt(vessel.transform.position);
 					ManualCameraZoom.x = directionFinder.transform.eulerAngles.y;
 				}
 			}
-			if (GameDataManager.enemyvesselsonlevel[i2].takenaction == 1)
+			if (GameDataManager.enemyvesselsonlevel[enemySlot].takenaction == 1)
 			{
-				GameDataManager.enemyvesselsonlevel[i2].damagesystem.CheckFireSecondaries();
+				GameDataManager.enemyvesselsonlevel[enemySlot].damagesystem.CheckFireSecondaries();
 			}
-			StartCoroutine(combatai.EnemyResponse(GameDataManager.enemyvesselsonlevel[i2], 1f, i2));
+			StartCoroutine(combatai.EnemyResponse(GameDataManager.enemyvesselsonlevel[enemySlot], 1f, enemySlot));
 			if (MissionManager.noAI)
 			{
 				return;
@@ -148,10 +148,10 @@ public partial class UIFunctions : MonoBehaviour
 				GameDataManager.freeLookMode = 2;
 				for (int j = 0; j < GameDataManager.enemyNumberofShips; j++)
 				{
-					vessel2 = GameDataManager.enemyvesselsonlevel[j];
-					if (!vessel2.shipData.disengaged)
+					enemyVessel = GameDataManager.enemyvesselsonlevel[j];
+					if (!enemyVessel.shipData.disengaged)
 					{
-						vessel2.takenaction = 0;
+						enemyVessel.takenaction = 0;
 					}
 					combatai.enemytorpchecked = false;
 				}
@@ -285,12 +285,12 @@ public partial class UIFunctions : MonoBehaviour
 				actionReportRosterObjects[l].statusPointsAxis.Text = GetShipStatus(GameDataManager.playervesselsonlevel[l], true);
 			}
 		}
-		int num = GameDataManager.playerNumberofShips;
-		if (GameDataManager.enemyNumberofShips > num)
+		int rowCount = GameDataManager.playerNumberofShips;
+		if (GameDataManager.enemyNumberofShips > rowCount)
 		{
-			num = GameDataManager.enemyNumberofShips;
+			rowCount = GameDataManager.enemyNumberofShips;
 		}
-		for (int m = 0; m < num; m++)
+		for (int m = 0; m < rowCount; m++)
 		{
 			actionReportList.AddItem(actionReportRosterObjects[m].gameObject);
 			actionReportRosterObjects[m].gameObject.SetActive(true);
@@ -306,12 +306,12 @@ public partial class UIFunctions : MonoBehaviour
 		totalPoints.gameObject.SetActive(false);
 		if (!GameDataManager.missionMode)
 		{
-			int num2 = (gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk) / GameDataManager.playerNumberofShips;
+			int xpShare = (gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk) / GameDataManager.playerNumberofShips;
 			foreach (Vessel vessel in GameDataManager.playervesselsonlevel)
 			{
 				if (this.dynamiccampaign.playerShipClasses[vessel.shipData.rosterIndex] != -1)
 				{
-					this.dynamiccampaign.playerXP[vessel.shipData.rosterIndex] += num2;
+					this.dynamiccampaign.playerXP[vessel.shipData.rosterIndex] += xpShare;
 				}
 				if (this.dynamiccampaign.playerXP[vessel.shipData.rosterIndex] > 200001f)
 				{
@@ -332,26 +332,26 @@ public partial class UIFunctions : MonoBehaviour
 			this.previousTotal.Text = "Best";
 			this.earnedText.Text = "Earned";
 			this.totalPoints.Text = string.Format("{0:#,0}", this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying]);
-			int num4 = gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk;
-			this.totalChain.Text = string.Format("{0:#,0}", num4);
-			int num3 = num4 - (int)this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying];
-			if (num3 < 0)
+			int chainTonnage = gamedatamanager.totalenemytonnagesunk + gamedatamanager.totalenemymerchanttonnagesunk;
+			this.totalChain.Text = string.Format("{0:#,0}", chainTonnage);
+			int renownEarned = chainTonnage - (int)this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying];
+			if (renownEarned < 0)
 			{
-				num3 = 0;
+				renownEarned = 0;
 			}
 			if (gamedatamanager.optionsSettings[4])
 			{
-				num3 /= 2;
+				renownEarned /= 2;
 			}
-			this.dynamiccampaign.currentRenown += num3;
-			if (num4 > this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying])
+			this.dynamiccampaign.currentRenown += renownEarned;
+			if (chainTonnage > this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying])
 			{
-				this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying] = num4;
+				this.dynamiccampaign.playerChainScores[MissionManager.chainPlaying] = chainTonnage;
 			}
 			this.missionmanager.chainRenownText.Text = "Renown " + string.Format("{0:#,0}", this.dynamiccampaign.currentRenown);
-			this.earnedPoints.Text = string.Format("{0:#,0}", num3);
-			float num5 = (float)num4 / (float)this.missionmanager.chainZoneTonnage[MissionManager.chainPlaying];
-			if (num5 >= 1f)
+			this.earnedPoints.Text = string.Format("{0:#,0}", renownEarned);
+			float tonnageShare = (float)chainTonnage / this.missionmanager.chainZoneTonnage[MissionManager.chainPlaying];
+			if (tonnageShare >= 1f)
 			{
 				this.victoryStars[0].gameObject.SetActive(true);
 				this.victoryStars[1].gameObject.SetActive(true);
@@ -361,13 +361,13 @@ public partial class UIFunctions : MonoBehaviour
 					this.warwon = true;
 				}
 			}
-			else if (num5 >= 0.66f)
+			else if (tonnageShare >= 0.66f)
 			{
 				this.victoryStars[0].gameObject.SetActive(false);
 				this.victoryStars[1].gameObject.SetActive(true);
 				this.victoryStars[2].gameObject.SetActive(true);
 			}
-			else if (num5 >= 0.33f)
+			else if (tonnageShare >= 0.33f)
 			{
 				this.victoryStars[0].gameObject.SetActive(true);
 				this.victoryStars[1].gameObject.SetActive(false);
@@ -416,64 +416,64 @@ public partial class UIFunctions : MonoBehaviour
 		}
 		for (int k = 0; k < this.dynamiccampaign.activeCombatRosterObjects.Length; k++)
 		{
-			int num = this.dynamiccampaign.activeCombatRosterObjects[k].shipIndex;
+			int shipIndex = this.dynamiccampaign.activeCombatRosterObjects[k].shipIndex;
 			if (GameDataManager.playerNavy == 1)
 			{
 				if (!(this.dynamiccampaign.activeCombatRosterObjects[k].shipClass.Text != "MS"))
 				{
 				actionReportRosterObjects[k].shipClassNameAllies.Text = 
-                    database.rnDatabaseShipData[num].shipDesignation + " " +
-                    database.rnDatabaseShipData[num].instancesInClass[0] + "\n";
+                    database.rnDatabaseShipData[shipIndex].shipDesignation + " " +
+                    database.rnDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 				}
 				else
 				{
 				actionReportRosterObjects[k].shipClassNameAllies.Text = 
-                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].shipDesignation + " " +
-                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].instancesInClass[dynamiccampaign.enemyShipInstances[num]] + "\n";
+                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].shipDesignation + " " +
+                    database.rnDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].instancesInClass[dynamiccampaign.enemyShipInstances[shipIndex]] + "\n";
 				}
 			}
 			else if (!(this.dynamiccampaign.activeCombatRosterObjects[k].shipClass.Text != "MS"))
 			{
 				actionReportRosterObjects[k].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[num].shipDesignation + " " +
-                    database.kmDatabaseShipData[num].instancesInClass[0] + "\n";
+                    database.kmDatabaseShipData[shipIndex].shipDesignation + " " +
+                    database.kmDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 			}
 			else
 			{
 				actionReportRosterObjects[k].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].shipDesignation + " " +
-                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[num]].instancesInClass[dynamiccampaign.enemyShipInstances[num]] + "\n";
+                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].shipDesignation + " " +
+                    database.kmDatabaseShipData[dynamiccampaign.enemyShipClasses[shipIndex]].instancesInClass[dynamiccampaign.enemyShipInstances[shipIndex]] + "\n";
 			}
 		}
 		for (int l = 0; l < this.dynamiccampaign.activeRosterObjects.Length; l++)
 		{
-			int num2 = this.dynamiccampaign.activeRosterObjects[l].shipIndex;
+			int shipIndex = this.dynamiccampaign.activeRosterObjects[l].shipIndex;
 			if (GameDataManager.playerNavy == 0)
 			{
 				if (!(this.dynamiccampaign.activeRosterObjects[l].shipClass.Text != "MS"))
 				{
 				    this.actionReportRosterObjects[l].shipClassNameAllies.Text = 
-                        database.rnDatabaseShipData[num2].shipDesignation + " " +
-                        database.rnDatabaseShipData[num2].instancesInClass[0] + "\n";
+                        database.rnDatabaseShipData[shipIndex].shipDesignation + " " +
+                        database.rnDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 				}
 				else
 				{
 				    this.actionReportRosterObjects[l].shipClassNameAllies.Text = 
-                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].shipDesignation + " " +
-                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].instancesInClass[dynamiccampaign.playerShipInstances[num2]] + "\n";
+                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].shipDesignation + " " +
+                        database.rnDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].instancesInClass[dynamiccampaign.playerShipInstances[shipIndex]] + "\n";
 				}
 			}
 			else if (!(this.dynamiccampaign.activeRosterObjects[l].shipClass.Text != "MS"))
 			{
 				this.actionReportRosterObjects[l].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[num2].shipDesignation + " " +
-                    database.kmDatabaseShipData[num2].instancesInClass[0] + "\n";
+                    database.kmDatabaseShipData[shipIndex].shipDesignation + " " +
+                    database.kmDatabaseShipData[shipIndex].instancesInClass[0] + "\n";
 			}
 			else
 			{
 				this.actionReportRosterObjects[l].shipClassNameAxis.Text = 
-                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].shipDesignation + " " +
-                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[num2]].instancesInClass[dynamiccampaign.playerShipInstances[num2]] + "\n";
+                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].shipDesignation + " " +
+                    database.kmDatabaseShipData[dynamiccampaign.playerShipClasses[shipIndex]].instancesInClass[dynamiccampaign.playerShipInstances[shipIndex]] + "\n";
 			}
 		}
 	}
@@ -481,10 +481,9 @@ public partial class UIFunctions : MonoBehaviour
 	private string GetShipStatus(Vessel currentVessel, bool playernavy)
 	{
 		string text = string.Empty;
-		float num = currentVessel.vesselTotalDamage;
-		float num2 = 0f;
-		num2 = ((currentVessel.whichNavy != 0) ? this.database.kmDatabaseShipData[currentVessel.shipData.classID].displacement : this.database.rnDatabaseShipData[currentVessel.shipData.classID].displacement);
-		float num3 = 3f;
+		float damage = currentVessel.vesselTotalDamage;
+		float tonnage = ((currentVessel.whichNavy != 0) ? this.database.kmDatabaseShipData[currentVessel.shipData.classID].displacement : this.database.rnDatabaseShipData[currentVessel.shipData.classID].displacement);
+		float maxDamage = 3f;
 		if (currentVessel.shipData.isMerchant && this.killAllMerhcants)
 		{
 			currentVessel.isSinking = true;
@@ -500,41 +499,41 @@ public partial class UIFunctions : MonoBehaviour
 				}
 				if (currentVessel.shipData.shipDesignation != "MS")
 				{
-					this.gamedatamanager.totalplayertonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayertonnagesunk += (int)tonnage;
 				}
 				else
 				{
-					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)tonnage;
 				}
 			}
 			else if (currentVessel.shipData.shipDesignation != "MS")
 			{
-				this.gamedatamanager.totalenemytonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemytonnagesunk += (int)tonnage;
 			}
 			else
 			{
-				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)tonnage;
 			}
 		}
-		else if (num == 0f)
+		else if (damage == 0f)
 		{
 			text = string.Empty;
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
-		else if (num < num3 / 4f)
+		else if (damage < maxDamage / 4f)
 		{
 			text = "Light";
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
-		else if (num < num3 / 2f)
+		else if (damage < maxDamage / 2f)
 		{
 			text = "Medium";
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
-		else if (num < num3)
+		else if (damage < maxDamage)
 		{
 			text = "Heavy";
-			num2 *= 0f;
+			tonnage *= 0f;
 		}
 		else
 		{
@@ -543,20 +542,20 @@ public partial class UIFunctions : MonoBehaviour
 			{
 				if (currentVessel.shipData.shipDesignation != "MS")
 				{
-					this.gamedatamanager.totalplayertonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayertonnagesunk += (int)tonnage;
 				}
 				else
 				{
-					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)num2;
+					this.gamedatamanager.totalplayermerchanttonnagesunk += (int)tonnage;
 				}
 			}
 			else if (currentVessel.shipData.shipDesignation != "MS")
 			{
-				this.gamedatamanager.totalenemytonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemytonnagesunk += (int)tonnage;
 			}
 			else
 			{
-				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)num2;
+				this.gamedatamanager.totalenemymerchanttonnagesunk += (int)tonnage;
 			}
 		}
 		if (!GameDataManager.missionMode && currentVessel.shipData.shipDesignation != "MS" && !GameDataManager.chainMode)
@@ -566,7 +565,7 @@ public partial class UIFunctions : MonoBehaviour
 				if (currentVessel.whichNavy == GameDataManager.playerNavy)
 				{
 					this.dynamiccampaign.pShipsSunk++;
-					this.dynamiccampaign.pShipTons += (int)num2;
+					this.dynamiccampaign.pShipTons += (int)tonnage;
 					this.dynamiccampaign.playerShipClasses[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.playerShipLocations[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.playerXP[currentVessel.shipData.rosterIndex] = 0f;
@@ -578,14 +577,14 @@ public partial class UIFunctions : MonoBehaviour
 					{
 						this.dynamiccampaign.playerWarshipsInZone[this.dynamiccampaign.currentZone]--;
 					}
-					int[] array = this.dynamiccampaign.playerShipClassesSunk;
-					int[] array2 = this.dynamiccampaign.playerShipInstancesSunk;
-					this.dynamiccampaign.playerShipClassesSunk = new int[array.Length + 1];
-					this.dynamiccampaign.playerShipInstancesSunk = new int[array.Length + 1];
-					for (int i = 0; i < array.Length; i++)
+					int[] oldClassesSunk = this.dynamiccampaign.playerShipClassesSunk;
+					int[] oldInstancesSunk = this.dynamiccampaign.playerShipInstancesSunk;
+					this.dynamiccampaign.playerShipClassesSunk = new int[oldClassesSunk.Length + 1];
+					this.dynamiccampaign.playerShipInstancesSunk = new int[oldClassesSunk.Length + 1];
+					for (int i = 0; i < oldClassesSunk.Length; i++)
 					{
-						this.dynamiccampaign.playerShipClassesSunk[i] = array[i];
-						this.dynamiccampaign.playerShipInstancesSunk[i] = array2[i];
+						this.dynamiccampaign.playerShipClassesSunk[i] = oldClassesSunk[i];
+						this.dynamiccampaign.playerShipInstancesSunk[i] = oldInstancesSunk[i];
 					}
 					this.dynamiccampaign.playerShipClassesSunk[this.dynamiccampaign.playerShipClassesSunk.Length - 1] = currentVessel.shipData.classID;
 					this.dynamiccampaign.playerShipInstancesSunk[this.dynamiccampaign.playerShipInstancesSunk.Length - 1] = currentVessel.shipData.instanceOfClass;
@@ -593,7 +592,7 @@ public partial class UIFunctions : MonoBehaviour
 				else
 				{
 					this.dynamiccampaign.eShipsSunk++;
-					this.dynamiccampaign.eShipTons += (int)num2;
+					this.dynamiccampaign.eShipTons += (int)tonnage;
 					this.dynamiccampaign.enemyShipClasses[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.enemyShipLocations[currentVessel.shipData.rosterIndex] = -1;
 					this.dynamiccampaign.enemyInFormationWith[currentVessel.shipData.rosterIndex] = -1;
@@ -605,14 +604,14 @@ public partial class UIFunctions : MonoBehaviour
 					{
 						this.dynamiccampaign.enemyWarshipsInZone[this.dynamiccampaign.currentZone]--;
 					}
-					int[] array3 = this.dynamiccampaign.enemyShipClassesSunk;
-					int[] array4 = this.dynamiccampaign.enemyShipInstancesSunk;
-					this.dynamiccampaign.enemyShipClassesSunk = new int[array3.Length + 1];
-					this.dynamiccampaign.enemyShipInstancesSunk = new int[array3.Length + 1];
-					for (int j = 0; j < array3.Length; j++)
+					int[] oldClassesSunk = this.dynamiccampaign.enemyShipClassesSunk;
+					int[] oldInstancesSunk = this.dynamiccampaign.enemyShipInstancesSunk;
+					this.dynamiccampaign.enemyShipClassesSunk = new int[oldClassesSunk.Length + 1];
+					this.dynamiccampaign.enemyShipInstancesSunk = new int[oldClassesSunk.Length + 1];
+					for (int j = 0; j < oldClassesSunk.Length; j++)
 					{
-						this.dynamiccampaign.enemyShipClassesSunk[j] = array3[j];
-						this.dynamiccampaign.enemyShipInstancesSunk[j] = array4[j];
+						this.dynamiccampaign.enemyShipClassesSunk[j] = oldClassesSunk[j];
+						this.dynamiccampaign.enemyShipInstancesSunk[j] = oldInstancesSunk[j];
 					}
 					this.dynamiccampaign.enemyShipClassesSunk[this.dynamiccampaign.enemyShipClassesSunk.Length - 1] = currentVessel.shipData.classID;
 					this.dynamiccampaign.enemyShipInstancesSunk[this.dynamiccampaign.enemyShipInstancesSunk.Length - 1] = currentVessel.shipData.instanceOfClass;
@@ -621,40 +620,40 @@ public partial class UIFunctions : MonoBehaviour
 			}
 			else
 			{
-				int[] array5;
+				int[] damages;
 				if (currentVessel.whichNavy == GameDataManager.playerNavy)
 				{
-					array5 = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "player");
+					damages = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "player");
 				}
 				else
 				{
-					array5 = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "enemy");
+					damages = this.database.GetRosterShipDamage(currentVessel.shipData.rosterIndex, "enemy");
 				}
 				for (int i = 0; i < 10; i++)
 				{
-					array5[i] = (int)(currentVessel.bouyancyCompartments[i].compartmentCurrentDamage * 100f);
+					damages[i] = (int)(currentVessel.bouyancyCompartments[i].compartmentCurrentDamage * 100f);
 				}
 				for (int i = 11; i < 27; i++)
 				{
-					array5[i] = currentVessel.damagesystem.damageArrayValues[i];
+					damages[i] = currentVessel.damagesystem.damageArrayValues[i];
 				}
-				array5[27] = (int)(currentVessel.vesselTotalSuperstructureDamage * 100f);
-				array5[29] = (int)(currentVessel.vesselTotalDamage * 100f);
+				damages[27] = (int)(currentVessel.vesselTotalSuperstructureDamage * 100f);
+				damages[29] = (int)(currentVessel.vesselTotalDamage * 100f);
 				if (currentVessel.damagesystem.damageArrayValues[3] == -10 && currentVessel.damagesystem.damageArrayValues[6] == -10)
 				{
-					array5[10] = -10;
+					damages[10] = -10;
 				}
 				if (currentVessel.damagesystem.damageArrayValues[4] == -10 && currentVessel.damagesystem.damageArrayValues[7] == -10)
 				{
-					array5[24] = -10;
+					damages[24] = -10;
 				}
 				if (currentVessel.damagesystem.damageArrayValues[5] == -10 && currentVessel.damagesystem.damageArrayValues[8] == -10)
 				{
-					array5[25] = -10;
+					damages[25] = -10;
 				}
 				if (currentVessel.damagesystem.damageArrayValues[9] == -10)
 				{
-					array5[28] = -10;
+					damages[28] = -10;
 				}
 			}
 			if (currentVessel.whichNavy == GameDataManager.playerNavy)
@@ -723,12 +722,12 @@ public partial class UIFunctions : MonoBehaviour
 			if (currentVessel.whichNavy == GameDataManager.playerNavy)
 			{
 				this.dynamiccampaign.pMerchantsSunk++;
-				this.dynamiccampaign.pMerchantTons += (int)num2;
+				this.dynamiccampaign.pMerchantTons += (int)tonnage;
 			}
 			else
 			{
 				this.dynamiccampaign.eMerchantsSunk++;
-				this.dynamiccampaign.eMerchantTons += (int)num2;
+				this.dynamiccampaign.eMerchantTons += (int)tonnage;
 			}
 			if (text == "Sunk" || text == "Scuttled")
 			{
@@ -741,9 +740,9 @@ public partial class UIFunctions : MonoBehaviour
 			this.dynamiccampaign.playerShipInstances[currentVessel.shipData.rosterIndex] = -1;
 			this.dynamiccampaign.playerXP[currentVessel.shipData.rosterIndex] = 0f;
 		}
-		if (num2 > 0f)
+		if (tonnage > 0f)
 		{
-			text = text + "\n" + string.Format("{0:#,0}", num2);
+			text = text + "\n" + string.Format("{0:#,0}", tonnage);
 		}
 		else
 		{
