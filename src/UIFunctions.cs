@@ -493,19 +493,18 @@ public partial class UIFunctions : MonoBehaviour {
 
 			dynamiccampaign.shipyardOnly.SetActive(false);
 
-			float f = 0;
-			f = Vector3.Distance(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position,shipdata.parentVessel.transform.position);
+			float range = Vector3.Distance(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position,shipdata.parentVessel.transform.position);
 			if (shipdata.lastRangeGiven != -1) {
-				f = shipdata.lastRangeGiven;
+				range = shipdata.lastRangeGiven;
 			}
 			else {
-				f = GetModifiedDistance(f, shipdata.parentVessel.wakebones[0].transform.localEulerAngles.y, shipdata.parentVessel.damagesystem.isSmoking, shipdata.isIlluminated);
-				shipdata.lastRangeGiven = f;
+				range = GetModifiedDistance(range, shipdata.parentVessel.wakebones[0].transform.localEulerAngles.y, shipdata.parentVessel.damagesystem.isSmoking, shipdata.isIlluminated);
+				shipdata.lastRangeGiven = range;
 			}
 
 			navData.Text = "\n" + string.Format("{0:0.0}",GetVesselSpeed(shipdata.parentVessel)) + "kn";
-			if(f != 0) {
-				navData.Text += "  " + string.Format("{0:0,000}",f * 75.13f * 4);
+			if(range != 0) {
+				navData.Text += "  " + string.Format("{0:0,000}",range * 75.13f * 4);
 			}
 			if(targetInfo.Text == "Smoke" && shipdata.parentVessel.whichNavy != GameDataManager.playerNavy) {
 				navData.Text = "Smoke";
