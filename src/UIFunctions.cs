@@ -613,14 +613,14 @@ public partial class UIFunctions : MonoBehaviour {
 						}
 					}
 					else if(i == 27) {
-						float number = (1 - shipdata.parentVessel.vesselTotalSuperstructureDamage);
-						if(number > 0.85f) { //no damage
+						float superstructureintact = (1 - shipdata.parentVessel.vesselTotalSuperstructureDamage);
+						if(superstructureintact > 0.85f) { //no damage
 							roster.damageToggle.SetColor(dynamiccampaign.colorGray);
 						}
-						else if(number > 0.5f) {	//yellow damage
+						else if(superstructureintact > 0.5f) {	//yellow damage
 							roster.damageToggle.SetColor(dynamiccampaign.colorYellow);
 						}
-						else if(number > 0.25f) {	//orange damage	
+						else if(superstructureintact > 0.25f) {	//orange damage	
 							roster.damageToggle.SetColor(dynamiccampaign.colorOrange);
 						}
 						else {	//dark red damage
