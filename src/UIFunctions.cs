@@ -524,12 +524,12 @@ public partial class UIFunctions : MonoBehaviour {
 				dynamiccampaign.xpBars[0].gameObject.SetActive(true);
 				dynamiccampaign.xpBars[1].gameObject.SetActive(true);
 				if(GameDataManager.chainMode) {
-					dynamiccampaign.xpBars[0].Value = (float)shipdata.shipXPRank;
-					dynamiccampaign.xpBars[1].Value = (float)dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
+					dynamiccampaign.xpBars[0].Value = shipdata.shipXPRank;
+					dynamiccampaign.xpBars[1].Value = dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
 				}
 				else if(!GameDataManager.missionMode) {
-					dynamiccampaign.xpBars[0].Value = (float)shipdata.shipXPRank;
-					dynamiccampaign.xpBars[1].Value = (float)dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
+					dynamiccampaign.xpBars[0].Value = shipdata.shipXPRank;
+					dynamiccampaign.xpBars[1].Value = dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
 				}
 			}
 
@@ -696,16 +696,14 @@ public partial class UIFunctions : MonoBehaviour {
 	public void CheckShipDate() {
 		if(GameDataManager.missionMode || GameDataManager.chainMode) { return; }
 		if(GameDataManager.playerNavy == 0) { //RN
-			int index = 0;
-			index = database.rnRenderOrder[DynamicCampaign.currentShipToRender];
+			int index = database.rnRenderOrder[DynamicCampaign.currentShipToRender];
 			if(database.rnClassAvailability[index] > dynamiccampaign.campaignTurn) {
 				dynamiccampaign.availableDate.Text = "Available: " + dynamiccampaign.DateCalculator(database.rnClassAvailability[index]);
 
 			}
 		}
 		else { //KM
-			int index = 0;
-			index = database.kmRenderOrder[DynamicCampaign.currentShipToRender];
+			int index = database.kmRenderOrder[DynamicCampaign.currentShipToRender];
 			if(database.kmClassAvailability[index] > dynamiccampaign.campaignTurn) {
 				dynamiccampaign.availableDate.Text = "Available: " + dynamiccampaign.DateCalculator(database.kmClassAvailability[index]);
 			}
