@@ -148,18 +148,18 @@ public partial class UIFunctions : MonoBehaviour {
 				addition = addition + "Elev: " + guncircleRange + "$";
 			}
 			if(activeVessel.hasSecondaryGuns && !activeVessel.submerged) {
-				float submachinegunelevation = GetGunElevationToDistance(activeVessel.secondaryGunSource, distancetotarget);
-				string submgcircleRange;
+				float secgunelevation = GetGunElevationToDistance(activeVessel.secondaryGunSource, distancetotarget);
+				string secguncircleRange;
 				
-				if(submachinegunelevation <= activeVessel.secondaryGunSource.elevationRange[1]) {
-					submgcircleRange = string.Format("{0:0.0}", submachinegunelevation);
+				if(secgunelevation <= activeVessel.secondaryGunSource.elevationRange[1]) {
+					secguncircleRange = string.Format("{0:0.0}", secgunelevation);
 				}
 				else {
-					submgcircleRange = ">" + activeVessel.secondaryGunSource.elevationRange[1].ToString();
-					submachinegunelevation = activeVessel.secondaryGunSource.elevationRange[1];
+					secguncircleRange = ">" + activeVessel.secondaryGunSource.elevationRange[1].ToString();
+					secgunelevation = activeVessel.secondaryGunSource.elevationRange[1];
 				}
 				
-				addition = addition + "  [" + submgcircleRange + "$]";
+				addition = addition + "  [" + secguncircleRange + "$]";
 			}
 			
 			if(activeVessel.hasTorpedoes && !guidare) {
