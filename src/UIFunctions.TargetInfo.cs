@@ -197,16 +197,16 @@ public partial class UIFunctions : MonoBehaviour {
 
 		if (gamedatamanager.optionsSettings[9]  && !GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].submerged) {
 			
-			float distancemodifier = 500.0f;
+			float nearestdistance = 500.0f;
 			for (int y = 0; y < GameDataManager.enemyvesselsonlevel.Length; ++y) {
 				if (!GameDataManager.enemyvesselsonlevel[y].isSinking && !GameDataManager.enemyvesselsonlevel[y].isCapsizing && !GameDataManager.enemyvesselsonlevel[y].shipData.disengaged && !GameDataManager.enemyvesselsonlevel[y].shipData.disengage && !GameDataManager.enemyvesselsonlevel[y].damagesystem.isSmoking) {
 					float distancetotarget = Vector3.Distance (GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position, GameDataManager.enemyvesselsonlevel[y].transform.position);
-					if (distancetotarget < distancemodifier) {
-						distancemodifier = distancetotarget;}
+					if (distancetotarget < nearestdistance) {
+						nearestdistance = distancetotarget;}
 				}
 			}
 
-			if (distancemodifier < 83.2f) {
+			if (nearestdistance < 83.2f) {
 				disengageButton.SetActive(false);
 				USNactionTextlocal.Text = "Hostile vessel too close";
 			}
