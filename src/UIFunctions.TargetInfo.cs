@@ -69,7 +69,7 @@ public partial class UIFunctions : MonoBehaviour {
 		string distance = string.Format("{0:0,000}",distancetotarget*75.13f*4);
 
 		addition = addition + shipType + " " + shipName + "\n" + enemySpeed + "kn";
-		bool guidare = false;
+		bool beyondvisualrange = false;
 		
 		//show position of vessel in direction of flight based on range
 		if (targetVessel.whichNavy != GameDataManager.playerNavy) {
@@ -80,7 +80,7 @@ public partial class UIFunctions : MonoBehaviour {
 				if (!GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].capableactions[13] && !GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].capableactions[14]) {
 					addition = "RADAR Contact\n";;}
 				
-				guidare = true;
+				beyondvisualrange = true;
 				//get bearing, correct and display
 				float bearing = GetBearingToVessel(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot], targetVessel);
 				if(bearing < 0.0f) {
@@ -162,7 +162,7 @@ public partial class UIFunctions : MonoBehaviour {
 				addition = addition + "  [" + secguncircleRange + "$]";
 			}
 			
-			if(activeVessel.hasTorpedoes && !guidare) {
+			if(activeVessel.hasTorpedoes && !beyondvisualrange) {
 				
 				Vector2 timeTorpedo = CalculateTorpedoSolution(activeVessel, targetVessel);
 				
@@ -186,7 +186,7 @@ public partial class UIFunctions : MonoBehaviour {
 		currentTarget = targetVessel;
 		activeVessel.lastTarget = targetVessel;
 
-		if (!guidare) {
+		if (!beyondvisualrange) {
 			SplashHistory();
 		}
 	}
