@@ -63,8 +63,7 @@ public partial class UIFunctions : MonoBehaviour {
 		string enemySpeed = string.Format("{0:0.0}",GetVesselSpeed(targetVessel));
 
 		//bearing to target
-		string bears = "{0:0.0}";
-		string shipBearing = string.Format (bears, targetVessel.transform.eulerAngles.y) + "$";
+		string shipBearing = string.Format ("{0:0.0}", targetVessel.transform.eulerAngles.y) + "$";
 		//distance to target
 		string distance = string.Format("{0:0,000}",distancetotarget*75.13f*4);
 
