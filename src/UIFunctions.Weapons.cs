@@ -347,22 +347,22 @@ public partial class UIFunctions : MonoBehaviour {
 		if (GameDataManager.playerNavy > 1){
 			GameDataManager.playerNavy = 0;
 		}
-		GameObject[] tempArray = GameDataManager.playershipsonlevel;
-		Vessel[] tempArray2 = GameDataManager.playervesselsonlevel;
+		GameObject[] playerships = GameDataManager.playershipsonlevel;
+		Vessel[] playervessels = GameDataManager.playervesselsonlevel;
 		GameDataManager.playershipsonlevel = GameDataManager.enemyshipsonlevel;
 		GameDataManager.playervesselsonlevel = GameDataManager.enemyvesselsonlevel;
-		GameDataManager.enemyshipsonlevel = tempArray;
-		GameDataManager.enemyvesselsonlevel = tempArray2;
+		GameDataManager.enemyshipsonlevel = playerships;
+		GameDataManager.enemyvesselsonlevel = playervessels;
 		
 		
-		int tempInt = GameDataManager.playerNumberofShips;
-		int tempInt2 = GameDataManager.enemyNumberofShips;
-		int tempInt3 = GameDataManager.playersunk;
-		int tempInt4 = GameDataManager.enemysunk;
-		GameDataManager.playerNumberofShips = tempInt2;
-		GameDataManager.enemyNumberofShips = tempInt;
-		GameDataManager.playersunk = tempInt4;
-		GameDataManager.enemysunk = tempInt3;
+		int playercount = GameDataManager.playerNumberofShips;
+		int enemycount = GameDataManager.enemyNumberofShips;
+		int playerlost = GameDataManager.playersunk;
+		int enemylost = GameDataManager.enemysunk;
+		GameDataManager.playerNumberofShips = enemycount;
+		GameDataManager.enemyNumberofShips = playercount;
+		GameDataManager.playersunk = enemylost;
+		GameDataManager.enemysunk = playerlost;
 		
 		
 		GameDataManager.CurrentAction = -1;
