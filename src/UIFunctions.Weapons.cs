@@ -654,7 +654,7 @@ public partial class UIFunctions : MonoBehaviour {
 	}
 	
 	
-	public IEnumerator SpawnTorpedo(Vessel activeVessel, GameObject torpedo1, int i, float depth){
+	public IEnumerator SpawnTorpedo(Vessel activeVessel, GameObject torpedoObj, int i, float depth){
 		
 		float time = i * 0.5f;
 		
@@ -687,19 +687,19 @@ public partial class UIFunctions : MonoBehaviour {
 		}
 		
 		if (tubes){
-			torpedo1 = ObjectPoolManager.CreatePooled(torpedo1, activeVessel.torpedoSource.torpedoLaunchers[activeVessel.torpedoSource.torpedoSourcePattern[i]].position, Quaternion.Euler(0, activeVessel.transform.eulerAngles.y, 0));
+			torpedoObj = ObjectPoolManager.CreatePooled(torpedoObj, activeVessel.torpedoSource.torpedoLaunchers[activeVessel.torpedoSource.torpedoSourcePattern[i]].position, Quaternion.Euler(0, activeVessel.transform.eulerAngles.y, 0));
 			if (activeVessel.torpedoSource.torpedoSourcePattern[i] == 1){
-				torpedo1.transform.Rotate(0,180,0);
+				torpedoObj.transform.Rotate(0,180,0);
 			}
 		}else{
-			torpedo1 = ObjectPoolManager.CreatePooled(torpedo1, activeVessel.torpedoSource.torpedoLaunchers[activeVessel.torpedoSource.torpedoSourcePattern[i]].position, Quaternion.Euler(0, activeVessel.torpedoSource.torpedoBearings[i], 0));
+			torpedoObj = ObjectPoolManager.CreatePooled(torpedoObj, activeVessel.torpedoSource.torpedoLaunchers[activeVessel.torpedoSource.torpedoSourcePattern[i]].position, Quaternion.Euler(0, activeVessel.torpedoSource.torpedoBearings[i], 0));
 		}
 		
  		
-		torpedo1.transform.Translate(Vector3.up * 0.04f);
-		torpedo1.rigidbody.velocity = Vector3.zero;
+		torpedoObj.transform.Translate(Vector3.up * 0.04f);
+		torpedoObj.rigidbody.velocity = Vector3.zero;
 		
-		Projectile torpedo = torpedo1.GetComponent<Projectile>();
+		Projectile torpedo = torpedoObj.GetComponent<Projectile>();
 		
 		torpedo.torpedoTotalRunTime = activeVessel.torpedoSource.torpedoRange/4.0f/75.13f;
 		torpedo.torpedoSpeed = activeVessel.torpedoSource.torpedoSpeed;
@@ -747,7 +747,7 @@ public partial class UIFunctions : MonoBehaviour {
 		
 		
 		
-		GameDataManager.currentProjectile = torpedo1;
+		GameDataManager.currentProjectile = torpedoObj;
 		
 		if (i == activeVessel.torpedoSource.torpedoNumber-1){
 			//set amount of gunsinflight for reloading rules
