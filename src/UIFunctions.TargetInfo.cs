@@ -63,13 +63,12 @@ public partial class UIFunctions : MonoBehaviour {
 		string enemySpeed = string.Format("{0:0.0}",GetVesselSpeed(targetVessel));
 
 		//bearing to target
-		string bears = "{0:0.0}";
-		string shipBearing = string.Format (bears, targetVessel.transform.eulerAngles.y) + "$";
+		string shipBearing = string.Format ("{0:0.0}", targetVessel.transform.eulerAngles.y) + "$";
 		//distance to target
 		string distance = string.Format("{0:0,000}",distancetotarget*75.13f*4);
 
 		addition = addition + shipType + " " + shipName + "\n" + enemySpeed + "kn";
-		bool guidare = false;
+		bool beyondvisualrange = false;
 		
 		//show position of vessel in direction of flight based on range
 		if (targetVessel.whichNavy != GameDataManager.playerNavy) {
@@ -80,7 +79,7 @@ public partial class UIFunctions : MonoBehaviour {
 				if (!GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].capableactions[13] && !GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].capableactions[14]) {
 					addition = "RADAR Contact\n";;}
 				
-				guidare = true;
+				beyondvisualrange = true;
 				//get bearing, correct and display
 				float bearing = GetBearingToVessel(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot], targetVessel);
 				if(bearing < 0.0f) {
@@ -148,21 +147,21 @@ public partial class UIFunctions : MonoBehaviour {
 				addition = addition + "Elev: " + guncircleRange + "$";
 			}
 			if(activeVessel.hasSecondaryGuns && !activeVessel.submerged) {
-				float submachinegunelevation = GetGunElevationToDistance(activeVessel.secondaryGunSource, distancetotarget);
-				string submgcircleRange;
+				float secgunelevation = GetGunElevationToDistance(activeVessel.secondaryGunSource, distancetotarget);
+				string secguncircleRange;
 				
-				if(submachinegunelevation <= activeVessel.secondaryGunSource.elevationRange[1]) {
-					submgcircleRange = string.Format("{0:0.0}", submachinegunelevation);
+				if(secgunelevation <= activeVessel.secondaryGunSource.elevationRange[1]) {
+					secguncircleRange = string.Format("{0:0.0}", secgunelevation);
 				}
 				else {
-					submgcircleRange = ">" + activeVessel.secondaryGunSource.elevationRange[1].ToString();
-					submachinegunelevation = activeVessel.secondaryGunSource.elevationRange[1];
+					secguncircleRange = ">" + activeVessel.secondaryGunSource.elevationRange[1].ToString();
+					secgunelevation = activeVessel.secondaryGunSource.elevationRange[1];
 				}
 				
-				addition = addition + "  [" + submgcircleRange + "$]";
+				addition = addition + "  [" + secguncircleRange + "$]";
 			}
 			
-			if(activeVessel.hasTorpedoes && !guidare) {
+			if(activeVessel.hasTorpedoes && !beyondvisualrange) {
 				
 				Vector2 timeTorpedo = CalculateTorpedoSolution(activeVessel, targetVessel);
 				
@@ -186,7 +185,7 @@ public partial class UIFunctions : MonoBehaviour {
 		currentTarget = targetVessel;
 		activeVessel.lastTarget = targetVessel;
 
-		if (!guidare) {
+		if (!beyondvisualrange) {
 			SplashHistory();
 		}
 	}
@@ -197,16 +196,16 @@ public partial class UIFunctions : MonoBehaviour {
 
 		if (gamedatamanager.optionsSettings[9]  && !GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].submerged) {
 			
-			float distancemodifier = 500.0f;
+			float nearestdistance = 500.0f;
 			for (int y = 0; y < GameDataManager.enemyvesselsonlevel.Length; ++y) {
 				if (!GameDataManager.enemyvesselsonlevel[y].isSinking && !GameDataManager.enemyvesselsonlevel[y].isCapsizing && !GameDataManager.enemyvesselsonlevel[y].shipData.disengaged && !GameDataManager.enemyvesselsonlevel[y].shipData.disengage && !GameDataManager.enemyvesselsonlevel[y].damagesystem.isSmoking) {
 					float distancetotarget = Vector3.Distance (GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position, GameDataManager.enemyvesselsonlevel[y].transform.position);
-					if (distancetotarget < distancemodifier) {
-						distancemodifier = distancetotarget;}
+					if (distancetotarget < nearestdistance) {
+						nearestdistance = distancetotarget;}
 				}
 			}
 
-			if (distancemodifier < 83.2f) {
+			if (nearestdistance < 83.2f) {
 				disengageButton.SetActive(false);
 				USNactionTextlocal.Text = "Hostile vessel too close";
 			}

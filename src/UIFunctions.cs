@@ -493,19 +493,18 @@ public partial class UIFunctions : MonoBehaviour {
 
 			dynamiccampaign.shipyardOnly.SetActive(false);
 
-			float f = 0;
-			f = Vector3.Distance(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position,shipdata.parentVessel.transform.position);
+			float range = Vector3.Distance(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position,shipdata.parentVessel.transform.position);
 			if (shipdata.lastRangeGiven != -1) {
-				f = shipdata.lastRangeGiven;
+				range = shipdata.lastRangeGiven;
 			}
 			else {
-				f = GetModifiedDistance(f, shipdata.parentVessel.wakebones[0].transform.localEulerAngles.y, shipdata.parentVessel.damagesystem.isSmoking, shipdata.isIlluminated);
-				shipdata.lastRangeGiven = f;
+				range = GetModifiedDistance(range, shipdata.parentVessel.wakebones[0].transform.localEulerAngles.y, shipdata.parentVessel.damagesystem.isSmoking, shipdata.isIlluminated);
+				shipdata.lastRangeGiven = range;
 			}
 
 			navData.Text = "\n" + string.Format("{0:0.0}",GetVesselSpeed(shipdata.parentVessel)) + "kn";
-			if(f != 0) {
-				navData.Text += "  " + string.Format("{0:0,000}",f * 75.13f * 4);
+			if(range != 0) {
+				navData.Text += "  " + string.Format("{0:0,000}",range * 75.13f * 4);
 			}
 			if(targetInfo.Text == "Smoke" && shipdata.parentVessel.whichNavy != GameDataManager.playerNavy) {
 				navData.Text = "Smoke";
@@ -525,12 +524,12 @@ public partial class UIFunctions : MonoBehaviour {
 				dynamiccampaign.xpBars[0].gameObject.SetActive(true);
 				dynamiccampaign.xpBars[1].gameObject.SetActive(true);
 				if(GameDataManager.chainMode) {
-					dynamiccampaign.xpBars[0].Value = (float)shipdata.shipXPRank;
-					dynamiccampaign.xpBars[1].Value = (float)dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
+					dynamiccampaign.xpBars[0].Value = shipdata.shipXPRank;
+					dynamiccampaign.xpBars[1].Value = dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
 				}
 				else if(!GameDataManager.missionMode) {
-					dynamiccampaign.xpBars[0].Value = (float)shipdata.shipXPRank;
-					dynamiccampaign.xpBars[1].Value = (float)dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
+					dynamiccampaign.xpBars[0].Value = shipdata.shipXPRank;
+					dynamiccampaign.xpBars[1].Value = dynamiccampaign.uifunctions.GetShipXPProgress(shipdata.rosterIndex,dynamiccampaign.playerXP[shipdata.rosterIndex],dynamiccampaign.xpBars[0].Value);
 				}
 			}
 
@@ -614,14 +613,14 @@ public partial class UIFunctions : MonoBehaviour {
 						}
 					}
 					else if(i == 27) {
-						float number = (1 - shipdata.parentVessel.vesselTotalSuperstructureDamage);
-						if(number > 0.85f) { //no damage
+						float superstructureintact = (1 - shipdata.parentVessel.vesselTotalSuperstructureDamage);
+						if(superstructureintact > 0.85f) { //no damage
 							roster.damageToggle.SetColor(dynamiccampaign.colorGray);
 						}
-						else if(number > 0.5f) {	//yellow damage
+						else if(superstructureintact > 0.5f) {	//yellow damage
 							roster.damageToggle.SetColor(dynamiccampaign.colorYellow);
 						}
-						else if(number > 0.25f) {	//orange damage	
+						else if(superstructureintact > 0.25f) {	//orange damage	
 							roster.damageToggle.SetColor(dynamiccampaign.colorOrange);
 						}
 						else {	//dark red damage
@@ -697,16 +696,14 @@ public partial class UIFunctions : MonoBehaviour {
 	public void CheckShipDate() {
 		if(GameDataManager.missionMode || GameDataManager.chainMode) { return; }
 		if(GameDataManager.playerNavy == 0) { //RN
-			int index = 0;
-			index = database.rnRenderOrder[DynamicCampaign.currentShipToRender];
+			int index = database.rnRenderOrder[DynamicCampaign.currentShipToRender];
 			if(database.rnClassAvailability[index] > dynamiccampaign.campaignTurn) {
 				dynamiccampaign.availableDate.Text = "Available: " + dynamiccampaign.DateCalculator(database.rnClassAvailability[index]);
 
 			}
 		}
 		else { //KM
-			int index = 0;
-			index = database.kmRenderOrder[DynamicCampaign.currentShipToRender];
+			int index = database.kmRenderOrder[DynamicCampaign.currentShipToRender];
 			if(database.kmClassAvailability[index] > dynamiccampaign.campaignTurn) {
 				dynamiccampaign.availableDate.Text = "Available: " + dynamiccampaign.DateCalculator(database.kmClassAvailability[index]);
 			}
