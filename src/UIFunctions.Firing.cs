@@ -456,17 +456,17 @@ public partial class UIFunctions : MonoBehaviour
 		
 		
 		
-		float distance2 = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
-		float tempTime2 = ( distance2 / (activeVessel.torpedoSource.torpedoSpeed/5) );
-		tempTime2 = Mathf.Floor(tempTime2);
+		float interceptDistance = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
+		float interceptTime = ( interceptDistance / (activeVessel.torpedoSource.torpedoSpeed/5) );
+		interceptTime = Mathf.Floor(interceptTime);
 		
 		
-		if(tempTime2 != tempTime)
+		if(interceptTime != tempTime)
 		{
 			directionFinder.transform.localPosition = Vector3.zero;
 			directionFinder.transform.localRotation = Quaternion.identity;
-			directionFinder.transform.Translate(Vector3.forward * targetVessel.shipSpeed.z * tempTime2, Space.Self);
-			distance2 = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
+			directionFinder.transform.Translate(Vector3.forward * targetVessel.shipSpeed.z * interceptTime, Space.Self);
+			interceptDistance = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
 		}
 		
 		
@@ -481,7 +481,7 @@ public partial class UIFunctions : MonoBehaviour
 		
 		directionFinder.transform.parent = null;
 		
-		return new Vector2(distance2, y);	
+		return new Vector2(interceptDistance, y);	
 		
 	}
 	
