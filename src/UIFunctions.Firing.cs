@@ -511,9 +511,9 @@ public partial class UIFunctions : MonoBehaviour
 	
 	public void SetTelegraphMarker(int value)
 	{
-		float tempf = value;
-		tempf -= 3;
-		telegraphMarker.transform.localPosition = (new Vector3(-4.22f, 4.54f + (9.08f * tempf),0));
+		float notch = value;
+		notch -= 3;
+		telegraphMarker.transform.localPosition = (new Vector3(-4.22f, 4.54f + (9.08f * notch),0));
 	}
 	
 	public void StarShell(Vector3 illuminationposition)
