@@ -818,12 +818,12 @@ public partial class UIFunctions : MonoBehaviour
 			landdistance = hit.distance;
 		}
 
-		RaycastHit hit2;
-		int layer_mask2 = 1 << 13;
-		if (Physics.Raycast(bearinglabels[0].transform.position, bearinglabels[0].transform.forward, out hit2, 500f, layer_mask2))
+		RaycastHit vesselhit;
+		int vessel_layer_mask = 1 << 13;
+		if (Physics.Raycast(bearinglabels[0].transform.position, bearinglabels[0].transform.forward, out vesselhit, 500f, vessel_layer_mask))
 	    {
-			Vessel tempVessel = hit2.transform.gameObject.GetComponent<Vessel>();
-			if(tempVessel.damagesystem.isSmoking || landdistance < hit2.distance)
+			Vessel tempVessel = vesselhit.transform.gameObject.GetComponent<Vessel>();
+			if(tempVessel.damagesystem.isSmoking || landdistance < vesselhit.distance)
 			{
 				targetInfo.Text = "Smoke";
 			}
