@@ -771,7 +771,7 @@ public partial class UIFunctions : MonoBehaviour
 		{
 			if(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].takenaction == 0 && GameDataManager.playerNavy == 0 && GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].isSubmarine == false)
 			{
-				sonarPing.audio.volume = (float)GameDataManager.currentvolume * 0.25f;
+				sonarPing.audio.volume = GameDataManager.currentvolume * 0.25f;
 				sonarPing.audio.Play();
 			}
 			
