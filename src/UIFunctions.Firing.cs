@@ -875,7 +875,6 @@ public partial class UIFunctions : MonoBehaviour
 	{
 		float distancemodifier = (distance / 150f * 0.25f);
 		float weathermodifier = 0f;
-		float y2 = y;
 		if(y > 180)
 		{
 			y = (360 - y) * -1;
