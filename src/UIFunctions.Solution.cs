@@ -133,7 +133,7 @@ public partial class UIFunctions : MonoBehaviour
 
 	public float GetNearestEnemySubDepth()
 	{
-		Vector3 tempTransform = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position;
+		Vector3 playerPosition = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position;
 		
 		float distanceToTarget = 500f;
 		
@@ -145,7 +145,7 @@ public partial class UIFunctions : MonoBehaviour
 		{
 			if (GameDataManager.enemyvesselsonlevel[i].submerged == true)
 			{
-				tempDistanceToTarget = Vector3.Distance(tempTransform, GameDataManager.enemyvesselsonlevel[i].transform.position);
+				tempDistanceToTarget = Vector3.Distance(playerPosition, GameDataManager.enemyvesselsonlevel[i].transform.position);
 				
 				if (tempDistanceToTarget < 500f)
 				{
