@@ -56,27 +56,27 @@ public partial class UIFunctions : MonoBehaviour
 			}
 		}
 
-		float tempFloat;
+		float damageLevel;
 		
-		tempFloat = activeVessel.damagesystem.damageArrayValues[0];
+		damageLevel = activeVessel.damagesystem.damageArrayValues[0];
 		
-		if (tempFloat == 0f)
+		if (damageLevel == 0f)
 		{
 			activeVessel.aheadModifier = 1f;
 		}
-		else if (tempFloat == 1f)
+		else if (damageLevel == 1f)
 		{
 			activeVessel.aheadModifier = 0.8f;
 		}
-		else if (tempFloat == 2f)
+		else if (damageLevel == 2f)
 		{
 			activeVessel.aheadModifier = 0.6f;
 		}
-		else if (tempFloat == 3f)
+		else if (damageLevel == 3f)
 		{
 			activeVessel.aheadModifier = 0.4f;
 		}
-		else if (tempFloat == 4f)
+		else if (damageLevel == 4f)
 		{
 			activeVessel.aheadModifier = 0.2f;
 		}
@@ -95,25 +95,25 @@ public partial class UIFunctions : MonoBehaviour
 			activeVessel.aheadtimer = 0f;
 		}
 		
-		tempFloat = activeVessel.damagesystem.damageArrayValues[1];
+		damageLevel = activeVessel.damagesystem.damageArrayValues[1];
 		
-		if (tempFloat == 0f)
+		if (damageLevel == 0f)
 		{
 			activeVessel.rudderModifier = 1f;
 		}
-		else if (tempFloat == 1f)
+		else if (damageLevel == 1f)
 		{
 			activeVessel.rudderModifier = 0.8f;
 		}
-		else if (tempFloat == 2f)
+		else if (damageLevel == 2f)
 		{
 			activeVessel.rudderModifier = 0.6f;
 		}
-		else if (tempFloat == 3f)
+		else if (damageLevel == 3f)
 		{
 			activeVessel.rudderModifier = 0.4f;
 		}
-		else if (tempFloat == 4f)
+		else if (damageLevel == 4f)
 		{
 			activeVessel.rudderModifier = 0.2f;
 		}
