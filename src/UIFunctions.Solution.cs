@@ -226,7 +226,7 @@ public partial class UIFunctions : MonoBehaviour
 				Vector3 tempposition = ManualCameraZoom.target.TransformPoint(0f, 0f, tempdistance);
 			
 				Quaternion tempRotation = Quaternion.Euler(0f, rotationangle, 0f);
-				bearinglabels[2].transform.position = new Vector3(tempposition.x, (float)bearinglabels[2].transform.position.y, tempposition.z);
+				bearinglabels[2].transform.position = new Vector3(tempposition.x, bearinglabels[2].transform.position.y, tempposition.z);
 				bearinglabels[2].transform.rotation = Quaternion.Slerp(transform.rotation, tempRotation, 1f);
 
 				GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].CurrentAircraftHeading = HeadingSliderAircraft.Value;
@@ -810,7 +810,7 @@ public partial class UIFunctions : MonoBehaviour
 
 			if (speechonscreen == 0f)
 			{
-				bearinglabels[0].transform.position = new Vector3(activevessel.gameObject.transform.position.x, (float)bearinglabels[0].transform.position.y, activevessel.gameObject.transform.position.z);
+				bearinglabels[0].transform.position = new Vector3(activevessel.gameObject.transform.position.x, bearinglabels[0].transform.position.y, activevessel.gameObject.transform.position.z);
 			}
 		}
 		else if (GameDataManager.CurrentAction == 11)
