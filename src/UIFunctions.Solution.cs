@@ -458,11 +458,9 @@ public partial class UIFunctions : MonoBehaviour
 				return 0f;
 			}
 		
-			float clipSound = 0f;
+			float clipSound = activevessel.gunSource.gunCalibre;
 			
 			float elevSound = 0.1f;
-			
-			clipSound = activevessel.gunSource.gunCalibre;
 			
 			if (activevessel.damagesystem.damageArrayValues.Length > 0)
 			{
@@ -553,10 +551,8 @@ public partial class UIFunctions : MonoBehaviour
 				return 0f;
 			}
 			
-			float clipSound = 0f;
+			float clipSound = activevessel.secondaryGunSource.gunCalibre;
 			float elevSound = 0.1f;
-			
-			clipSound = activevessel.secondaryGunSource.gunCalibre;
 			
 			foreach (Transform child in activevessel.gunSource.rangeFinders)
             {
