@@ -847,7 +847,6 @@ public partial class UIFunctions : MonoBehaviour
 	private bool IsFacingTarget(string name, float rotation, float actualrotation)
 	{
 		bool returnvalue = false;
-		returnvalue = false;
 		return returnvalue;
     }
 
