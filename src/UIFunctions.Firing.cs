@@ -456,17 +456,17 @@ public partial class UIFunctions : MonoBehaviour
 		
 		
 		
-		float distance2 = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
-		float tempTime2 = ( distance2 / (activeVessel.torpedoSource.torpedoSpeed/5) );
-		tempTime2 = Mathf.Floor(tempTime2);
+		float interceptDistance = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
+		float interceptTime = ( interceptDistance / (activeVessel.torpedoSource.torpedoSpeed/5) );
+		interceptTime = Mathf.Floor(interceptTime);
 		
 		
-		if(tempTime2 != tempTime)
+		if(interceptTime != tempTime)
 		{
 			directionFinder.transform.localPosition = Vector3.zero;
 			directionFinder.transform.localRotation = Quaternion.identity;
-			directionFinder.transform.Translate(Vector3.forward * targetVessel.shipSpeed.z * tempTime2, Space.Self);
-			distance2 = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
+			directionFinder.transform.Translate(Vector3.forward * targetVessel.shipSpeed.z * interceptTime, Space.Self);
+			interceptDistance = Vector3.Distance(activeVessel.transform.position, directionFinder.position);
 		}
 		
 		
@@ -481,7 +481,7 @@ public partial class UIFunctions : MonoBehaviour
 		
 		directionFinder.transform.parent = null;
 		
-		return new Vector2(distance2, y);	
+		return new Vector2(interceptDistance, y);	
 		
 	}
 	
@@ -511,9 +511,9 @@ public partial class UIFunctions : MonoBehaviour
 	
 	public void SetTelegraphMarker(int value)
 	{
-		float tempf = value;
-		tempf -= 3;
-		telegraphMarker.transform.localPosition = (new Vector3(-4.22f, 4.54f + (9.08f * tempf),0));
+		float notch = value;
+		notch -= 3;
+		telegraphMarker.transform.localPosition = (new Vector3(-4.22f, 4.54f + (9.08f * notch),0));
 	}
 	
 	public void StarShell(Vector3 illuminationposition)
@@ -771,7 +771,7 @@ public partial class UIFunctions : MonoBehaviour
 		{
 			if(GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].takenaction == 0 && GameDataManager.playerNavy == 0 && GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].isSubmarine == false)
 			{
-				sonarPing.audio.volume = (float)GameDataManager.currentvolume * 0.25f;
+				sonarPing.audio.volume = GameDataManager.currentvolume * 0.25f;
 				sonarPing.audio.Play();
 			}
 			
@@ -818,12 +818,12 @@ public partial class UIFunctions : MonoBehaviour
 			landdistance = hit.distance;
 		}
 
-		RaycastHit hit2;
-		int layer_mask2 = 1 << 13;
-		if (Physics.Raycast(bearinglabels[0].transform.position, bearinglabels[0].transform.forward, out hit2, 500f, layer_mask2))
+		RaycastHit vesselhit;
+		int vessel_layer_mask = 1 << 13;
+		if (Physics.Raycast(bearinglabels[0].transform.position, bearinglabels[0].transform.forward, out vesselhit, 500f, vessel_layer_mask))
 	    {
-			Vessel tempVessel = hit2.transform.gameObject.GetComponent<Vessel>();
-			if(tempVessel.damagesystem.isSmoking || landdistance < hit2.distance)
+			Vessel tempVessel = vesselhit.transform.gameObject.GetComponent<Vessel>();
+			if(tempVessel.damagesystem.isSmoking || landdistance < vesselhit.distance)
 			{
 				targetInfo.Text = "Smoke";
 			}
@@ -875,7 +875,6 @@ public partial class UIFunctions : MonoBehaviour
 	{
 		float distancemodifier = (distance / 150f * 0.25f);
 		float weathermodifier = 0f;
-		float y2 = y;
 		if(y > 180)
 		{
 			y = (360 - y) * -1;

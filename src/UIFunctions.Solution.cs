@@ -56,27 +56,27 @@ public partial class UIFunctions : MonoBehaviour
 			}
 		}
 
-		float tempFloat;
+		float damageLevel;
 		
-		tempFloat = activeVessel.damagesystem.damageArrayValues[0];
+		damageLevel = activeVessel.damagesystem.damageArrayValues[0];
 		
-		if (tempFloat == 0f)
+		if (damageLevel == 0f)
 		{
 			activeVessel.aheadModifier = 1f;
 		}
-		else if (tempFloat == 1f)
+		else if (damageLevel == 1f)
 		{
 			activeVessel.aheadModifier = 0.8f;
 		}
-		else if (tempFloat == 2f)
+		else if (damageLevel == 2f)
 		{
 			activeVessel.aheadModifier = 0.6f;
 		}
-		else if (tempFloat == 3f)
+		else if (damageLevel == 3f)
 		{
 			activeVessel.aheadModifier = 0.4f;
 		}
-		else if (tempFloat == 4f)
+		else if (damageLevel == 4f)
 		{
 			activeVessel.aheadModifier = 0.2f;
 		}
@@ -95,25 +95,25 @@ public partial class UIFunctions : MonoBehaviour
 			activeVessel.aheadtimer = 0f;
 		}
 		
-		tempFloat = activeVessel.damagesystem.damageArrayValues[1];
+		damageLevel = activeVessel.damagesystem.damageArrayValues[1];
 		
-		if (tempFloat == 0f)
+		if (damageLevel == 0f)
 		{
 			activeVessel.rudderModifier = 1f;
 		}
-		else if (tempFloat == 1f)
+		else if (damageLevel == 1f)
 		{
 			activeVessel.rudderModifier = 0.8f;
 		}
-		else if (tempFloat == 2f)
+		else if (damageLevel == 2f)
 		{
 			activeVessel.rudderModifier = 0.6f;
 		}
-		else if (tempFloat == 3f)
+		else if (damageLevel == 3f)
 		{
 			activeVessel.rudderModifier = 0.4f;
 		}
-		else if (tempFloat == 4f)
+		else if (damageLevel == 4f)
 		{
 			activeVessel.rudderModifier = 0.2f;
 		}
@@ -133,7 +133,7 @@ public partial class UIFunctions : MonoBehaviour
 
 	public float GetNearestEnemySubDepth()
 	{
-		Vector3 tempTransform = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position;
+		Vector3 playerPosition = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position;
 		
 		float distanceToTarget = 500f;
 		
@@ -145,7 +145,7 @@ public partial class UIFunctions : MonoBehaviour
 		{
 			if (GameDataManager.enemyvesselsonlevel[i].submerged == true)
 			{
-				tempDistanceToTarget = Vector3.Distance(tempTransform, GameDataManager.enemyvesselsonlevel[i].transform.position);
+				tempDistanceToTarget = Vector3.Distance(playerPosition, GameDataManager.enemyvesselsonlevel[i].transform.position);
 				
 				if (tempDistanceToTarget < 500f)
 				{
@@ -226,7 +226,7 @@ public partial class UIFunctions : MonoBehaviour
 				Vector3 tempposition = ManualCameraZoom.target.TransformPoint(0f, 0f, tempdistance);
 			
 				Quaternion tempRotation = Quaternion.Euler(0f, rotationangle, 0f);
-				bearinglabels[2].transform.position = new Vector3(tempposition.x, (float)bearinglabels[2].transform.position.y, tempposition.z);
+				bearinglabels[2].transform.position = new Vector3(tempposition.x, bearinglabels[2].transform.position.y, tempposition.z);
 				bearinglabels[2].transform.rotation = Quaternion.Slerp(transform.rotation, tempRotation, 1f);
 
 				GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].CurrentAircraftHeading = HeadingSliderAircraft.Value;
@@ -458,11 +458,9 @@ public partial class UIFunctions : MonoBehaviour
 				return 0f;
 			}
 		
-			float clipSound = 0f;
+			float clipSound = activevessel.gunSource.gunCalibre;
 			
 			float elevSound = 0.1f;
-			
-			clipSound = activevessel.gunSource.gunCalibre;
 			
 			if (activevessel.damagesystem.damageArrayValues.Length > 0)
 			{
@@ -553,10 +551,8 @@ public partial class UIFunctions : MonoBehaviour
 				return 0f;
 			}
 			
-			float clipSound = 0f;
+			float clipSound = activevessel.secondaryGunSource.gunCalibre;
 			float elevSound = 0.1f;
-			
-			clipSound = activevessel.secondaryGunSource.gunCalibre;
 			
 			foreach (Transform child in activevessel.gunSource.rangeFinders)
             {
@@ -810,7 +806,7 @@ public partial class UIFunctions : MonoBehaviour
 
 			if (speechonscreen == 0f)
 			{
-				bearinglabels[0].transform.position = new Vector3(activevessel.gameObject.transform.position.x, (float)bearinglabels[0].transform.position.y, activevessel.gameObject.transform.position.z);
+				bearinglabels[0].transform.position = new Vector3(activevessel.gameObject.transform.position.x, bearinglabels[0].transform.position.y, activevessel.gameObject.transform.position.z);
 			}
 		}
 		else if (GameDataManager.CurrentAction == 11)
@@ -851,7 +847,6 @@ public partial class UIFunctions : MonoBehaviour
 	private bool IsFacingTarget(string name, float rotation, float actualrotation)
 	{
 		bool returnvalue = false;
-		returnvalue = false;
 		return returnvalue;
     }
 
