@@ -316,7 +316,7 @@ public partial class UIFunctions: MonoBehaviour
 	public void FireControlUpdate(float distance)
 	{
 		this.firecontrol.ToggleState();
-		float elevation = 50f;
+		float elevation;
 		Vessel vessel = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot];
 		string padding = string.Empty;
 		if (GameDataManager.CurrentAction == 0 || GameDataManager.CurrentAction == 1)
@@ -347,7 +347,6 @@ public partial class UIFunctions: MonoBehaviour
 		float velocity = gunsource.fireForce;
 		float range = distance;
 		float gravity = 1.6f;
-		float heightOffset = -0.14f;
 		float barrelHeight = 0f;
 		Transform[] gunBarrels = gunsource.gunBarrels;
 		for (int i = 0; i < gunBarrels.Length; i++)
@@ -356,7 +355,7 @@ public partial class UIFunctions: MonoBehaviour
 			barrelHeight += barrel.transform.position.y - 1000f;
 		}
 		barrelHeight /= (float)gunsource.gunMounts.Length;
-		heightOffset = -barrelHeight;
+		float heightOffset = -barrelHeight;
 		float root = velocity * velocity * velocity * velocity - gravity * (gravity * (range * range) + 2f * heightOffset * (velocity * velocity));
 		root = Mathf.Sqrt(root);
 		float angle = Mathf.Atan((velocity * velocity - root) / (gravity * range));
@@ -809,7 +808,7 @@ public partial class UIFunctions: MonoBehaviour
 
 	public float GetShipXPProgress(int shipID, float xpamount, float tier)
 	{
-		float result = 0f;
+		float result;
 		float xpPerTier = 10000f;
 		tier *= 10f;
 		if (tier == 10f)
