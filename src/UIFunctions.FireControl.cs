@@ -359,7 +359,7 @@ public partial class UIFunctions: MonoBehaviour
 		float root = velocity * velocity * velocity * velocity - gravity * (gravity * (range * range) + 2f * heightOffset * (velocity * velocity));
 		root = Mathf.Sqrt(root);
 		float angle = Mathf.Atan((velocity * velocity - root) / (gravity * range));
-		angle *= 57.29578f;
+		angle *= Mathf.Rad2Deg;
 		if (float.IsNaN(angle))
 		{
 			angle = gunsource.elevationRange.y;
