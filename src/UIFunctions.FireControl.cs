@@ -108,8 +108,7 @@ public partial class UIFunctions: MonoBehaviour
 		GameObject[] labels = this.bearinglabels;
 		for (int i = 0; i < labels.Length; i++)
 		{
-			GameObject label = labels[i];
-			label.active = false;
+			labels[i].active = false;
 		}
 		if (this.splashHistoryButton.StateNum == 1)
 		{
@@ -351,8 +350,7 @@ public partial class UIFunctions: MonoBehaviour
 		Transform[] gunBarrels = gunsource.gunBarrels;
 		for (int i = 0; i < gunBarrels.Length; i++)
 		{
-			Transform barrel = gunBarrels[i];
-			barrelHeight += barrel.transform.position.y - 1000f;
+			barrelHeight += gunBarrels[i].transform.position.y - 1000f;
 		}
 		barrelHeight /= (float)gunsource.gunMounts.Length;
 		float heightOffset = -barrelHeight;
@@ -407,8 +405,7 @@ public partial class UIFunctions: MonoBehaviour
 		SpriteText[] readouts = this.splashReadout;
 		for (int i = 0; i < readouts.Length; i++)
 		{
-			SpriteText readout = readouts[i];
-			readout.gameObject.SetActive(false);
+			readouts[i].gameObject.SetActive(false);
 		}
 		for (int j = 0; j < this.shotHistoryHighlights.Length; j++)
 		{
@@ -445,8 +442,7 @@ public partial class UIFunctions: MonoBehaviour
 			readouts = this.splashReadout;
 			for (int m = 0; m < readouts.Length; m++)
 			{
-				SpriteText smokeReadout = readouts[m];
-				smokeReadout.gameObject.SetActive(true);
+				readouts[m].gameObject.SetActive(true);
 			}
 			return;
 		}
@@ -595,8 +591,7 @@ public partial class UIFunctions: MonoBehaviour
 				bool[] splashFlags = hasSplash;
 				for (int n = 0; n < splashFlags.Length; n++)
 				{
-					bool hasEntry = splashFlags[n];
-					if (hasEntry)
+					if (splashFlags[n])
 					{
 						this.splashReadout[index].gameObject.SetActive(true);
 						this.shotHistoryHighlights[index].SetActive(true);
