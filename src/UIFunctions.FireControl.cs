@@ -625,8 +625,7 @@ public partial class UIFunctions: MonoBehaviour
 			GameDataManager.followIJNAutoRotate = false;
 			if (ManualCameraZoom.followingAircraft)
 			{
-				Transform playerTransform = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
-				ManualCameraZoom.target = playerTransform;
+				ManualCameraZoom.target = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
 				ManualCameraZoom.distance = GameDataManager.lastcamerazoom;
 				ManualCameraZoom.followingAircraft = false;
 			}
@@ -638,8 +637,7 @@ public partial class UIFunctions: MonoBehaviour
 			GameDataManager.followIJNAutoRotate = false;
 			if (ManualCameraZoom.followingAircraft)
 			{
-				Transform playerTransform = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
-				ManualCameraZoom.target = playerTransform;
+				ManualCameraZoom.target = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
 				ManualCameraZoom.distance = GameDataManager.lastcamerazoom;
 				ManualCameraZoom.followingAircraft = false;
 			}
