@@ -108,8 +108,7 @@ public partial class UIFunctions: MonoBehaviour
 		GameObject[] labels = this.bearinglabels;
 		for (int i = 0; i < labels.Length; i++)
 		{
-			GameObject label = labels[i];
-			label.active = false;
+			labels[i].active = false;
 		}
 		if (this.splashHistoryButton.StateNum == 1)
 		{
@@ -316,7 +315,7 @@ public partial class UIFunctions: MonoBehaviour
 	public void FireControlUpdate(float distance)
 	{
 		this.firecontrol.ToggleState();
-		float elevation = 50f;
+		float elevation;
 		Vessel vessel = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot];
 		string padding = string.Empty;
 		if (GameDataManager.CurrentAction == 0 || GameDataManager.CurrentAction == 1)
@@ -347,20 +346,18 @@ public partial class UIFunctions: MonoBehaviour
 		float velocity = gunsource.fireForce;
 		float range = distance;
 		float gravity = 1.6f;
-		float heightOffset = -0.14f;
 		float barrelHeight = 0f;
 		Transform[] gunBarrels = gunsource.gunBarrels;
 		for (int i = 0; i < gunBarrels.Length; i++)
 		{
-			Transform barrel = gunBarrels[i];
-			barrelHeight += barrel.transform.position.y - 1000f;
+			barrelHeight += gunBarrels[i].transform.position.y - 1000f;
 		}
 		barrelHeight /= (float)gunsource.gunMounts.Length;
-		heightOffset = -barrelHeight;
+		float heightOffset = -barrelHeight;
 		float root = velocity * velocity * velocity * velocity - gravity * (gravity * (range * range) + 2f * heightOffset * (velocity * velocity));
 		root = Mathf.Sqrt(root);
 		float angle = Mathf.Atan((velocity * velocity - root) / (gravity * range));
-		angle *= 57.29578f;
+		angle *= Mathf.Rad2Deg;
 		if (float.IsNaN(angle))
 		{
 			angle = gunsource.elevationRange.y;
@@ -408,8 +405,7 @@ public partial class UIFunctions: MonoBehaviour
 		SpriteText[] readouts = this.splashReadout;
 		for (int i = 0; i < readouts.Length; i++)
 		{
-			SpriteText readout = readouts[i];
-			readout.gameObject.SetActive(false);
+			readouts[i].gameObject.SetActive(false);
 		}
 		for (int j = 0; j < this.shotHistoryHighlights.Length; j++)
 		{
@@ -446,8 +442,7 @@ public partial class UIFunctions: MonoBehaviour
 			readouts = this.splashReadout;
 			for (int m = 0; m < readouts.Length; m++)
 			{
-				SpriteText smokeReadout = readouts[m];
-				smokeReadout.gameObject.SetActive(true);
+				readouts[m].gameObject.SetActive(true);
 			}
 			return;
 		}
@@ -596,8 +591,7 @@ public partial class UIFunctions: MonoBehaviour
 				bool[] splashFlags = hasSplash;
 				for (int n = 0; n < splashFlags.Length; n++)
 				{
-					bool hasEntry = splashFlags[n];
-					if (hasEntry)
+					if (splashFlags[n])
 					{
 						this.splashReadout[index].gameObject.SetActive(true);
 						this.shotHistoryHighlights[index].SetActive(true);
@@ -631,8 +625,7 @@ public partial class UIFunctions: MonoBehaviour
 			GameDataManager.followIJNAutoRotate = false;
 			if (ManualCameraZoom.followingAircraft)
 			{
-				Transform playerTransform = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
-				ManualCameraZoom.target = playerTransform;
+				ManualCameraZoom.target = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
 				ManualCameraZoom.distance = GameDataManager.lastcamerazoom;
 				ManualCameraZoom.followingAircraft = false;
 			}
@@ -644,8 +637,7 @@ public partial class UIFunctions: MonoBehaviour
 			GameDataManager.followIJNAutoRotate = false;
 			if (ManualCameraZoom.followingAircraft)
 			{
-				Transform playerTransform = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
-				ManualCameraZoom.target = playerTransform;
+				ManualCameraZoom.target = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform;
 				ManualCameraZoom.distance = GameDataManager.lastcamerazoom;
 				ManualCameraZoom.followingAircraft = false;
 			}
@@ -809,7 +801,7 @@ public partial class UIFunctions: MonoBehaviour
 
 	public float GetShipXPProgress(int shipID, float xpamount, float tier)
 	{
-		float result = 0f;
+		float result;
 		float xpPerTier = 10000f;
 		tier *= 10f;
 		if (tier == 10f)
