@@ -711,14 +711,14 @@ public class Vessel : MonoBehaviour {
 		cavBubbles.startSpeed = -propParameters.y; //set cav bubbles
 		cavBubbles.emissionRate = propParameters.z;//set cav bubbles
 		
-		float bbb = GameDataManager.currentvolume;//new lower engine
-		bbb *= shipSpeed.z / (shipSpeed.x / 10);
+		float enginevolume = GameDataManager.currentvolume;//new lower engine
+		enginevolume *= shipSpeed.z / (shipSpeed.x / 10);
 		
-		if (bbb > 0) {
+		if (enginevolume > 0) {
 			if (submerged) {
-				bbb /= 2;
+				enginevolume /= 2;
 			}
-			engineSound.volume = bbb / 2;
+			engineSound.volume = enginevolume / 2;
 			if (!engineSound.isPlaying) {
 				engineSound.Play();
 			}
