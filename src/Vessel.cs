@@ -566,7 +566,7 @@ public class Vessel : MonoBehaviour {
 		
 		CalculateTurnModifier();
 			
-			float roll4carrier = 0f;
+			float flagroll = 0f;
 			int mark2 = 0;
 			if (GameDataManager.missionMode || GameDataManager.chainMode) {
 				if (GameDataManager.chainMode) {
@@ -640,15 +640,15 @@ public class Vessel : MonoBehaviour {
 			}
 			
 			if (shipData.isMerchant && whichNavy == 0) {	
-				roll4carrier = Random.value;
+				flagroll = Random.value;
 				if (mark2 > -217) {
-					if (roll4carrier < 0.1f) {
+					if (flagroll < 0.1f) {
 						shipData.flag.PlayAnim(1); //shaded
 					} else {
 						shipData.flag.PlayAnim(0);
 					}
 				} else {
-					if (roll4carrier < 0.5f) {
+					if (flagroll < 0.5f) {
 						shipData.flag.PlayAnim(1); //shaded
 					} else {
 						shipData.flag.PlayAnim(0);
