@@ -781,11 +781,11 @@ public class Vessel : MonoBehaviour {
 		if (damagesystem.isSmoking) {
 			damagesystem.CheckSmokeScreenHeight();
 		}
-		Vector3 debugpos = transform.position;
+		Vector3 currentpos = transform.position;
 		
 		//deal with sinking
 		if (isSinking) {
-			if (debugpos.y < 994) {
+			if (currentpos.y < 994) {
 				gameObject.SetActive(false);
 				damagesystem.screechSound.Stop();
 			}
@@ -806,9 +806,8 @@ public class Vessel : MonoBehaviour {
 			
 			for (int i = 0; i < bouyancyCompartments.Length; i++) {
 				Compartment bouyancycomp = bouyancyCompartments[i];
-				float comp = bouyancycomp.floodingAmount;
 				
-				totalFlooding += comp;
+				totalFlooding += bouyancycomp.floodingAmount;
 				
 				vesselTotalFlooding += bouyancycomp.compartmentCurrentDamage;
 				
@@ -906,7 +905,7 @@ public class Vessel : MonoBehaviour {
 		if (isCapsizing || isSinking) {
 			shipSpeed.y = 0;
 			
-			if (!damagesystem.screechSound.isPlaying && debugpos.y < 1001f) {
+			if (!damagesystem.screechSound.isPlaying && currentpos.y < 1001f) {
 				int sounds = Random.Range(0,9);
 			
 			damagesystem.screechSound.clip = damagesystem.screeches[sounds];
