@@ -1308,9 +1308,8 @@ public void CameraShipSelection() {
 				
 				transform.position = new Vector3(transform.position.x,yPos,transform.position.z);
 			
-				int w = 1;
 				
-				float localwx = wakebones[w].transform.localEulerAngles.y;
+				float localwx = wakebones[1].transform.localEulerAngles.y;
 				
 				
 				if (localwx > 180) {
