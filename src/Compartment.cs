@@ -618,8 +618,7 @@ public class Compartment : MonoBehaviour
 				{UIFunctions.autoNextTimer=5f;}
 			}
 		//OKAY. PROJECTILE DAMAGE VALUE NOW DICTATES HOW MUCH DAMAGE THIS COMPARTMENT SHOULD TAKE.
-		float projectileDamageValueTwo = 0f;
-		projectileDamageValueTwo=(projectileDamageValue*this.compartmentMaximumDamage);
+		float projectileDamageValueTwo=(projectileDamageValue*this.compartmentMaximumDamage);
 		//ANOTHER ADDITION THAT CALCULATES DAMAGE ON WHICHEVER NAVY DID THIS AND ACCOUNTS FOR IT IN XP.
 		if (activeVessel.whichNavy==GameDataManager.playerNavy)
 			{projectileDamageValueTwo-=(projectileDamageValueTwo/10f)*(activeVessel.shipData.shipXPRank);} //Comment this out to make getting hit more radical.
@@ -835,8 +834,7 @@ public class Compartment : MonoBehaviour
 			compartmentCurrentDamage+=projectileDamageValueTwo;
 			activeVessel.vesselTotalDamage+=projectileDamageValueTwo;
 			activeVessel.vesselTotalSuperstructureDamage+=projectileDamageValueTwo;
-			float killingmymind = activeVessel.vesselTotalSuperstructureDamage;
-			activeVessel.shipData.antiAircraftValues.z=(activeVessel.shipData.antiAircraftValues.x+activeVessel.shipData.antiAircraftValues.x/10f*activeVessel.shipData.shipXPRank)*(1f-killingmymind);
+			activeVessel.shipData.antiAircraftValues.z=(activeVessel.shipData.antiAircraftValues.x+activeVessel.shipData.antiAircraftValues.x/10f*activeVessel.shipData.shipXPRank)*(1f-activeVessel.vesselTotalSuperstructureDamage);
 			if (activeVessel.shipData.antiAircraftValues.z<0f)
 				{activeVessel.shipData.antiAircraftValues.z=0f;}
 			if (Random.value<0.05f && projectileDamageValueTwo>0.02f)
