@@ -496,11 +496,11 @@ public class Compartment : MonoBehaviour
 				}
 			else
 				{float sendingAngle = ((blasthitscript.transform.eulerAngles.x));
-				float quickMaff = -0.0004f*(sendingAngle*sendingAngle)+(0.041f*sendingAngle)-0.0055f;
+				float angleFactor = -0.0004f*(sendingAngle*sendingAngle)+(0.041f*sendingAngle)-0.0055f;
 				if ((blasthitscript.parentprojectile.projectileThroughDeck!=0f)&&(this.compartmentType==0))
 					{
 					//Usually angled so it firsts hits the deck... like long lanky THINGS. Ones with 0 armor we don't want to hit like the water-line.
-					armorThrough = ((7.75f*quickMaff)-1f);
+					armorThrough = ((7.75f*angleFactor)-1f);
 					armorThrough*=(blasthitscript.parentprojectile.projectileCalibre/14f)/10f;
 					
 					if (blasthitscript.parentprojectile.projectileDamageModifier!=1f) //Precision guns
@@ -514,7 +514,7 @@ public class Compartment : MonoBehaviour
 						}
 					}
 				else
-					{armorThrough = ((-24f*quickMaff)+24f);
+					{armorThrough = ((-24f*angleFactor)+24f);
 					armorThrough*=(blasthitscript.parentprojectile.projectileCalibre/14f)/10f;
 
 					if (blasthitscript.parentprojectile.projectileDamageModifier!=1f) //Precision guns
@@ -566,11 +566,11 @@ public class Compartment : MonoBehaviour
 		//A bit of stuff in here that messes with it.
 		if ((blasthitscript.parentprojectile.weaponType==1)||(blasthitscript.parentprojectile.weaponType==5))
 			{float sendingArmor = this.compartmentArmor*10f; //We want it to be larger than the shell calibre before we start plopping in the bonus.
-			float killMe = sendingArmor-blasthitscript.parentprojectile.projectileCalibre;
-			if (killMe>3)
-				{killMe-=3; //Plenty of gun hits = enough to kill.
-				if (killMe>=1)
-					{projectileDamageValue*=1f/killMe;}
+			float armorExcess = sendingArmor-blasthitscript.parentprojectile.projectileCalibre;
+			if (armorExcess>3)
+				{armorExcess-=3; //Plenty of gun hits = enough to kill.
+				if (armorExcess>=1)
+					{projectileDamageValue*=1f/armorExcess;}
 				}
 			}
 		if (blasthitscript.parentprojectile.weaponType==0)
