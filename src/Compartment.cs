@@ -937,26 +937,26 @@ public class Compartment : MonoBehaviour
 		{if ((activeVessel.isSubmarine==true) && 
 			(activeVessel.submarineFunctions.currentDepth!=0))
 			{return;}
-		bool wasxu = false;
+		bool fireset = false;
 		if ((this.name=="21")||(this.name=="22"))
 			{activeVessel.damagesystem.SetFire(0, true);
 			activeVessel.damagesystem.firesBurning[0]=true;
 			activeVessel.damagesystem.isBurning = true;
-			wasxu=true;
+			fireset=true;
 			}
 		else if ((this.name=="31")||(this.name=="32"))
 			{activeVessel.damagesystem.SetFire(1, true);
 			activeVessel.damagesystem.firesBurning[1]=true;
 			activeVessel.damagesystem.isBurning = true;
-			wasxu=true;
+			fireset=true;
 			}
 		else if ((this.name=="41")||(this.name=="42"))
 			{activeVessel.damagesystem.SetFire(2, true);
 			activeVessel.damagesystem.firesBurning[2]=true;
 			activeVessel.damagesystem.isBurning = true;
-			wasxu=true;
+			fireset=true;
 			}
-		if (wasxu==true)
+		if (fireset==true)
 			{
 			if (activeVessel.hasAirWings)
 				{ClearFlightDeck(activeVessel);}
