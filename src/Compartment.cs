@@ -1019,9 +1019,9 @@ public class Compartment : MonoBehaviour
 					}
 				}
 			if (mscount==0) //Not got any MS left.
-				{float workmaffs = activeVessel.uifunctions.combatai.fleetFactor();
-				if (workmaffs < UnityEngine.Random.Range(0.5f,1f))
-					{if (Random.value/1.5f>workmaffs)
+				{float fleetfactor = activeVessel.uifunctions.combatai.fleetFactor();
+				if (fleetfactor < UnityEngine.Random.Range(0.5f,1f))
+					{if (Random.value/1.5f>fleetfactor)
 						{
 						for (int i=0; i < GameDataManager.enemyvesselsonlevel.Length; i++)
 							{if (!GameDataManager.enemyvesselsonlevel[i].isSubmarine && activeVessel.uifunctions.gamedatamanager.optionsSettings[9]==true)
@@ -1030,7 +1030,7 @@ public class Compartment : MonoBehaviour
 							}
 						}
 					}
-				else if (workmaffs>UnityEngine.Random.Range(1f,1.4f))
+				else if (fleetfactor>UnityEngine.Random.Range(1f,1.4f))
 					{this.activeVessel.uifunctions.combatai.aggressive=true;
 					for (int i=0; i < GameDataManager.enemyvesselsonlevel.Length; i++)
 						{if (!GameDataManager.enemyvesselsonlevel[i].isSubmarine && GameDataManager.enemyvesselsonlevel[i].vesselTotalFlooding<0.2f)
@@ -1048,13 +1048,13 @@ public class Compartment : MonoBehaviour
 		vesselToSink.wakeMoving=true;
 		if (vesselToSink.moveAhead==true)
 			{vesselToSink.aheadtimer=1000f;}
-		float totalDamage = 0f;
+		float compartmentDamage = 0f;
 		float biggestDamage = 0f;
 		Compartment biggestCompartment = vesselToSink.bouyancyCompartments[0];
 		foreach (Compartment comp in vesselToSink.bouyancyCompartments) //We need the largest compartment to explode from.
-			{totalDamage=comp.compartmentCurrentDamage;
-			if (totalDamage>biggestDamage)
-				{biggestDamage=totalDamage;
+			{compartmentDamage=comp.compartmentCurrentDamage;
+			if (compartmentDamage>biggestDamage)
+				{biggestDamage=compartmentDamage;
 				biggestCompartment=comp;
 				}
 			}
