@@ -496,11 +496,11 @@ public class Compartment : MonoBehaviour
 				}
 			else
 				{float sendingAngle = ((blasthitscript.transform.eulerAngles.x));
-				float quickMaff = -0.0004f*(sendingAngle*sendingAngle)+(0.041f*sendingAngle)-0.0055f;
+				float angleFactor = -0.0004f*(sendingAngle*sendingAngle)+(0.041f*sendingAngle)-0.0055f;
 				if ((blasthitscript.parentprojectile.projectileThroughDeck!=0f)&&(this.compartmentType==0))
 					{
 					//Usually angled so it firsts hits the deck... like long lanky THINGS. Ones with 0 armor we don't want to hit like the water-line.
-					armorThrough = ((7.75f*quickMaff)-1f);
+					armorThrough = ((7.75f*angleFactor)-1f);
 					armorThrough*=(blasthitscript.parentprojectile.projectileCalibre/14f)/10f;
 					
 					if (blasthitscript.parentprojectile.projectileDamageModifier!=1f) //Precision guns
@@ -514,7 +514,7 @@ public class Compartment : MonoBehaviour
 						}
 					}
 				else
-					{armorThrough = ((-24f*quickMaff)+24f);
+					{armorThrough = ((-24f*angleFactor)+24f);
 					armorThrough*=(blasthitscript.parentprojectile.projectileCalibre/14f)/10f;
 
 					if (blasthitscript.parentprojectile.projectileDamageModifier!=1f) //Precision guns
@@ -566,11 +566,11 @@ public class Compartment : MonoBehaviour
 		//A bit of stuff in here that messes with it.
 		if ((blasthitscript.parentprojectile.weaponType==1)||(blasthitscript.parentprojectile.weaponType==5))
 			{float sendingArmor = this.compartmentArmor*10f; //We want it to be larger than the shell calibre before we start plopping in the bonus.
-			float killMe = sendingArmor-blasthitscript.parentprojectile.projectileCalibre;
-			if (killMe>3)
-				{killMe-=3; //Plenty of gun hits = enough to kill.
-				if (killMe>=1)
-					{projectileDamageValue*=1f/killMe;}
+			float armorExcess = sendingArmor-blasthitscript.parentprojectile.projectileCalibre;
+			if (armorExcess>3)
+				{armorExcess-=3; //Plenty of gun hits = enough to kill.
+				if (armorExcess>=1)
+					{projectileDamageValue*=1f/armorExcess;}
 				}
 			}
 		if (blasthitscript.parentprojectile.weaponType==0)
@@ -618,8 +618,7 @@ public class Compartment : MonoBehaviour
 				{UIFunctions.autoNextTimer=5f;}
 			}
 		//OKAY. PROJECTILE DAMAGE VALUE NOW DICTATES HOW MUCH DAMAGE THIS COMPARTMENT SHOULD TAKE.
-		float projectileDamageValueTwo = 0f;
-		projectileDamageValueTwo=(projectileDamageValue*this.compartmentMaximumDamage);
+		float projectileDamageValueTwo=(projectileDamageValue*this.compartmentMaximumDamage);
 		//ANOTHER ADDITION THAT CALCULATES DAMAGE ON WHICHEVER NAVY DID THIS AND ACCOUNTS FOR IT IN XP.
 		if (activeVessel.whichNavy==GameDataManager.playerNavy)
 			{projectileDamageValueTwo-=(projectileDamageValueTwo/10f)*(activeVessel.shipData.shipXPRank);} //Comment this out to make getting hit more radical.
@@ -835,8 +834,7 @@ public class Compartment : MonoBehaviour
 			compartmentCurrentDamage+=projectileDamageValueTwo;
 			activeVessel.vesselTotalDamage+=projectileDamageValueTwo;
 			activeVessel.vesselTotalSuperstructureDamage+=projectileDamageValueTwo;
-			float killingmymind = activeVessel.vesselTotalSuperstructureDamage;
-			activeVessel.shipData.antiAircraftValues.z=(activeVessel.shipData.antiAircraftValues.x+activeVessel.shipData.antiAircraftValues.x/10f*activeVessel.shipData.shipXPRank)*(1f-killingmymind);
+			activeVessel.shipData.antiAircraftValues.z=(activeVessel.shipData.antiAircraftValues.x+activeVessel.shipData.antiAircraftValues.x/10f*activeVessel.shipData.shipXPRank)*(1f-activeVessel.vesselTotalSuperstructureDamage);
 			if (activeVessel.shipData.antiAircraftValues.z<0f)
 				{activeVessel.shipData.antiAircraftValues.z=0f;}
 			if (Random.value<0.05f && projectileDamageValueTwo>0.02f)
@@ -939,26 +937,26 @@ public class Compartment : MonoBehaviour
 		{if ((activeVessel.isSubmarine==true) && 
 			(activeVessel.submarineFunctions.currentDepth!=0))
 			{return;}
-		bool wasxu = false;
+		bool fireset = false;
 		if ((this.name=="21")||(this.name=="22"))
 			{activeVessel.damagesystem.SetFire(0, true);
 			activeVessel.damagesystem.firesBurning[0]=true;
 			activeVessel.damagesystem.isBurning = true;
-			wasxu=true;
+			fireset=true;
 			}
 		else if ((this.name=="31")||(this.name=="32"))
 			{activeVessel.damagesystem.SetFire(1, true);
 			activeVessel.damagesystem.firesBurning[1]=true;
 			activeVessel.damagesystem.isBurning = true;
-			wasxu=true;
+			fireset=true;
 			}
 		else if ((this.name=="41")||(this.name=="42"))
 			{activeVessel.damagesystem.SetFire(2, true);
 			activeVessel.damagesystem.firesBurning[2]=true;
 			activeVessel.damagesystem.isBurning = true;
-			wasxu=true;
+			fireset=true;
 			}
-		if (wasxu==true)
+		if (fireset==true)
 			{
 			if (activeVessel.hasAirWings)
 				{ClearFlightDeck(activeVessel);}
@@ -1021,9 +1019,9 @@ public class Compartment : MonoBehaviour
 					}
 				}
 			if (mscount==0) //Not got any MS left.
-				{float workmaffs = activeVessel.uifunctions.combatai.fleetFactor();
-				if (workmaffs < UnityEngine.Random.Range(0.5f,1f))
-					{if (Random.value/1.5f>workmaffs)
+				{float fleetfactor = activeVessel.uifunctions.combatai.fleetFactor();
+				if (fleetfactor < UnityEngine.Random.Range(0.5f,1f))
+					{if (Random.value/1.5f>fleetfactor)
 						{
 						for (int i=0; i < GameDataManager.enemyvesselsonlevel.Length; i++)
 							{if (!GameDataManager.enemyvesselsonlevel[i].isSubmarine && activeVessel.uifunctions.gamedatamanager.optionsSettings[9]==true)
@@ -1032,7 +1030,7 @@ public class Compartment : MonoBehaviour
 							}
 						}
 					}
-				else if (workmaffs>UnityEngine.Random.Range(1f,1.4f))
+				else if (fleetfactor>UnityEngine.Random.Range(1f,1.4f))
 					{this.activeVessel.uifunctions.combatai.aggressive=true;
 					for (int i=0; i < GameDataManager.enemyvesselsonlevel.Length; i++)
 						{if (!GameDataManager.enemyvesselsonlevel[i].isSubmarine && GameDataManager.enemyvesselsonlevel[i].vesselTotalFlooding<0.2f)
@@ -1050,13 +1048,13 @@ public class Compartment : MonoBehaviour
 		vesselToSink.wakeMoving=true;
 		if (vesselToSink.moveAhead==true)
 			{vesselToSink.aheadtimer=1000f;}
-		float totalDamage = 0f;
+		float compartmentDamage = 0f;
 		float biggestDamage = 0f;
 		Compartment biggestCompartment = vesselToSink.bouyancyCompartments[0];
 		foreach (Compartment comp in vesselToSink.bouyancyCompartments) //We need the largest compartment to explode from.
-			{totalDamage=comp.compartmentCurrentDamage;
-			if (totalDamage>biggestDamage)
-				{biggestDamage=totalDamage;
+			{compartmentDamage=comp.compartmentCurrentDamage;
+			if (compartmentDamage>biggestDamage)
+				{biggestDamage=compartmentDamage;
 				biggestCompartment=comp;
 				}
 			}

@@ -566,7 +566,7 @@ public class Vessel : MonoBehaviour {
 		
 		CalculateTurnModifier();
 			
-			float roll4carrier = 0f;
+			float flagroll = 0f;
 			int mark2 = 0;
 			if (GameDataManager.missionMode || GameDataManager.chainMode) {
 				if (GameDataManager.chainMode) {
@@ -640,15 +640,15 @@ public class Vessel : MonoBehaviour {
 			}
 			
 			if (shipData.isMerchant && whichNavy == 0) {	
-				roll4carrier = Random.value;
+				flagroll = Random.value;
 				if (mark2 > -217) {
-					if (roll4carrier < 0.1f) {
+					if (flagroll < 0.1f) {
 						shipData.flag.PlayAnim(1); //shaded
 					} else {
 						shipData.flag.PlayAnim(0);
 					}
 				} else {
-					if (roll4carrier < 0.5f) {
+					if (flagroll < 0.5f) {
 						shipData.flag.PlayAnim(1); //shaded
 					} else {
 						shipData.flag.PlayAnim(0);
@@ -711,14 +711,14 @@ public class Vessel : MonoBehaviour {
 		cavBubbles.startSpeed = -propParameters.y; //set cav bubbles
 		cavBubbles.emissionRate = propParameters.z;//set cav bubbles
 		
-		float bbb = GameDataManager.currentvolume;//new lower engine
-		bbb *= shipSpeed.z / (shipSpeed.x / 10);
+		float enginevolume = GameDataManager.currentvolume;//new lower engine
+		enginevolume *= shipSpeed.z / (shipSpeed.x / 10);
 		
-		if (bbb > 0) {
+		if (enginevolume > 0) {
 			if (submerged) {
-				bbb /= 2;
+				enginevolume /= 2;
 			}
-			engineSound.volume = bbb / 2;
+			engineSound.volume = enginevolume / 2;
 			if (!engineSound.isPlaying) {
 				engineSound.Play();
 			}
@@ -781,11 +781,11 @@ public class Vessel : MonoBehaviour {
 		if (damagesystem.isSmoking) {
 			damagesystem.CheckSmokeScreenHeight();
 		}
-		Vector3 debugpos = transform.position;
+		Vector3 currentpos = transform.position;
 		
 		//deal with sinking
 		if (isSinking) {
-			if (debugpos.y < 994) {
+			if (currentpos.y < 994) {
 				gameObject.SetActive(false);
 				damagesystem.screechSound.Stop();
 			}
@@ -806,9 +806,8 @@ public class Vessel : MonoBehaviour {
 			
 			for (int i = 0; i < bouyancyCompartments.Length; i++) {
 				Compartment bouyancycomp = bouyancyCompartments[i];
-				float comp = bouyancycomp.floodingAmount;
 				
-				totalFlooding += comp;
+				totalFlooding += bouyancycomp.floodingAmount;
 				
 				vesselTotalFlooding += bouyancycomp.compartmentCurrentDamage;
 				
@@ -906,7 +905,7 @@ public class Vessel : MonoBehaviour {
 		if (isCapsizing || isSinking) {
 			shipSpeed.y = 0;
 			
-			if (!damagesystem.screechSound.isPlaying && debugpos.y < 1001f) {
+			if (!damagesystem.screechSound.isPlaying && currentpos.y < 1001f) {
 				int sounds = Random.Range(0,9);
 			
 			damagesystem.screechSound.clip = damagesystem.screeches[sounds];
@@ -1309,9 +1308,8 @@ public void CameraShipSelection() {
 				
 				transform.position = new Vector3(transform.position.x,yPos,transform.position.z);
 			
-				int w = 1;
 				
-				float localwx = wakebones[w].transform.localEulerAngles.y;
+				float localwx = wakebones[1].transform.localEulerAngles.y;
 				
 				
 				if (localwx > 180) {
