@@ -475,8 +475,8 @@ public class MissionManager : MonoBehaviour {
 
 	public void PopulateCombatChainKMShips() {
 		chainkm.ClearList(true);
-		int numrnships = dynamiccampaign.GetNumberInGroup(dynamiccampaign.playerShipClasses);
-		activeRosterChainKMObjects = new ShipRosterObject[numrnships];
+		int numkmships = dynamiccampaign.GetNumberInGroup(dynamiccampaign.playerShipClasses);
+		activeRosterChainKMObjects = new ShipRosterObject[numkmships];
 		int index = 0;
 		int[] shiporder;
 		if (GameDataManager.playerNavy == 1) {
@@ -586,8 +586,8 @@ public class MissionManager : MonoBehaviour {
 
 	void PopulateCombatKMShips() {
 		kmRoster.ClearList(true);
-		int numrnships = missionrosterobjects[currentMission].kmShipClasses.Length;
-		activeRosterKMObjects = new ShipRosterObject[numrnships];
+		int numkmships = missionrosterobjects[currentMission].kmShipClasses.Length;
+		activeRosterKMObjects = new ShipRosterObject[numkmships];
 
 		int[] shiporder;
 
