@@ -69,39 +69,39 @@ public class MissionManager : MonoBehaviour {
 	}
 
 	private void UpdateTime() {
-		string s = "Dawn";
+		string timeofday = "Dawn";
 
 		switch(customTime.StateNum) {
 			case 1:
-				s = "Morning";
+				timeofday = "Morning";
 				break;
 			case 2:
-				s = "Noon";
+				timeofday = "Noon";
 				break;
 			case 3:
-				s = "Afternoon";
+				timeofday = "Afternoon";
 				break;
 			case 4:
-				s = "Evening";
+				timeofday = "Evening";
 				break;
 			case 5:
-				s = "Night";
+				timeofday = "Night";
 				break;
 		}
 
-		missionTime.Text = s;
+		missionTime.Text = timeofday;
 	}
 	private void AddRN() {
-		bool x = false;
+		bool canadd = false;
 		if (GameDataManager.missionMode) {
 			if (activeRosterRNObjects.Length < 10) {
-				x = true;
+				canadd = true;
 			} else {
 				return;
 			}
 		}
-		x = true;
-		if (x) {
+		canadd = true;
+		if (canadd) {
 			dynamiccampaign.SetFleetManagerData();
 			GameDataManager.playerNavy = 0;
 			DynamicCampaign.currentShipToRender = lastRNShip;
@@ -197,16 +197,16 @@ public class MissionManager : MonoBehaviour {
 
 	private void AddKM() {
 		missionport = true;
-		bool x = false;
+		bool canadd = false;
 		if (GameDataManager.missionMode) {
 			if (activeRosterKMObjects.Length < 10) {
-				x = true;
+				canadd = true;
 			} else {
 				return;
 			}
 		}
-		x = true;
-		if (x) {
+		canadd = true;
+		if (canadd) {
 			dynamiccampaign.SetFleetManagerData();
 			GameDataManager.playerNavy = 1;
 			DynamicCampaign.currentShipToRender = lastKMShip;
@@ -568,14 +568,14 @@ public class MissionManager : MonoBehaviour {
 	public int NumberofPlayerChain() {
 		int amountofplayerships = 0;
 		if (GameDataManager.playerNavy == 0) {
-			foreach (ShipRosterObject i in activeRosterChainRNObjects) {
-				if (i.shipToggle.Color == colorBlue) {
+			foreach (ShipRosterObject ship in activeRosterChainRNObjects) {
+				if (ship.shipToggle.Color == colorBlue) {
 					amountofplayerships++;
 				}
 			}
 		} else {
-			foreach (ShipRosterObject i in activeRosterChainKMObjects) {
-				if (i.shipToggle2.Color == colorRed) {
+			foreach (ShipRosterObject ship in activeRosterChainKMObjects) {
+				if (ship.shipToggle2.Color == colorRed) {
 					amountofplayerships++;
 				}
 			}
@@ -831,19 +831,19 @@ public class MissionManager : MonoBehaviour {
 	}
 
 	void SelectMission(int mission) {
-		MissionRosterObject a;
+		MissionRosterObject selected;
 
 		if (GameDataManager.chainMode) {
-			a = activeChainInstancesObjects[chainPlaying];
+			selected = activeChainInstancesObjects[chainPlaying];
 		} else {
-			a = missionrosterobjects[mission];
+			selected = missionrosterobjects[mission];
 		}
 
-		Vector3 s = new Vector3(a.mapPosition.x, a.mapPosition.y, map.transform.position.z);
-		map.localPosition = new Vector3(-s.x - 26.587f, -s.y + 68f, map.localPosition.z);
+		Vector3 mappoint = new Vector3(selected.mapPosition.x, selected.mapPosition.y, map.transform.position.z);
+		map.localPosition = new Vector3(-mappoint.x - 26.587f, -mappoint.y + 68f, map.localPosition.z);
 
 		if (currentMission != 0 && !GameDataManager.chainMode) {
-			missionHighlight.transform.localPosition = new Vector3(a.mapPosition.x, a.mapPosition.y, -5f);
+			missionHighlight.transform.localPosition = new Vector3(selected.mapPosition.x, selected.mapPosition.y, -5f);
 			missionHighlight.SetActive(true);
 		} else {
 			missionHighlight.SetActive(false);
@@ -856,13 +856,13 @@ public class MissionManager : MonoBehaviour {
 			foreach (MissionRosterObject o in activeChainInstancesObjects) {
 				o.missionToggle.SetColor(colorGray);
 			}
-			s = dynamiccampaign.zoneButton[chainZones[chainPlaying]].transform.localPosition;
-			map.localPosition = new Vector3(-s.x - 26.587f, -s.y + 68f, map.localPosition.z);
+			mappoint = dynamiccampaign.zoneButton[chainZones[chainPlaying]].transform.localPosition;
+			map.localPosition = new Vector3(-mappoint.x - 26.587f, -mappoint.y + 68f, map.localPosition.z);
 			missionHighlight.transform.position = dynamiccampaign.weatherIcon[chainZones[chainPlaying]].transform.position;
 			missionHighlight.transform.Translate(Vector3.forward * -5);
 			missionHighlight.SetActive(true);
 		}
-		a.missionToggle.SetColor(colorGreen);
+		selected.missionToggle.SetColor(colorGreen);
 	}
 
 	void InitialiseTraining() {
@@ -992,26 +992,26 @@ public class MissionManager : MonoBehaviour {
 		rninstances = new int[300];
 
 		int kmindex = -1;
-		int kmindex2 = -1;
+		int kmlastclass = -1;
 		int rnindex = -1;
-		int rnindex2 = -1;
+		int rnlastclass = -1;
 
 		for (int i = 0; i < 300; i++) {
-			if (kmships[i] == kmindex2) {
+			if (kmships[i] == kmlastclass) {
 				kmindex++;
 			} else {
 				kmindex = 0;
-				kmindex2 = kmships[i];
+				kmlastclass = kmships[i];
 			}
 			kminstances[i] = kmindex;
 			if (kmships[i] == 15 || kmships[i] == 16) {
 				kminstances[i] = 0;
 			}
-			if (rnships[i] == rnindex2) {
+			if (rnships[i] == rnlastclass) {
 				rnindex++;
 			} else {
 				rnindex = 0;
-				rnindex2 = rnships[i];
+				rnlastclass = rnships[i];
 			}
 			rninstances[i] = rnindex;
 			if (rnships[i] > 29 && rnships[i] < 36) {
