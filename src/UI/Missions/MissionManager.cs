@@ -92,7 +92,7 @@ public class MissionManager : MonoBehaviour {
 		missionTime.Text = timeofday;
 	}
 	private void AddRN() {
-		bool canadd = false;
+		bool canadd;
 		if (GameDataManager.missionMode) {
 			if (activeRosterRNObjects.Length < 10) {
 				canadd = true;
@@ -197,7 +197,7 @@ public class MissionManager : MonoBehaviour {
 
 	private void AddKM() {
 		missionport = true;
-		bool canadd = false;
+		bool canadd;
 		if (GameDataManager.missionMode) {
 			if (activeRosterKMObjects.Length < 10) {
 				canadd = true;
@@ -311,7 +311,7 @@ public class MissionManager : MonoBehaviour {
 		}
 		uifunctions.LeaveShipyard();
 		dynamiccampaign.fleetManager.SetActive(false);
-		((Component)dynamiccampaign.map).gameObject.SetActive(true);
+		dynamiccampaign.map.gameObject.SetActive(true);
 		if (!GameDataManager.chainMode) {
 			missionGUI.SetActive(true);
 		} else {
@@ -442,7 +442,7 @@ public class MissionManager : MonoBehaviour {
 	}
 
 	private int[] GenerateBlankChainOrder(int navy) {
-		int finalsize = 0;
+		int finalsize;
 		if (navy == 0) {
 			finalsize = activeRosterChainRNObjects.Length;
 		} else {
@@ -458,7 +458,7 @@ public class MissionManager : MonoBehaviour {
 	}
 
 	private int[] GenerateBlankCustomOrder(int navy) {
-		int finalsize = 0;
+		int finalsize;
 		if (navy == 0) {
 			finalsize = activeRosterRNObjects.Length;
 		} else {
