@@ -976,7 +976,7 @@ public class MissionManager : MonoBehaviour {
 
 		chainMissions.ClearList(true);
 		activeChainInstancesObjects = new MissionRosterObject[50];
-		for (int i = 0; i < 50; i++) {
+		for (int i = 0; i < activeChainInstancesObjects.Length; i++) {
 			GameObject GO = ObjectPoolManager.CreatePooled(chainRosterObject.gameObject, transform.position, Quaternion.identity);
 			MissionRosterObject p = GO.GetComponent<MissionRosterObject>();
 			activeChainInstancesObjects[i] = p;
@@ -996,7 +996,7 @@ public class MissionManager : MonoBehaviour {
 		int rnindex = -1;
 		int rnlastclass = -1;
 
-		for (int i = 0; i < 300; i++) {
+		for (int i = 0; i < kmships.Length; i++) {
 			if (kmships[i] == kmlastclass) {
 				kmindex++;
 			} else {
@@ -1027,7 +1027,7 @@ public class MissionManager : MonoBehaviour {
 		int zone = 0;
 
 		if (GameDataManager.playerNavy == 0) {
-			for (int i = 0; i < 300; i++) {
+			for (int i = 0; i < kmships.Length; i++) {
 				if (kmships[i] != -1) {
 					chainZoneTonnage[zone] += (int)uifunctions.database.kmDatabaseShipData[kmships[i]].displacement;
 				}
@@ -1038,7 +1038,7 @@ public class MissionManager : MonoBehaviour {
 				}
 			}
 		} else {
-			for (int i = 0; i < 300; i++) {
+			for (int i = 0; i < rnships.Length; i++) {
 				if (rnships[i] != -1) {
 					chainZoneTonnage[zone] += (int)uifunctions.database.rnDatabaseShipData[rnships[i]].displacement;
 				}
@@ -1086,7 +1086,7 @@ public class MissionManager : MonoBehaviour {
 		chainWeathers = new int[50];
 		chainTimes = new string[50];
 		dynamiccampaign.playerChainScores = new float[50];
-		for (int i = 0; i < 10; i++) {
+		for (int i = 0; i < dynamiccampaign.playerShipClasses.Length; i++) {
 			dynamiccampaign.playerShipClasses[i] = -1;
 		}
 		for (int i = 0; i < 50; i++) {
