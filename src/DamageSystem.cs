@@ -186,13 +186,13 @@ public class DamageSystem : MonoBehaviour
 		
 		weaponsKilled[linkedGun] += 2;
 		
-		float sign = 3f;
+		float curRoll = 3f;
 		if (Random.value < 0.5f)
-			sign *= -1f;
+			curRoll *= -1f;
 			
-		float sign2 = 5f;
+		float curYaw = 5f;
 		if (Random.value < 0.5f)
-			sign2 *= -1f;
+			curYaw *= -1f;
 			
 		float curPitch = 7f;
 		
@@ -202,7 +202,7 @@ public class DamageSystem : MonoBehaviour
 		if (curPitch > 7f)
 			curPitch = 7f;
 		
-		parentVessel.gunSource.gunBarrels[linkedGun].localRotation = Quaternion.Euler(curPitch, sign2, sign);
+		parentVessel.gunSource.gunBarrels[linkedGun].localRotation = Quaternion.Euler(curPitch, curYaw, curRoll);
 		
 		damageArrayValues[12 + linkedGun] = -10;
 		
