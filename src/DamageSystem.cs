@@ -358,7 +358,7 @@ public class DamageSystem : MonoBehaviour
 			explosionDamage *= 2;
 		}
 
-		int compNo = 0;
+		int compNo;
 		
 		if (fire.name == "fire1")
 		{

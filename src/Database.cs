@@ -167,7 +167,7 @@ public class Database : MonoBehaviour
 	// some do, and in cases of battleships further guns by the player cause magazine explosions instead.
 	public void CreateSecondaryEffect(Vector3 explosionPosition, string shipDesignation, bool epic) {
 		int whichExplosion = 0;
-		int explosionRange = 4;
+		int explosionRange;
 		
 		// Longer secondary explosions on larger ships, short secondaries on smaller ones.
 
