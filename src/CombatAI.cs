@@ -150,7 +150,7 @@ public class CombatAI : MonoBehaviour {
 
 	// Sets navdata: x = rudder per second, y = 1 (ahead).
 	void Steer(Vessel activeVessel, Vessel target, bool flee) {
-		float rudder = 0f;
+		float rudder;
 		if (!engaged) {
 			if (globalERudderAngle == -100f) { //the first ship to move this turn chooses the formation's zig
 				globalERudderAngle = 0f;
