@@ -117,7 +117,7 @@ public class DynamicCampaign : MonoBehaviour {
 		NewCampaign(db.km41Classes, db.km41Instances, db.km41Positions, db.rn41Classes, db.rn41Instances, db.rn41Positions, TurnOfDate(new System.DateTime(1941, 1, 1)));
 	}
 
-	void NewCampaign(int[] pc, int[] pi, int[] pp, int[] ec, int[] ei, int[] ep, int turn) {
+	void NewCampaign(int[] playerClasses, int[] playerInstances, int[] playerPositions, int[] enemyClasses, int[] enemyInstances, int[] enemyPositions, int turn) {
 		SetDatabases();
 		campaignTurn = turn;
 		campaignOver = false;
@@ -130,9 +130,9 @@ public class DynamicCampaign : MonoBehaviour {
 		encounterReport = new int[zones];
 		NewWeather();
 
-		playerShipClasses = Slots(pc, -1);
-		playerShipInstances = Slots(pi, 0);
-		playerShipLocations = Slots(pp, -1);
+		playerShipClasses = Slots(playerClasses, -1);
+		playerShipInstances = Slots(playerInstances, 0);
+		playerShipLocations = Slots(playerPositions, -1);
 		playerXP = new float[fleetSlots];
 		playerShipClassesSunk = new int[0];
 		playerShipInstancesSunk = new int[0];
@@ -145,9 +145,9 @@ public class DynamicCampaign : MonoBehaviour {
 		playerSecondaryAmmo = new int[fleetSlots];
 		playerTorpedoAmmo = new int[fleetSlots];
 
-		enemyShipClasses = Slots(ec, -1);
-		enemyShipInstances = Slots(ei, 0);
-		enemyShipLocations = Slots(ep, -1);
+		enemyShipClasses = Slots(enemyClasses, -1);
+		enemyShipInstances = Slots(enemyInstances, 0);
+		enemyShipLocations = Slots(enemyPositions, -1);
 		enemyShipClassesSunk = new int[0];
 		enemyShipInstancesSunk = new int[0];
 		enemyShipStatus = new int[fleetSlots];
