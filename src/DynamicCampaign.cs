@@ -548,33 +548,33 @@ public class DynamicCampaign : MonoBehaviour {
 			if ((kind == 1 && !submarine) || (kind == 2 && submarine)) {
 				continue;
 			}
-			ShipRosterObject p = NewRow(data[classes[s]], instances[s], navy, rows.Count);
-			p.shipIndex = data[classes[s]].shipDesignation == "MS" ? classes[s] : s;	// a merchant row holds its class, as the action report reads it
-			p.fleetSlot = s;
-			p.shipDamage.Text = DamageText(uifunctions.database.GetRosterShipDamage(s, player ? "player" : "enemy"));
+			ShipRosterObject row = NewRow(data[classes[s]], instances[s], navy, rows.Count);
+			row.shipIndex = data[classes[s]].shipDesignation == "MS" ? classes[s] : s;	// a merchant row holds its class, as the action report reads it
+			row.fleetSlot = s;
+			row.shipDamage.Text = DamageText(uifunctions.database.GetRosterShipDamage(s, player ? "player" : "enemy"));
 			if (list == zoneList) {
-				p.shipToggle.SetValueChangedDelegate(ShipToggle);
-				p.shipToggle2.SetValueChangedDelegate(ShipToggle);
+				row.shipToggle.SetValueChangedDelegate(ShipToggle);
+				row.shipToggle2.SetValueChangedDelegate(ShipToggle);
 			}
-			list.AddItem(p.gameObject);
-			rows.Add(p);
+			list.AddItem(row.gameObject);
+			rows.Add(row);
 		}
 		return rows.ToArray();
 	}
 
 	ShipRosterObject NewRow(DatabaseShipData data, int instance, int navy, int index) {
 		GameObject GO = ObjectPoolManager.CreatePooled(uifunctions.missionmanager.shiprosterobject.gameObject, transform.position, Quaternion.identity);
-		ShipRosterObject p = GO.GetComponent<ShipRosterObject>();
-		p.shipClass.Text = data.shipDesignation;
-		p.shipName.Text = data.instancesInClass[instance];
-		p.shipDamage.Text = string.Empty;
-		p.shipToggle.gameObject.SetActive(navy == 0);
-		p.shipToggle2.gameObject.SetActive(navy == 1);
-		p.shipToggle.SetColor(colorGray);
-		p.shipToggle2.SetColor(colorGray);
-		p.shipToggle.Data = index;
-		p.shipToggle2.Data = index;
-		return p;
+		ShipRosterObject row = GO.GetComponent<ShipRosterObject>();
+		row.shipClass.Text = data.shipDesignation;
+		row.shipName.Text = data.instancesInClass[instance];
+		row.shipDamage.Text = string.Empty;
+		row.shipToggle.gameObject.SetActive(navy == 0);
+		row.shipToggle2.gameObject.SetActive(navy == 1);
+		row.shipToggle.SetColor(colorGray);
+		row.shipToggle2.SetColor(colorGray);
+		row.shipToggle.Data = index;
+		row.shipToggle2.Data = index;
+		return row;
 	}
 
 	// ROSTERS
@@ -771,13 +771,13 @@ public class DynamicCampaign : MonoBehaviour {
 		int count = Mathf.Clamp(status.Length - first, 0, 50);
 		activeShipInstancesObjects = new ShipRosterObject[count];
 		for (int k = 0; k < count; k++) {
-			ShipRosterObject p = NewRow(data, first + k, navy, k);
-			p.shipIndex = first + k;
-			p.shipDamage.Text = (status[first + k] == 1) ? "In Fleet" : (status[first + k] == 2) ? "Sunk" : string.Empty;
-			p.shipToggle.SetValueChangedDelegate(InstanceToggle);
-			p.shipToggle2.SetValueChangedDelegate(InstanceToggle);
-			shipInstanceList.AddItem(p.gameObject);
-			activeShipInstancesObjects[k] = p;
+			ShipRosterObject row = NewRow(data, first + k, navy, k);
+			row.shipIndex = first + k;
+			row.shipDamage.Text = (status[first + k] == 1) ? "In Fleet" : (status[first + k] == 2) ? "Sunk" : string.Empty;
+			row.shipToggle.SetValueChangedDelegate(InstanceToggle);
+			row.shipToggle2.SetValueChangedDelegate(InstanceToggle);
+			shipInstanceList.AddItem(row.gameObject);
+			activeShipInstancesObjects[k] = row;
 		}
 		if (currentShipInstance >= count || status[first + currentShipInstance] != 0) {
 			currentShipInstance = 0;
@@ -799,13 +799,13 @@ public class DynamicCampaign : MonoBehaviour {
 	void ShowInstance() {
 		int[] status = uifunctions.classInstanceStatus;
 		for (int k = 0; k < activeShipInstancesObjects.Length; k++) {
-			ShipRosterObject p = activeShipInstancesObjects[k];
-			Color32 c = (status[p.shipIndex] == 1) ? colorOrange : (status[p.shipIndex] == 2) ? colorRed : colorGray;
+			ShipRosterObject row = activeShipInstancesObjects[k];
+			Color32 c = (status[row.shipIndex] == 1) ? colorOrange : (status[row.shipIndex] == 2) ? colorRed : colorGray;
 			if (k == currentShipInstance) {
 				c = colorYellow;
 			}
-			p.shipToggle.SetColor(c);
-			p.shipToggle2.SetColor(c);
+			row.shipToggle.SetColor(c);
+			row.shipToggle2.SetColor(c);
 		}
 		if (currentShipInstance < activeShipInstancesObjects.Length) {
 			uifunctions.shipname.Text = activeShipInstancesObjects[currentShipInstance].shipName.Text;
