@@ -89,7 +89,7 @@ public class LevelLoadManager : MonoBehaviour {
 			AddRosterRows(rnPlayer ? rn : km, campaign.activeRosterObjects, campaign.playerShipClasses, campaign.playerShipInstances);
 			AddRosterRows(rnPlayer ? km : rn, campaign.activeCombatRosterObjects, campaign.enemyShipClasses, campaign.enemyShipInstances);
 			weather = campaign.zoneWeather[campaign.currentZone];
-			time = Random.Range(0, 6);
+			time = Random.Range(0, daylight.Length);
 			initiative = Random.Range(0, 2);
 		}
 
@@ -157,7 +157,7 @@ public class LevelLoadManager : MonoBehaviour {
 	}
 
 	int TimeIndex(string timeofday) {
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < daylight.Length; i++) {
 			if (uifunctions.dynamiccampaign.TimeofDayName(i) == timeofday) {
 				return i;
 			}
