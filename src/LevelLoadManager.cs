@@ -434,7 +434,7 @@ public class LevelLoadManager : MonoBehaviour {
 		// Hull: ten compartments, 11 bow port to 52 stern starboard, across the waterline
 		bool bulged = data.shipDesignation == "BB" || data.shipDesignation == "BC" || data.shipDesignation == "CV";
 		vessel.bouyancyCompartments = new Compartment[10];
-		for (int i = 0; i < 10; i++) {
+		for (int i = 0; i < vessel.bouyancyCompartments.Length; i++) {
 			int row = i / 2;
 			float side = i % 2 == 0 ? -1f : 1f;
 			Compartment hull = AddCompartment(vessel, root, (row + 1).ToString() + (i % 2 + 1).ToString(), 0,
@@ -523,7 +523,7 @@ public class LevelLoadManager : MonoBehaviour {
 			AircraftManager aircraft = uifunctions.aircraftmanager;
 			air.airWingObjects = new GameObject[3];
 			air.airWingShadows = new GameObject[3];
-			for (int w = 0; w < 3; w++) {
+			for (int w = 0; w < air.airWingObjects.Length; w++) {
 				air.airWingObjects[w] = Part(mesh, "wing" + w, 0f, 0.05f, -length * 0.2f).gameObject;
 				air.airWingShadows[w] = Part(mesh, "shadow" + w, 0f, 0.045f, -length * 0.2f).gameObject;
 			}
