@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 15: the enemy's turns (CombatAI), in custom battles started through the host
+// The enemy's turns (CombatAI), in custom battles started through the host
 [Collection("scene")]
 public class AITests
 {

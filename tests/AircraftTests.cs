@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Job 14: carrier wings (prepare, launch, sorties, recover, abort), land-based air strikes, bombs and aerial torpedoes
+// Carrier wings (prepare, launch, sorties, recover, abort), land-based air strikes, bombs and aerial torpedoes
 [Collection("scene")]
 public class AircraftTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Jobs 4 to 8: single and custom battles, training, the shipyard, the battle's start and ship handling, through the host
+// Single and custom battles, training, the shipyard, the battle's start and ship handling, through the host
 [Collection("scene")]
 public class BattleTests
 {

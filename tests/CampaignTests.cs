@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Jobs 17 and 18: the chain campaign and the dynamic campaign, pressed through the host from the main menu
+// The chain campaign and the dynamic campaign, pressed through the host from the main menu
 [Collection("scene")]
 public class CampaignTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 11 and the submerged cases of job 12: the damage rules, by rule. A shell is sent into a chosen part of the target
+// The damage rules, by rule, the submerged cases among them. A shell is sent into a chosen part of the target
 // as the guns send one; the game's own shell, its blast and the compartments' rules do the rest. AI off, chance seeded.
 [Collection("scene")]
 public class DamageTests

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 2: the ship database (names, designations, roster damage, effects)
+// The ship database (names, designations, roster damage, effects)
 [Collection("scene")]
 public class DatabaseTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 2's effects that clear themselves, and job 1's credits and wind meter, each through the engine's loop
+// The database's effects that clear themselves, the credits and the wind meter, each through the engine's loop
 [Collection("scene")]
 public class EffectsTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Job 16: the end of a battle: quit, scuttle, disengage, withdraw, the action report, back to the menus
+// The end of a battle: quit, scuttle, disengage, withdraw, the action report, back to the menus
 [Collection("scene")]
 public class EndTests
 {

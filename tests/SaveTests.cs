@@ -5,7 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
-// Job 3: campaign, chain and completion data written under persistentDataPath and read back
+// Campaign, chain and completion data written under persistentDataPath and read back
 [Collection("scene")]
 public class SaveTests
 {

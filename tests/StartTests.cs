@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 1: the program starts, UIFunctions.Start sets the start scene and the main menu shows
+// The program starts, UIFunctions.Start sets the start scene and the main menu shows
 [Collection("scene")]
 public class StartTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Job 19: the view: binoculars, zoom, free look, following the enemy, bearing to view, target, aircraft camera
+// The view: binoculars, zoom, free look, following the enemy, bearing to view, target, aircraft camera
 [Collection("scene")]
 public class ViewTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9, 10, 12 and 13 in a battle, through the host: gunnery, torpedoes, submarines and ASW, smoke
+// In a battle, through the host: gunnery, torpedoes, submarines and ASW, smoke
 [Collection("scene")]
 public class WeaponsTests
 {
