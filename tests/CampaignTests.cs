@@ -170,7 +170,7 @@ public class CampaignTests
 		Host host = Play.Start();
 		DynamicCampaign dc = host.scene.Get<DynamicCampaign>();
 		Do(host, hoodToAltmark);
-		Assert.Equal(new[] { 32 }, Enumerable.Range(0, 40).Where(s => dc.enemyLastDisturbed[s] == 0));
+		Assert.Equal(new[] { 32 }, Enumerable.Range(0, dc.enemyLastDisturbed.Length).Where(s => dc.enemyLastDisturbed[s] == 0));
 		Do(host, "MissionManager.LoadMission", "UIFunctions.QuitLevel", "UIFunctions.WithdrawAll", "UIFunctions.CleanupLevel", "DynamicCampaign.NextTurn");
 		Assert.Equal(-1, dc.enemyShipClasses[32]);
 		Assert.False(dc.combatBox.activeSelf);

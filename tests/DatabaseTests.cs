@@ -25,7 +25,7 @@ public class DatabaseTests
 		Database db = Play.Start().scene.Get<Database>();
 		ShipData ship = new GameObject("ship").AddComponent<ShipData>();
 		DatabaseShipData[][] navies = { db.rnDatabaseShipData, db.kmDatabaseShipData };
-		for (int navy = 0; navy < 2; navy++) {
+		for (int navy = 0; navy < navies.Length; navy++) {
 			Assert.NotEmpty(navies[navy]);
 			foreach (DatabaseShipData c in navies[navy]) {
 				Assert.NotEmpty(c.instancesInClass);
