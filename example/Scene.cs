@@ -84,9 +84,8 @@ public class Scene
 			foreach (object owner in owners) {
 				FieldInfo f = owner.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 				if (f == null) continue;
-				object o = owner;
 				GameObject parent = owner is Component oc ? oc.gameObject : go;
-				f.SetValue(owner, Value(f.FieldType, p.Value, p.Name, f.GetValue(owner), root, parent, v => f.SetValue(o, v)));
+				f.SetValue(owner, Value(f.FieldType, p.Value, p.Name, f.GetValue(owner), root, parent, v => f.SetValue(owner, v)));
 				done = true;
 				break;
 			}
