@@ -188,36 +188,36 @@ public partial class UIFunctions : MonoBehaviour
 
 	private float GetNewHeading(float degreesHeading, float distance, float xoffset, int actionToTake, bool lastShotHit, float firingDistance)
 	{
-		float num = UnityEngine.Random.value * 5f * (10f / distance);
+		float deviation = UnityEngine.Random.value * 5f * (10f / distance);
 		if (GameDataManager.ActiveShip > 4)
 		{
-			num *= 2f;
+			deviation *= 2f;
 		}
 		else if (GameDataManager.ActiveShip > 1)
 		{
-			num *= 1.5f;
+			deviation *= 1.5f;
 		}
 		if (UnityEngine.Random.value < 0.5f)
 		{
-			num *= -1f;
+			deviation *= -1f;
 		}
-		if (xoffset < 0f && num > 0f)
+		if (xoffset < 0f && deviation > 0f)
 		{
-			num *= -1f;
+			deviation *= -1f;
 		}
-		else if (xoffset > 0f && num < 0f)
+		else if (xoffset > 0f && deviation < 0f)
 		{
-			num *= -1f;
+			deviation *= -1f;
 		}
 		if (lastShotHit)
 		{
-			num /= 2f;
+			deviation /= 2f;
 		}
 		if (actionToTake == 3)
 		{
-			num *= 2f;
+			deviation *= 2f;
 		}
-		return degreesHeading + num;
+		return degreesHeading + deviation;
 	}
 
 	public void InitialiseEndOfLevel()
@@ -660,20 +660,20 @@ public partial class UIFunctions : MonoBehaviour
 			{
 				if (currentVessel.hasGuns)
 				{
-					int num5 = currentVessel.gunSource.ammoShells;
+					int primaryAmmo = currentVessel.gunSource.ammoShells;
 					for (int k = 0; k < currentVessel.gunSource.numberOfLoadedBarrels.Length; k++)
 					{
-						num5 += currentVessel.gunSource.numberOfLoadedBarrels[k];
+						primaryAmmo += currentVessel.gunSource.numberOfLoadedBarrels[k];
 					}
-					this.dynamiccampaign.playerPrimaryAmmo[currentVessel.shipData.rosterIndex] = num5;
+					this.dynamiccampaign.playerPrimaryAmmo[currentVessel.shipData.rosterIndex] = primaryAmmo;
 					if (currentVessel.hasSecondaryGuns)
 					{
-						int num6 = currentVessel.secondaryGunSource.ammoShells;
+						int secondaryAmmo = currentVessel.secondaryGunSource.ammoShells;
 						for (int l = 0; l < currentVessel.secondaryGunSource.numberOfLoadedBarrels.Length; l++)
 						{
-							num6 += currentVessel.secondaryGunSource.numberOfLoadedBarrels[l];
+							secondaryAmmo += currentVessel.secondaryGunSource.numberOfLoadedBarrels[l];
 						}
-						this.dynamiccampaign.playerSecondaryAmmo[currentVessel.shipData.rosterIndex] = num6;
+						this.dynamiccampaign.playerSecondaryAmmo[currentVessel.shipData.rosterIndex] = secondaryAmmo;
 					}
 				}
 				if (currentVessel.hasTorpedoes)
@@ -690,28 +690,28 @@ public partial class UIFunctions : MonoBehaviour
 			{
 				if (currentVessel.hasGuns)
 				{
-					int num7 = currentVessel.gunSource.ammoShells;
+					int primaryAmmo = currentVessel.gunSource.ammoShells;
 					for (int n = 0; n < currentVessel.gunSource.numberOfLoadedBarrels.Length; n++)
 					{
-						num7 += currentVessel.gunSource.numberOfLoadedBarrels[n];
+						primaryAmmo += currentVessel.gunSource.numberOfLoadedBarrels[n];
 					}
-					this.dynamiccampaign.enemyPrimaryAmmo[currentVessel.shipData.rosterIndex] = num7;
+					this.dynamiccampaign.enemyPrimaryAmmo[currentVessel.shipData.rosterIndex] = primaryAmmo;
 					if (currentVessel.hasSecondaryGuns)
 					{
-						int num8 = currentVessel.secondaryGunSource.ammoShells;
-						for (int num9 = 0; num9 < currentVessel.secondaryGunSource.numberOfLoadedBarrels.Length; num9++)
+						int secondaryAmmo = currentVessel.secondaryGunSource.ammoShells;
+						for (int barrel = 0; barrel < currentVessel.secondaryGunSource.numberOfLoadedBarrels.Length; barrel++)
 						{
-							num8 += currentVessel.secondaryGunSource.numberOfLoadedBarrels[num9];
+							secondaryAmmo += currentVessel.secondaryGunSource.numberOfLoadedBarrels[barrel];
 						}
-						this.dynamiccampaign.enemySecondaryAmmo[currentVessel.shipData.rosterIndex] = num8;
+						this.dynamiccampaign.enemySecondaryAmmo[currentVessel.shipData.rosterIndex] = secondaryAmmo;
 					}
 				}
 				if (currentVessel.hasTorpedoes)
 				{
 					int currentTorpsOnBoard2 = currentVessel.torpedoSource.currentTorpsOnBoard;
-					for (int num10 = 0; num10 < currentVessel.torpedoSource.numberOfLoadedTubes.Length; num10++)
+					for (int tube = 0; tube < currentVessel.torpedoSource.numberOfLoadedTubes.Length; tube++)
 					{
-						currentTorpsOnBoard2 += currentVessel.torpedoSource.numberOfLoadedTubes[num10];
+						currentTorpsOnBoard2 += currentVessel.torpedoSource.numberOfLoadedTubes[tube];
 					}
 					this.dynamiccampaign.enemyTorpedoAmmo[currentVessel.shipData.rosterIndex] = currentTorpsOnBoard2;
 				}

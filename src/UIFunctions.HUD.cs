@@ -918,7 +918,7 @@ public partial class UIFunctions : MonoBehaviour
 			else
 			{
 				float mindist = 500.0f;
-				int num = 0;
+				int slot = 0;
 				int tarslot = 0;
 				foreach(Vessel v in GameDataManager.enemyvesselsonlevel)
 				{
@@ -928,10 +928,10 @@ public partial class UIFunctions : MonoBehaviour
 						if(!v.isSinking && !v.isCapsizing)
 						{
 							mindist = dist;
-							tarslot = num;
+							tarslot = slot;
 						}
 					}
-					num++;
+					slot++;
 				}
 
 				directionFinder.transform.position = GameDataManager.playervesselsonlevel[GameDataManager.activePlayerSlot].transform.position;
