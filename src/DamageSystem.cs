@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class DamageSystem : MonoBehaviour
 {
@@ -333,8 +332,6 @@ public class DamageSystem : MonoBehaviour
 			}
 		}
 	}
-	
-	static Dictionary<string, int> fq;
 	
 	private void FireSecondary(ParticleSystem fire)
 	{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class Vessel : MonoBehaviour {
 	
@@ -84,10 +83,6 @@ public class Vessel : MonoBehaviour {
 	public float sleepTimer;
 	
 	public bool doonce;
-	
-	private static Dictionary<string,int> id;
-
-	private static Dictionary<string,int> ie;
 	
 	public Rigidbody vesselRigidbody;
 	public float capsizevalue;
